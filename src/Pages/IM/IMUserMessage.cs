@@ -1,0 +1,7 @@
+namespace pelriLin.Pages.IM
+{
+    internal class IMUserMessage
+    {
+        public string friendName { get; set; }
+    }
+}
