@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using pelriLin.Models;
 using System.Windows.Automation.Provider;
-using VideoGlobal = pelriLin.Global.VideoGlobal;
 using System.Text.RegularExpressions;
 
 namespace pelriLin.Pages.User
