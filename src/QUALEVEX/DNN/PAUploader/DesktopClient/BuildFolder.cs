@@ -289,7 +289,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
 
 			#region iCustomValidationHolder Members
 
-			public string CustomValidate(Control ctrl)
+			public string CustomValidate(System.Windows.Forms.Control ctrl)
 			{
 				string strResult = string.Empty;
 

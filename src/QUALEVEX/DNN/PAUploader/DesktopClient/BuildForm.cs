@@ -349,7 +349,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
 				FolderBrowserDialog fbd = new FolderBrowserDialog();
 				if(fbd.ShowDialog() == DialogResult.OK)
 				{
-					using(FileStream fs = new FileStream(fbd.SelectedPath + @"\" + PrivateAssembly.Name + "." + ext, FileMode.Create))
+					using(FileStream fs = new FileStream(Path.Combine(fbd.SelectedPath, PrivateAssembly.Name + "." + ext), FileMode.Create))
 					{
 						try
 						{
@@ -440,7 +440,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
                 {
                     if (ofd.FileName.ToLower().EndsWith(".pa"))
                     {
-                        using(FileStream fs = File.OpenRead(ofd.FileName))
+                        using(FileStream fs = System.IO.File.OpenRead(ofd.FileName))
                         {
                             byte[] buffer = new byte[fs.Length];
                             fs.Read(buffer, 0, buffer.Length);
@@ -470,7 +470,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
             }
 
             #region iCustomValidationHolder Members
-            public string CustomValidate(Control ctrl)
+            public string CustomValidate(System.Windows.Forms.Control ctrl)
 			{
 				string msg = string.Empty;
 				switch(ctrl.Name)

@@ -297,6 +297,8 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
 					this.ModuleName = this.txtName.Text.Trim();
 					BuildForm.PrivateAssembly.DotNetNuke.Folders[this.FolderName].Modules.Add(new QUALEVEX.DNN.PAUploader.PA.Module(ModuleName));
 				}
+				BuildForm.PrivateAssembly.DotNetNuke.Folders[this.FolderName].Modules[this.ModuleName].FriendlyName = this.txtName.Text.Trim();
+				this.ModuleName = this.txtName.Text.Trim();
 
 				//done
 				return true;
