@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Linq;
 
 namespace pelriLin
 {
@@ -35,6 +36,14 @@ namespace pelriLin
         /// </summary>
         public bool IsSuccess { get { return this.status == "0";  } }
 
+        /// <summary>
+        /// msg 是否包含其中任一词
+        /// </summary>
+        public bool State(params string[] words)
+        {
+            return this.msg != null && words.Any(x => this.msg.Contains(x));
+        }
+
         public T As()
         {
             if (this.data == null)
@@ -57,16 +66,19 @@ namespace pelriLin
             if (string.IsNullOrWhiteSpace(path))
                 return default(V);
 
-            dynamic d = null;
-            foreach (var item in path.Split('.'))
+            // 以 "data" 开头的路径从 data 本身算起（data 可以是数值/文本）；数组下标按数字取
+            var keys = path.Split('.');
+            dynamic d = keys[0] == "data" ? this.data : null;
+            foreach (var item in keys.Skip(keys[0] == "data" ? 1 : 0))
             {
+                object key = int.TryParse(item, out int index) ? (object)index : item;
                 if (d != null)
                 {
-                    d = d[item];
+                    d = d[key];
                 }
                 else
                 {
-                    d = this.data[item];
+                    d = this.data[key];
                 }
             }
 

@@ -1,5 +1,4 @@
 using System.IO;
-using vpConst;
 
 namespace pelriLin
 {

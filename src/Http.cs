@@ -494,7 +494,7 @@ namespace pelriLin
                     return JsonExtends.ToJson(HttpResult.SetError(HttpResult.NetworkError, ex.ToString()));
                 }
             }
-            else if (ex is HttpRequestException)
+            if (ex is HttpRequestException)
             {
                 return JsonExtends.ToJson(HttpResult.SetError(HttpResult.ServerError, ex.ToString()));
             }

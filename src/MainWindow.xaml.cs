@@ -41,6 +41,7 @@ namespace pelriLin
     {
         Border xCurrentBorder;                                          //记录菜单被选中
         Grid? MenuIsSelectedGrid;                                       //记录组菜单是否展开
+        public static IMWindow iMWindow;                                //旧版聊天窗口
 
         public MainWindow()
         {
@@ -490,7 +491,7 @@ namespace pelriLin
                     new Buy(g) { phoneName = name },
                     new List<Run>
                     {
-                        UINav.RunText("云手机列表", new List()),
+                        UINav.RunText("云手机列表", new Pages.CloudPhone.List()),
                         UINav.RunText("续费云手机"),
                     }
                );
@@ -607,6 +608,9 @@ namespace pelriLin
                     VContext.User.username2 = s.username2;
                     VContext.User.status = s.status;
                     VContext.User.LoginMethod = s.LoginMethod;
+                    VContext.LoginMethod = s.LoginMethod;
+                    NativeConfig.SetUser(s.username2);
+                    NativeConfig.Save();
                 }
                 else
                 {
@@ -864,7 +868,7 @@ namespace pelriLin
         public async void MyInformation()
         {
             //1.读取用户接口基本信息
-            var result = await Http.GetAsync<ApiResult<DataEx<PersonalInfoModel>>>(pelriLin.Common.ApiUri.UserInfo,
+            var result = await Http.GetAsync<ApiResult<DataEx<PersonalInfoModel>>>(ApiUri.UserInfo,
                                                                                        "application/json",
                                                                                        VContext.AuthorizationHeader);
             //2.显示用户基本信息，获取用户信息失败或信息未完善时显示提示
@@ -1196,6 +1200,43 @@ namespace pelriLin
             {
                 VToastBox.Show(this, Msg.msg);
             }
+        }
+
+        /// <summary>
+        /// 重置顶部按钮的选中状态（聊天窗口打开时保留聊天按钮）
+        /// </summary>
+        /// <param name="isNavigate">主框架已切换页面，同时取消签到的选中样式</param>
+        public void ImgMethod(bool isNavigate)
+        {
+            foreach (var item in new[] { imgKefu, imgIM, imgQiYeQQ, imglianxi, imgBangzu })
+                if (item != imgIM || VWindow.Get<IMMainWindow>() == null)
+                    item.IsChecked = false;
+            if (isNavigate)
+                QiandaoLeave();
+        }
+
+        /// <summary>
+        /// 只保留当前点击的顶部按钮为选中
+        /// </summary>
+        public void ImgMethod(CheckBox checkBox)
+        {
+            foreach (var item in new[] { imgKefu, imgIM, imgQiYeQQ, imglianxi, imgBangzu })
+                if (item != checkBox && (item != imgIM || VWindow.Get<IMMainWindow>() == null))
+                    item.IsChecked = false;
+            if (checkBox == imglianxi)
+                QiandaoLeave();
+        }
+
+        /// <summary>
+        /// 取消签到的选中样式
+        /// </summary>
+        private void QiandaoLeave()
+        {
+            if (imgQiandao.Tag?.ToString() != "True")
+                return;
+            ximgQiandao.Visibility = Visibility.Hidden;
+            xsvgQiandao.Visibility = Visibility.Visible;
+            imgQiandao.Tag = "False";
         }
 
         private void Customer_Unloaded(object sender, RoutedEventArgs e)

@@ -45,6 +45,7 @@ namespace pelriLin
             {
                 // On UnauthorizedAccessException the same write is tried once more, and a second
                 // failure propagates to the caller.
+                Directory.CreateDirectory(VWindow.AppDataDir);
                 File.WriteAllText(agreementData, isChoose);
             }
             catch (UnauthorizedAccessException)
@@ -145,6 +146,7 @@ namespace pelriLin
         {
             try
             {
+                Directory.CreateDirectory(VWindow.AppDataDir);
                 File.WriteAllText(appData, VAES.AesEncrypt(Native.ToJson(), Key, Iv, CipherMode.CFB, PaddingMode.ISO10126));
             }
             catch (UnauthorizedAccessException)

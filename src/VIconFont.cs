@@ -7,6 +7,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
+// 默认样式在本程序集的 Themes/Generic.xaml
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
 namespace pelriLin
 {
     [TemplatePart(Name = ElementIconBackground, Type = typeof(Border))]

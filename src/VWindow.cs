@@ -14,6 +14,13 @@ namespace pelriLin
         {
             return Application.Current.Windows.Cast<Window>().FirstOrDefault(x => x is T) as T;
         }
+        /// <summary>
+        /// 查找已打开的聊天窗口
+        /// </summary>
+        public static T GetIM<T>() where T : Window
+        {
+            return Get<T>();
+        }
         public static bool Is<T>() where T : Window
         {
             return Application.Current.Windows.Cast<Window>().Count(x => x is T) > 0;

@@ -11,8 +11,7 @@ using pelriLin.Models;
 using pelriLin.Pages.CustomerNotice;
 using pelriLin.Pages.IM;
 using pelriLin.Pages.IM.IMClass;
-using pelriLin.Pages.IM.IMFriendList;
-using pelriLin.Pages.Login;
+using static pelriLin.Pages.IM.IMFriendList;
 using pelriLin.Pages.StarCoins;
 using pelriLin.tools;
 using pelriLin.Windows;
@@ -39,7 +38,7 @@ namespace pelriLin.Business
             {
                 myOrderNum
             }.Json();
-            return Http.Post(ApiUri.CPhoneStarcoin, param, "application/json", Timeout: 3000, headers: VContext.AuthorizationHeader).Json<ApiResult>();
+            return Http.Post(ApiUri.CPhoneStarcoin, param, "application/json", timeOut: 3000, headers: VContext.AuthorizationHeader).Json<ApiResult>();
         }
 
         public static async ValueTask<ApiResult> PayStarCoinAsync(string myOrderNum)

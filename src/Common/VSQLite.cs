@@ -1,6 +1,6 @@
 /*
- * Gives the client one SQLite file per user and static helpers over it. The static constructor
- * fixes the connection string once. Each query helper then opens its own connection, runs one
+ * Gives the client one SQLite file per user and static helpers over it. Open points the helpers
+ * at the current user's file. Each query helper then opens its own connection, runs one
  * command and closes it. CreateTable uses IsTableExists, IsFieldExists and AddTableField to create
  * a table or add missing nvarchar(500) columns. ExecuteEntity loads an existing row by key through
  * ExecuteReader, merges it with the given object and writes it back with a positional replace
@@ -20,13 +20,11 @@ namespace pelriLin.Common
     public class VSQLite
     {
         /// <summary>
-        /// Runs once, before the first use of any VSQLite member, so the user must already be known
-        /// by then; the path then stays fixed for the process. Missing folders and the file are
-        /// created here.
+        /// Points the helpers at dbFile (the logged-in user's file, so a switched account gets its
+        /// own store). Missing folders and the file are created here.
         /// </summary>
-        static VSQLite()
+        public static void Open(string dbFile)
         {
-            string dbFile = Path.Combine(VWindow.AppDataDir, "Users/" + VContext.User.username + "/dalmelio.db");
             if (!Directory.Exists(Path.GetDirectoryName(dbFile)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(dbFile));
@@ -44,10 +42,9 @@ namespace pelriLin.Common
 
         /// <summary>
         /// The table name comes from TableNameAttribute, or the class name if it is absent, and
-        /// columns come from T's public properties. Being async void, the method returns at its
-        /// first await and gives the caller no task to wait on, so the table may not be ready yet.
+        /// columns come from T's public properties. The returned task ends when the table is ready.
         /// </summary>
-        public static async void CreateTable<T>()
+        public static async Task CreateTable<T>()
         {
             string typeStr = "nvarchar (500)";
             var type = typeof(T);
@@ -154,7 +151,7 @@ namespace pelriLin.Common
         /// An empty result gives an empty list, never null. CloseConnection makes reader.Close also
         /// close the connection.
         /// </summary>
-        public static async ValueTask<List<T>> ExecuteReaderList<T>(string sql)
+        public static async ValueTask<List<T>> ExecuteReaderList<T>(string sql) where T : new()
         {
             using (SQLiteConnection Connection = new SQLiteConnection(ConnectionString))
             {
@@ -182,7 +179,7 @@ namespace pelriLin.Common
         /// Only the first mapped row is returned; with no rows the result is default(T), null for
         /// classes, which ExecuteEntity uses to detect a new key.
         /// </summary>
-        public static async ValueTask<T> ExecuteReader<T>(string sql)
+        public static async ValueTask<T> ExecuteReader<T>(string sql) where T : new()
         {
             using (SQLiteConnection Connection = new SQLiteConnection(ConnectionString))
             {

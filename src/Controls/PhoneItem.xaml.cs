@@ -209,7 +209,7 @@ namespace pelriLin.Controls
                         {
                             if (VDialogBox.Show("是否取消站点切换？", "提示", System.Windows.MessageBoxButton.OKCancel))
                             {
-                                VpMessageEx result = await VLogic.AreaSiteSwitchSuspend(userCardId);
+                                var result = await VLogic.AreaSiteSwitchSuspend(userCardId);
                                 if (result.IsSuccess)
                                 {
                                     if (VWindow.MainPage is Pages.CloudPhone.List ls)

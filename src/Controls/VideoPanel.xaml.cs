@@ -291,7 +291,7 @@ namespace pelriLin.Controls
                 }
                 else if (authLim == 2)
                 {
-                    var win = (VWindow.Get<winPushFlow>()?? VWindow.MainWindow);
+                    var win = ((Window)VWindow.Get<winPushFlow>()?? VWindow.MainWindow);
                    
                     if (VDialogBox.Show(win, "当前云手机正在受控，是否请求获取云手机控制权？","提示",MessageBoxButton.OK, "好的"))
                     {

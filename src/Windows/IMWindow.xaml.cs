@@ -14,11 +14,8 @@ using System.Windows.Input;
 using pelriLin.Pages.IM;
 using System.Windows;
 using vClientManage.Common;
-using pelriLin.models;
 using System.Threading.Tasks;
 using System.IO;
-using MessagingToolkit.QRCode.Codec;
-using vClientManage.Common.Toos;
 using System.Net.Sockets;
 using Newtonsoft.Json;
 using System.Net.Http.Headers;
@@ -84,9 +81,9 @@ namespace pelriLin.Windows
             // The pages must exist before SelectedMenu below, because the click handler navigates
             // to these cached instances; reusing them keeps each page's state across menu
             // switches.
-            iMNewFriendApply = new pelriLin.Pages.IM.IMNewFriendApply();
+            iMNewFriendApply = new pelriLin.Pages.IM.IMNewFriendNotify();
             iMRecord = new pelriLin.Pages.IM.IMRecord();
-            iMFriendListPage = new pelriLin.Pages.IM.IMFriendListPage();
+            iMFriendListPage = new pelriLin.Pages.IM.IMFriendList();
             addFriend = new pelriLin.Pages.IM.AddFriend();
             await LoadTouX();
 
@@ -231,9 +228,9 @@ namespace pelriLin.Windows
         }
 
         public Pages.IM.IMRecord iMRecord;
-        public Pages.IM.IMFriendListPage iMFriendListPage;
+        public Pages.IM.IMFriendList iMFriendListPage;
         public Pages.IM.AddFriend addFriend;
-        public Pages.IM.IMNewFriendApply iMNewFriendApply;
+        public Pages.IM.IMNewFriendNotify iMNewFriendApply;
         /// <summary>
         /// The last clicked menu border, used to clear its flag and restore its normal image when
         /// another border is clicked.

@@ -106,11 +106,11 @@ namespace pelriLin.Windows
 
                 if (vitem == null)
                 {
-                    data = getDepts().AddRange();
+                    data = CommonEx.AddRange(getDepts());
                 }
                 else
                 {
-                    vitem.Children = getDepts(vitem).AddRange();
+                    vitem.Children = CommonEx.AddRange(getDepts(vitem));
                 }
 
                 treeView.ItemsSource = data;

@@ -1,6 +1,6 @@
 /*
  * A loading overlay shared by all callers through one static VLoding instance. Loading shows or
- * closes it, gives it the messaging window as owner (or the main window if that assignment throws)
+ * closes it, gives it the caller's window as owner (none if that window cannot own it yet)
  * and then activates the main window. The Page and no-window overloads pass the call on to the
  * Window overload.
  */
@@ -13,7 +13,7 @@ namespace pelriLin.Windows
     /// <summary>
     /// VLoadingIM.xaml 的交互逻辑
     /// </summary>
-    public partial class VLodingIM : Window
+    public partial class VLoding : Window
     {
         /// <summary>
         /// One shared instance, so at most one overlay exists at a time.
@@ -26,7 +26,7 @@ namespace pelriLin.Windows
             private set { _loading = value; }
         }
 
-        public VLodingIM()
+        public VLoding()
         {
             InitializeComponent();
             this.Loaded += VLoading_Loaded;
@@ -49,7 +49,7 @@ namespace pelriLin.Windows
         /// <param name="owner"></param>
         /// <param name="isLoading">true则显示，false则隐藏</param>
         /// <returns></returns>
-        public static bool? Loading(Window owner, bool isLoading)
+        public static bool? Loading(Window owner, bool isLoading = true)
         {
             // Reads Window's non-public IsDisposed through reflection; a closed WPF window cannot
             // be shown again, so a new VLoding replaces it.
@@ -59,11 +59,12 @@ namespace pelriLin.Windows
             }
             try
             {
-                LoadingWindow.Owner = MainWindow.iMWindow;
+                LoadingWindow.Owner = owner;
             }
             catch
             {
-                LoadingWindow.Owner = VWindow.MainWindow;
+                // 尚未显示过的窗口不能作为所有者
+                LoadingWindow.Owner = null;
             }
 
             if (isLoading == false)
@@ -82,13 +83,13 @@ namespace pelriLin.Windows
 
         public static bool? Loading(Page owner, bool isLoading)
         {
-            return VLodingIM.Loading(Window.GetWindow(owner), isLoading);
+            return VLoding.Loading(Window.GetWindow(owner), isLoading);
         }
 
 
-        public static bool? Loading(bool isLoading)
+        public static bool? Loading(bool isLoading = true)
         {
-            return VLodingIM.Loading(Application.Current.MainWindow, isLoading);
+            return VLoding.Loading(Application.Current.MainWindow, isLoading);
         }
     }
 }

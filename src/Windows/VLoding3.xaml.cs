@@ -4,15 +4,15 @@ using System.Windows.Controls;
 
 namespace pelriLin.Windows
 {
-    public partial class VLoding3 : Window
+    public partial class VLoding2 : Window
     {
         /// <summary>
         /// One shared instance is reused across calls; it is replaced below once the window has
         /// been closed.
         /// </summary>
-        public static VLoding3 LoadingWindow { get; private set; } = new VLoding3();
+        public static VLoding2 LoadingWindow { get; private set; } = new VLoding2();
 
-        public VLoding3()
+        public VLoding2()
         {
             InitializeComponent();
             Loaded += VLoading_Loaded;
@@ -27,7 +27,7 @@ namespace pelriLin.Windows
         {
         }
 
-        public static bool? Loading(Window owner, bool isLoading, string text = null)
+        public static bool? Loading(Window owner, bool isLoading, string text = null, int width = 0, int height = 0)
         {
             // A closed WPF window cannot be shown again, so the non-public IsDisposed flag is read
             // by reflection to decide whether a fresh instance is needed.
@@ -37,22 +37,26 @@ namespace pelriLin.Windows
                 | System.Reflection.BindingFlags.Instance)
                 .GetValue(LoadingWindow))
             {
-                LoadingWindow = new VLoding3();
+                LoadingWindow = new VLoding2();
             }
 
+            if (text != null)
+            {
+                LoadingWindow.lbl.Content = text;
+            }
+            if (width > 0 && height > 0)
+            {
+                LoadingWindow.Width = width;
+                LoadingWindow.Height = height;
+            }
             try
             {
-                // The owner argument is not used here; the owner always comes from the chat
-                // window, falling back to the lookup below if this assignment throws.
-                LoadingWindow.Owner = MainWindow.iMWindow;
-                if (text != null)
-                {
-                    LoadingWindow.lbl.Content = text;
-                }
+                // The caller's window owns the overlay; a window never shown cannot own it.
+                LoadingWindow.Owner = owner;
             }
             catch (Exception)
             {
-                LoadingWindow.Owner = VWindow.GetIM<IMWindow>();
+                LoadingWindow.Owner = null;
             }
             
             // 关闭
@@ -75,7 +79,7 @@ namespace pelriLin.Windows
             return Loading(GetWindow(owner), isLoading);
         }
 
-        public static bool? Loading(bool isLoading)
+        public static bool? Loading(bool isLoading = true)
         {
             return Loading(Application.Current.MainWindow, isLoading);
         }

@@ -10,7 +10,7 @@ using static pelriLin.CommonEx;
 
 namespace pelriLin.Windows
 {
-    public partial class VToastBoxIM : Window
+    public partial class VToastBox : Window
     {
         /// <summary>
         /// Text of the toast currently on screen; a call with the same text is ignored until the
@@ -20,14 +20,14 @@ namespace pelriLin.Windows
         static Point? Offset = null;
         private Point? OwnerLocationOld = null;
 
-        public VToastBoxIM()
+        public VToastBox()
         {
             InitializeComponent();
         }
 
         /// <summary>
-        /// The window is sized 30 larger than w and h, so the defaults give 90 by 200. The owner
-        /// and offset arguments are not used for placement.
+        /// The window is sized 30 larger than w and h, so the defaults give 90 by 200. It is centred
+        /// on the owner (the main window when none is given); the offset argument is not used.
         /// </summary>
         public static void Show(Window owner, string content, double w = 60, double h = 170, int ms = 2000,
             VToastState state = VToastState.None, Point? offset = null)
@@ -39,7 +39,7 @@ namespace pelriLin.Windows
 
             content_ = content;
 
-            VToastBoxIM toastEX = new VToastBoxIM
+            VToastBox toastEX = new VToastBox
             {
                 Width = w + 30,
                 Height = h + 30,
@@ -48,18 +48,22 @@ namespace pelriLin.Windows
 
             try
             {
-                toastEX.Owner = MainWindow.iMWindow;
+                toastEX.Owner = owner ?? VWindow.MainWindow;
             }
             catch (Exception)
             {
-                toastEX.Owner = VWindow.GetIM<IMWindow>();
+                // A window that has never been shown cannot own the toast.
+                toastEX.Owner = null;
             }
             
             // The owner's starting position is recorded so later moves can be replayed on the
             // toast as a delta.
-            toastEX.OwnerLocationOld = new Point(toastEX.Owner.Left, toastEX.Owner.Top);
-            toastEX.Owner.LocationChanged += toastEX.Owner_LocationChanged;
-            toastEX.Owner.MouseMove += Owner_MouseMove;
+            if (toastEX.Owner != null)
+            {
+                toastEX.OwnerLocationOld = new Point(toastEX.Owner.Left, toastEX.Owner.Top);
+                toastEX.Owner.LocationChanged += toastEX.Owner_LocationChanged;
+                toastEX.Owner.MouseMove += Owner_MouseMove;
+            }
 
             SetState(toastEX, state);
 
@@ -96,16 +100,49 @@ namespace pelriLin.Windows
             }
         }
 
-        public static void Show(Page page, string content, double w = 60, double h = 170, 
+        public static void Show(DependencyObject page, string content, double w = 60, double h = 170, 
             int ms = 2000, VToastState state = VToastState.None, Point? offset = null)
         {
             Show(Window.GetWindow(page), content, w, h, ms, state, offset);
         }
 
-        public static void Show(string content, double w = 60, double h = 170, 
-            int ms = 2000, VToastState state = VToastState.None, Point? offset = null)
+        public static void Show(DependencyObject page, string content, VToastState ToastState)
         {
-            Show(Application.Current.MainWindow, content, w, h, ms, state, offset);
+            Show(Window.GetWindow(page), content, 60, 170, 2000, ToastState, null);
+        }
+
+        public static void Show(string content, double w = 60, double h = 170, 
+            int delayMsec = 2000, VToastState state = VToastState.None, Point? offset = null)
+        {
+            Show(Application.Current.MainWindow, content, w, h, delayMsec, state, offset);
+        }
+
+        /// <summary>
+        /// 图片提示：只显示图片，关闭后调用toastCallback
+        /// </summary>
+        public static void Show(DependencyObject owner, ImageSource image, double w = 60, double h = 170,
+            Action toastCallback = null, int toastDuration = 2000)
+        {
+            VToastBox toastEX = new VToastBox
+            {
+                Width = w + 30,
+                Height = h + 30,
+                Topmost = true
+            };
+            try
+            {
+                toastEX.Owner = Window.GetWindow(owner) ?? VWindow.MainWindow;
+            }
+            catch (Exception)
+            {
+                toastEX.Owner = null;
+            }
+            toastEX.img.Source = image;
+            toastEX.img.Visibility = Visibility.Visible;
+            toastEX.lblContent.Visibility = Visibility.Collapsed;
+            toastEX.Closed += (s, e) => toastCallback?.Invoke();
+            toastEX.Show();
+            toastEX.StartCloseTimer(toastDuration);
         }
 
         public static void Show(string content, VToastState state)
@@ -143,43 +180,43 @@ namespace pelriLin.Windows
         /// None leaves the XAML defaults and keeps the icon collapsed; every other state sets
         /// background, border, text colour and an icon, and makes the icon visible.
         /// </summary>
-        private static void SetState(VToastBoxIM box, VToastState state = VToastState.None)
+        internal static void SetState(VToastBox box, VToastState state = VToastState.None)
         {
             switch (state)
             {
                 case VToastState.None:
                     break;
                 case VToastState.Success:
-                    box.border.Background = Brush<SolidColorBrush>("#F1FFED");
-                    box.border.BorderBrush = Brush<SolidColorBrush>("#D5F5C4");
+                    box.border.Background = CommonEx.Brush<SolidColorBrush>("#F1FFED");
+                    box.border.BorderBrush = CommonEx.Brush<SolidColorBrush>("#D5F5C4");
                     box.border.BorderThickness = new Thickness(2);
-                    box.lblContent.Foreground = Brush<SolidColorBrush>("#41C600");
+                    box.lblContent.Foreground = CommonEx.Brush<SolidColorBrush>("#41C600");
                     // Relative image paths resolve against the application's base URI, so the
                     // Images folder must sit where these paths expect.
                     box.img.Source = new BitmapImage(new Uri("../Images/chenggong_icon.png", UriKind.Relative));
                     box.img.Visibility = Visibility.Visible;
                     break;
                 case VToastState.Warning:
-                    box.border.Background = Brush<SolidColorBrush>("#FFF5EA");
-                    box.border.BorderBrush = Brush<SolidColorBrush>("#FFEBD2");
+                    box.border.Background = CommonEx.Brush<SolidColorBrush>("#FFF5EA");
+                    box.border.BorderBrush = CommonEx.Brush<SolidColorBrush>("#FFEBD2");
                     box.border.BorderThickness = new Thickness(2);
-                    box.lblContent.Foreground = Brush<SolidColorBrush>("#F59A23");
+                    box.lblContent.Foreground = CommonEx.Brush<SolidColorBrush>("#F59A23");
                     box.img.Source = new BitmapImage(new Uri("../Images/tishi_icon.png", UriKind.Relative));
                     box.img.Visibility = Visibility.Visible;
                     break;
                 case VToastState.Error:
-                    box.border.Background = Brush<SolidColorBrush>("#FFF0F0");
-                    box.border.BorderBrush = Brush<SolidColorBrush>("#FDE3E4");
+                    box.border.Background = CommonEx.Brush<SolidColorBrush>("#FFF0F0");
+                    box.border.BorderBrush = CommonEx.Brush<SolidColorBrush>("#FDE3E4");
                     box.border.BorderThickness = new Thickness(2);
-                    box.lblContent.Foreground = Brush<SolidColorBrush>("#F56C6C");
+                    box.lblContent.Foreground = CommonEx.Brush<SolidColorBrush>("#F56C6C");
                     box.img.Source = new BitmapImage(new Uri("../Images/jinggao_icon.png", UriKind.Relative));
                     box.img.Visibility = Visibility.Visible;
                     break;
                 case VToastState.Invalid:
-                    box.border.Background = Brush<SolidColorBrush>("#DCDFE6");
-                    box.border.BorderBrush = Brush<SolidColorBrush>("#DCDCDC");
+                    box.border.Background = CommonEx.Brush<SolidColorBrush>("#DCDFE6");
+                    box.border.BorderBrush = CommonEx.Brush<SolidColorBrush>("#DCDCDC");
                     box.border.BorderThickness = new Thickness(2);
-                    box.lblContent.Foreground = Brush<SolidColorBrush>("#666666");
+                    box.lblContent.Foreground = CommonEx.Brush<SolidColorBrush>("#666666");
                     box.img.Source = new BitmapImage(new Uri("../Images/shibai_hui_icon.png", UriKind.Relative));
                     box.img.Visibility = Visibility.Visible;
                     break;
@@ -192,7 +229,7 @@ namespace pelriLin.Windows
         /// Each toast owns one timer, started after Show, which fires once after ms milliseconds
         /// (2000 by default).
         /// </summary>
-        private void StartCloseTimer(int ms)
+        internal void StartCloseTimer(int ms)
         {
             var timer = new DispatcherTimer
             {
@@ -214,11 +251,52 @@ namespace pelriLin.Windows
 
             // The owner handler is removed before closing so the owner no longer holds a reference
             // to this closed toast.
-            Owner.LocationChanged -= Owner_LocationChanged;
+            if (Owner != null)
+                Owner.LocationChanged -= Owner_LocationChanged;
             Close();
             // Clearing the text last allows the same message to be shown again once this toast is
             // gone.
             content_ = "";
+        }
+    }
+
+    /// <summary>
+    /// 提示框状态；Info、Normal、Warn 是 Warning、None、Warning 的别名
+    /// </summary>
+    public enum VToastState
+    {
+        None,
+        Success,
+        Warning,
+        Error,
+        Invalid,
+        Info = Warning,
+        Normal = None,
+        Warn = Warning
+    }
+
+    /// <summary>
+    /// 由调用方创建实例的提示框，不受同文本去重限制
+    /// </summary>
+    public class VToastBoxNew : VToastBox
+    {
+        public void Show(VToastBoxNew toast, Window owner, string content, double w, double h, int ms, VToastState state)
+        {
+            toast.Width = w + 30;
+            toast.Height = h + 30;
+            toast.Topmost = true;
+            try
+            {
+                toast.Owner = owner;
+            }
+            catch (Exception)
+            {
+                toast.Owner = null;
+            }
+            SetState(toast, state);
+            toast.lblContent.Content = content;
+            toast.Show();
+            toast.StartCloseTimer(ms);
         }
     }
 }

@@ -25,6 +25,7 @@ using System.Windows.Media.Imaging;
 using pelriLin.Common;
 using pelriLin.Controls;
 using pelriLin.tools;
+using vClientManage.Common;
 
 namespace pelriLin.Windows
 {
@@ -400,8 +401,8 @@ namespace pelriLin.Windows
         {
             VComboBox v = sender as VComboBox;
             FeedbackType sd = e.Value as FeedbackType;
-            // Stores the key field as the value sent on submit, while the box shows problemType.
-            this.problemTypeValue = sd.key;
+            // Stores the typeId (the list's DisplayValue) as the value sent on submit, while the box shows problemType.
+            this.problemTypeValue = sd.typeId;
             // Replaces the box's displayed text with the chosen name in dark text.
             v.Inlines.Clear();
 

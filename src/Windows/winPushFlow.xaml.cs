@@ -69,7 +69,8 @@ namespace pelriLin.Windows
         public enum ScreenDirection
         {
             Vertical,
-            Horizontal
+            Horizontal,
+            VERTICAL = Vertical
         }
         private bool isRelaese = true;
 
@@ -576,7 +577,7 @@ namespace pelriLin.Windows
                 if (videoPanel.CanSend == 1)
                 {
                     var Msg = new HttpBaseResponse();
-                    var win = VWindow.Get<winPushFlow>() ?? VWindow.MainWindow;
+                    var win = (Window)VWindow.Get<winPushFlow>() ?? VWindow.MainWindow;
                     if (VDialogBox.Show(win, "当前云手机正在受控，是否请求获取云手机控制权？", "提示", MessageBoxButton.OK, new string[] { "好的" }))
                     {
                         var bl = await CloudPhoneBLL.GetReAuthLim(Sn, Msg, userCardId);
@@ -594,7 +595,7 @@ namespace pelriLin.Windows
                 }
                 else if (videoPanel.CanSend == 2)
                 {
-                    Window owner = VWindow.Get<winPushFlow>() ?? VWindow.MainWindow;
+                    Window owner = (Window)VWindow.Get<winPushFlow>() ?? VWindow.MainWindow;
                     var Msg = new HttpBaseResponse();
                     var sg = await CloudPhoneBLL.GetAuthLim(Sn, Msg, userCardId);
                     if (sg == 0)

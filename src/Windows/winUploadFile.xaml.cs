@@ -17,6 +17,7 @@ using pelriLin.Common;
 using pelriLin.Controls;
 using pelriLin.tools;
 using System.ComponentModel;
+using vClientManage.Common;
 
 namespace pelriLin.Windows
 {
@@ -754,7 +755,7 @@ namespace pelriLin.Windows
 
                 for (long j = start; j <= count; j++)
                 {
-                    if (j == count && fs.Length % byteCount != 0)
+                    if (j == count - 1 && fs.Length % byteCount != 0)
                     {
                         readCount = (int)(fs.Length % byteCount);
                     }

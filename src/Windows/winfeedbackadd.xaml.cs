@@ -35,7 +35,7 @@ namespace pelriLin.Windows
         /// </summary>
         public string title { get; set; }
         /// <summary>
-        /// Sent as the content field of the feedback request.
+        /// Ticket number, sent as the numberid field of the feedback request.
         /// </summary>
         public string numberid { get; set; }
 
@@ -226,10 +226,11 @@ namespace pelriLin.Windows
             var add = new
             {
                 title = title,
-                content = numberid,
+                content = txtMsg.Text,
+                numberid = numberid,
                 image = picture,
             };
-            // Posts title, numberid and picture as JSON with a 10000 timeout and the question
+            // Posts title, the typed text, numberid and picture as JSON with a 10000 timeout and the question
             // authorization header, then parses the reply as ApiResult.
             var result = (await Http.PostAsync(ApiUri.Increase, add.ToJson(Newtonsoft.Json.Formatting.None), "application/json", 10000, VContext.QuestionAuthorizationHeader)).Json<ApiResult>();
 

@@ -421,7 +421,7 @@ mealId = curRdo.Uid.ToInt32();
             // handler is added with handledEventsToo set to true, so it still fires when child
             // tiles have already handled the wheel event.
             await Http.GetAsync(string.Format("{0}?type={1}", ApiUri.PayPageReport, 41), "application/json", VContext.AuthorizationHeader);
-            VContext.DataReporting.Report(new ReportData<string, long, VDRVisitType>(VContext.User.username, CommonEx.MillisecondTimestampUTC1970, VDRVisitType._20), null, true);
+            VContext.DataReporting.Report(new VDataReportArgs<string, long, VDRVisitType>(VContext.User.username, CommonEx.MillisecondTimestampUTC1970, VDRVisitType._20), null, true);
             this.sc.AddHandler(MouseWheelEvent, new MouseWheelEventHandler(this.WrapPanel_MouseWheel), true);
             // Not awaited, because LoadDiskSetmeal is async void. Page_Loaded returns while
             // coupons and plans are still loading.

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using pelriLin.Common;
-using pelriLin.Model.Model;
 using pelriLin.tools;
 
 namespace pelriLin.Pages.CloudDisk

@@ -211,8 +211,7 @@ namespace pelriLin.Pages.CloudDisk
 
         private void UpdateDoucments()
         {
-            listMydocList.ItemsSource = null;
-            listMydocList.ItemsSource = MyDocuments;
+            UpdateList(currentPath);
         }
 
         //删除文件
@@ -236,7 +235,7 @@ namespace pelriLin.Pages.CloudDisk
         private void CreateDir(string path)
         {
 
-            VWindow window = new CreateDirWindow
+            Window window = new CreateDirWindow
             {
                 Path = path,
                 Owner = VWindow.MainWindow
@@ -253,7 +252,7 @@ namespace pelriLin.Pages.CloudDisk
         //修改
         private void ModifyFile(DoucmentItem doucmentItem)
         {
-            VWindow window = new ModifyWindow
+            Window window = new ModifyWindow
             {
                 Owner = VWindow.MainWindow,
                 Path = doucmentItem.location,
@@ -271,7 +270,7 @@ namespace pelriLin.Pages.CloudDisk
         //下载
         private void DownLoadFile(string fileName)
         {
-            VWindow window = new ChoosePathWindow
+            Window window = new FileLocationSelector
             {
                 Owner = VWindow.MainWindow                
             };
@@ -282,7 +281,7 @@ namespace pelriLin.Pages.CloudDisk
         //移动
         private void MoveFile(List<DoucmentItem> pathList)
         {
-            VWindow window = new FileOptWindow
+            Window window = new MoveFileWindow
             {
 
                 DocumentMentList = pathList,
@@ -490,7 +489,7 @@ namespace pelriLin.Pages.CloudDisk
 
         private List<DoucmentItem> GetSelectItem()
         {
-            return MyDocuments;
+            return MyDocuments.Where(x => x.m_isSelected).ToList();
         }
 
         private void DelBtn_Click(object sender, RoutedEventArgs e)

@@ -14,10 +14,13 @@ namespace pelriLin.Pages.CloudDisk
     /// <summary>
     /// TransferList.xaml 的交互逻辑
     /// </summary>
-    public partial class TransferList : Window
+    public partial class ChuanShuPage : Page
     {
+        public int ChuanShufilter { get; set; }
+        public delegate void FrameExit(object sender);
+        public event FrameExit chuanShuframeExitEvent;
         ObservableCollection<HttpFileInfo> Files = new ObservableCollection<HttpFileInfo>();
-        public TransferList()
+        public ChuanShuPage()
         {
             InitializeComponent();
             Loaded += TransferList_Loaded;
@@ -152,12 +155,12 @@ namespace pelriLin.Pages.CloudDisk
 
         private void Grid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            DragMove();
+            Window.GetWindow(this)?.DragMove();
         }
 
         private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            Close();
+            chuanShuframeExitEvent?.Invoke(this);
         }
 
         private void xAllCheck_Checked(object sender, RoutedEventArgs e)
@@ -209,7 +212,7 @@ namespace pelriLin.Pages.CloudDisk
 
         private void btnDel_Click(object sender, RoutedEventArgs e)
         {
-            if (VDialogBox2.Show("确定删除所选上传记录？", "删除", MessageBoxButton.OKCancel))
+            if (VDialogBox.Show("确定删除所选上传记录？", "删除", MessageBoxButton.OKCancel))
             {
                 for (int i = Files.Count-1; i >= 0; i -= 1)
                 {
@@ -226,7 +229,7 @@ namespace pelriLin.Pages.CloudDisk
         private void btnClear_Click(object sender, RoutedEventArgs e)
         {
             string s = rdoUpload.IsChecked.Value ? "上传" : "下载";
-            if (VDialogBox2.Show("确定清空" + s + "记录？", "清空", MessageBoxButton.OKCancel))
+            if (VDialogBox.Show("确定清空" + s + "记录？", "清空", MessageBoxButton.OKCancel))
             {
                 vList.ItemsSource = null;
                 Files.Clear();
@@ -266,7 +269,7 @@ namespace pelriLin.Pages.CloudDisk
 
         private void Title_Move(object sender, MouseButtonEventArgs e)
         {
-            DragMove();
+            Window.GetWindow(this)?.DragMove();
         }
     }
 
@@ -275,7 +278,7 @@ namespace pelriLin.Pages.CloudDisk
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return VWindow.Get<TransferList>().GStateString((HttpFileState)value);
+            return (VWindow.GetCurenntPage<ChuanShuPage>() as ChuanShuPage).GStateString((HttpFileState)value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using pelriLin.tools;
 
 namespace pelriLin.Pages.CloudDisk
 {

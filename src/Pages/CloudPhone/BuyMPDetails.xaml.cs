@@ -208,7 +208,7 @@ namespace pelriLin.Pages.CloudPhone
                 spcode.Visibility = Visibility.Collapsed;
                 gBarcode.Visibility = Visibility.Collapsed;
                 xbtn.Visibility = imgPayQCode.Visibility = Visibility.Collapsed;
-                imgPayIcon.Source = Common.CommonEx.GetResourceImage(rbtnWallet.Tag.ToString());
+                imgPayIcon.Source = CommonEx.GetResourceImage(rbtnWallet.Tag.ToString());
                 rdPayCanv.MaxHeight = 50;
 
                 if (OrderObj != null)
@@ -293,7 +293,7 @@ namespace pelriLin.Pages.CloudPhone
                 xbtn.Visibility = Visibility.Collapsed;
 
                 rdPayCanv.MaxHeight = 0;
-                imgPayIcon.Source = Common.CommonEx.GetResourceImage(rbtnWeChat.Tag.ToString());
+                imgPayIcon.Source = CommonEx.GetResourceImage(rbtnWeChat.Tag.ToString());
                 lbPayMsg.Content = "微信扫码";
 
                 if (OrderObj != null)
@@ -332,7 +332,7 @@ namespace pelriLin.Pages.CloudPhone
                 xbtn.Visibility = Visibility.Visible;
 
                 rdPayCanv.MaxHeight = 0;
-                imgPayIcon.Source = Common.CommonEx.GetResourceImage(rbtnAliPay.Tag.ToString());
+                imgPayIcon.Source = CommonEx.GetResourceImage(rbtnAliPay.Tag.ToString());
                 imgPayQCode.Source = null;
                 lbPayMsg.Content = "支付宝扫码";
 

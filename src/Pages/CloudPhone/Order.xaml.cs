@@ -493,17 +493,18 @@ namespace pelriLin.Pages.CloudPhone
                 }
                 DiskOrderItem oi = new DiskOrderItem()
                 {
-                    OrderNo = temp.termOfValidity,
-                    DiskName = temp.buyType,
+                    OrderNo = temp.myOrderNum,
+                    DiskName = temp.cloudSize,
                     Description = sTypeName,
                     OrderPrice = temp.totalPriceValue,
-                    BuyType = temp.myOrderNum,
-                    OrderPriceStr = temp.ctime,
-                    VersionType = temp.totalPriceValue,
-                    Discount = temp.expireTime,
+                    BuyType = temp.buyType,
+                    OrderPriceStr = temp.totalPriceValue,
+                    ExceptTime = temp.expireTime,
+                    Discount = temp.termOfValidity,
                     PayAway = temp.payType,
                     PayType = "成功",
-                    Ctime = temp.finishTime,
+                    Ctime = temp.ctime,
+                    PayTime = temp.finishTime,
                     CouponValue = sCouponValue
                 };
                 oi.lbyhj.Content = temp.couponType == 4 ? "折扣券" : "优惠券";

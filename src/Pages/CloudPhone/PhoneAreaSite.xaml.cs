@@ -1,4 +1,3 @@
-using Org.BouncyCastle.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +12,6 @@ using pelriLin.Business;
 using pelriLin.Common;
 using pelriLin.Controls;
 using pelriLin.tools;
-using pelriLin.Util;
 using pelriLin.Windows;
 using static pelriLin.Business.VDataReporting;
 

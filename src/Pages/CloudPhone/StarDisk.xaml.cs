@@ -56,7 +56,7 @@ namespace pelriLin.Pages.CloudPhone
         /// while it is null, ZF_Checked returns at once.
         /// </summary>
         System.Windows.Controls.RadioButton curRdo; //当前选择的单选按钮
-        MoneyOrder MoneyOrder;
+        OrderObj MoneyOrder;
 
         /// <summary>
         /// Single polling timer, created on first use by CheckPayResult and torn down by TimerNull.
@@ -562,6 +562,7 @@ namespace pelriLin.Pages.CloudPhone
                 spleft.Visibility = Visibility.Visible;
                 spcode.Visibility = Visibility.Collapsed;
                 lbLeftCoin.Content = order.priceCoins + "枚";
+                StarCount = (int)DataExtend.ToDouble(order.totalCoins);
                 if (int.Parse(star.Content.ToString()) > StarCount)
                 {
                     lblNoBuy.Visibility = Visibility.Visible;

@@ -83,7 +83,7 @@ namespace pelriLin.Pages.CloudPhone
             await Task.Delay(1000);
             try
             {
-                var rs = JsonExtends.Json<ApiResult>(await Http.PostAsync(ApiUri.CPhoneStarcoin, JsonExtends.Json(new { orderno = myOrderNum }, Formatting.None), "application/json", 10000, VContext.AuthorizationHeader));
+                var rs = JsonExtends.Json<ApiResult>(await Http.PostAsync(ApiUri.CPhoneStarcoin, JsonExtends.Json(new { myOrderNum }, Formatting.None), "application/json", 10000, VContext.AuthorizationHeader));
                 if (rs.IsSuccess)
                 {
                     desc.Content = "支付成功";
@@ -146,7 +146,7 @@ namespace pelriLin.Pages.CloudPhone
                 }
                 if (isInstall)
                 {
-                    WindowsShell.Start(pelriLin.Common.CommonEx.Tencent(btn.Tag.ToString()));
+                    WindowsShell.Start(CommonEx.Tencent(btn.Tag.ToString()));
                 }
             }
         }

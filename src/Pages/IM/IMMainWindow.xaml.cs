@@ -330,7 +330,7 @@ namespace pelriLin.Pages.IM
             gFriends.Visibility = Visibility.Visible;
 
             var api = await VLogic.GetFriendsByName(txtSearch.Text.Trim());
-            var msgs = await iMHandler.FindNativeMessageByContent(txtSearch.Text.Trim().Replace("'", "''"));
+            var msgs = await iMHandler.FindNativeMessageByContent(txtSearch.Text.Trim());
 
             var friendList = api.As();
             if (friendList == null)

@@ -93,6 +93,8 @@ namespace pelriLin.Pages.IM
         private void IMMessageBox_Unloaded(object sender, RoutedEventArgs e)
         {
             iMHandler.OnIMMessage -= WebsocketOnIMMessage;
+            iMHandler.OnIMMessageReturnResult -= IMHandler_OnIMMessageReturnResult;
+            iMMainWindow.xSendStarCoin.MouseLeftButtonDown -= xSendStarCoin_MouseLeftButtonDown;
             iMMainWindow.SetNoneSearch();
             iMMainWindow.IsNoneMessageRecord(false);
             iMMainWindow.IsSendStarCoin(false);

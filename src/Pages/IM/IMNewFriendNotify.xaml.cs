@@ -7,7 +7,6 @@ using System.Net.Http;
 using System.Windows;
 using System.Windows.Controls;
 using pelriLin.Business;
-using pelriLin.Model;
 using pelriLin.tools;
 using pelriLin.Windows;
 
@@ -144,7 +143,7 @@ namespace pelriLin.Pages.IM
         private async void btnApped_Click(object sender, RoutedEventArgs e)
         {
             var button = sender as Button;
-            var currentInfo = (CurrentInfo == null) ? button.DataContext as IMClass.IMFriendInfo : CurrentInfo;
+            var currentInfo = button.DataContext as IMClass.IMFriendInfo ?? CurrentInfo;
             var result = await VLogic.AgreeFriendApply(currentInfo.id.ToString());
             if (result.status == "3001")
             {
@@ -167,14 +166,14 @@ namespace pelriLin.Pages.IM
             if (result.IsSuccess)
             {
                 var info = result.As();
-                if (!await iMHandler.IsIMFriend(currentInfo.username))
+                if (!await iMHandler.IsIMFriend(info.friendUsername))
                 {
                     iMHandler.InsertIMFriendData(new IMClass.IMFriendData()
                     {
                         Username = info.friendUsername,
                         headImgUrl = info.friendHeadImgUrl,
                         surfaceName = info.surfaceName,
-                        createUserId = currentInfo.id.Value,
+                        createUserId = currentInfo.userId,
                         groupId = info.groupId.Value,
                         ctime = IMClass.IMHandler.GetTimeStamp(),
                         content = "你已通过 " + info.surfaceName + " 的好友申请"
@@ -188,7 +187,7 @@ namespace pelriLin.Pages.IM
                     msgType = 0,
                     headImgUrl = info.friendHeadImgUrl,
                     groupId = info.groupId,
-                    createUserId = currentInfo.id.Value,
+                    createUserId = currentInfo.userId,
                     content = info.surfaceName,
                     surfaceName = info.surfaceName,
                     username = info.friendUsername,

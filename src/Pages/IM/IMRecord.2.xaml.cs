@@ -1,5 +1,3 @@
-using HtmlRenderer;
-using MessagingToolkit.QRCode.Codec;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;
@@ -13,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using vClientManage.Common;
-using vClientManage.Page.Chat;
 using pelriLin.Common;
 using pelriLin.Controls;
 using pelriLin.Windows;
@@ -538,7 +535,7 @@ namespace pelriLin.Pages.IM
                     Directory.CreateDirectory(savePath);
                 }
                 savePath = Path.Combine(savePath, Path.GetFileName(filename));
-                pelriLin.Windows.VLodingIM.Loading(true);
+                pelriLin.Windows.VLoding.Loading(true);
                 if (!File.Exists(savePath))
                 {
                     var stream = (MemoryStream)await Http.DownloadStream(ApiUri.downloadLocalFile + "?fileUrl=" + furl, null, VContext.AuthorizationHeader);
@@ -568,7 +565,7 @@ namespace pelriLin.Pages.IM
             {
                 VLoggin.Log(e);
             }
-            pelriLin.Windows.VLodingIM.Loading(false);
+            pelriLin.Windows.VLoding.Loading(false);
         }
 
         /// <summary>

@@ -1,12 +1,6 @@
-using Renlenex.MeetingMInuteType;
-using MessageBoxYes;
-using MessagingToolkit.Barcode.Common;
-using MessagingToolkit.Barcode.QRCode;
-using MessagingToolkit.QRCode.Codec;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using NewYunXin;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;

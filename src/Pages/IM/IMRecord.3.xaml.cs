@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using pelriLin.tools.MessageBLL;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,17 +12,14 @@ using pelriLin.Controls;
 using pelriLin.Windows;
 using WebSocketSharp;
 using Newtonsoft.Json;
-using pelriLin.tools.TodayPackage;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Windows.Threading;
 using System.Data;
-using vClientManage.Website;
 using pelriLin.tools;
 using pelriLin.Common;
-using pelriLin.tools.CloudPhoneDAL;
-using pelriLin.Pages.Code;
 using vClientManage.Common;
+using pelriLin.Pages.CloudDisk;
 
 namespace pelriLin.Pages.IM
 {
@@ -588,7 +584,7 @@ namespace pelriLin.Pages.IM
             {
                 // Results arrive from the socket off the UI thread, so parsing and UI work run
                 // inside Dispatcher.Invoke.
-                var result = data.Json<UploadResult<data>>();
+                var result = data.Json<UploadResult<UploadFileData>>();
                 if (result.status != 0)
                 {
                     // A non-zero status is only logged, and the cloud file dialog stays open.

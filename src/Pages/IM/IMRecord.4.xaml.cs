@@ -1,8 +1,3 @@
-using HtmlRenderer;
-using HtmlRenderer.Demo.WinForms;
-using HtmlRenderer.WpfDemo;
-using MessagingToolkit.QRCode.Codec;
-using MessagingToolkit.QRCode.Codec.Util;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;
@@ -26,7 +21,6 @@ using pelriLin.Controls;
 using pelriLin.Pages.IM;
 using pelriLin.tools;
 using pelriLin.Windows;
-using VWindow;
 
 namespace pelriLin.Pages.IM
 {
@@ -104,7 +98,7 @@ namespace pelriLin.Pages.IM
                     // Each file gets its own key from GetTimeStamp(); the placeholder created here
                     // is later matched by that key or by its full path (Lockname).
                     string gui = GetTimeStamp();
-                    fasong(gui, FileStr[i], groupId: groupId);
+                    fasong(gui, FileStr[i], grouid: groupId);
                 }
                 for (int i = 0; i < FileStr.Length; i++)
                 {
@@ -597,7 +591,7 @@ namespace pelriLin.Pages.IM
                 zhuanfa.txtSearchFriend.PreviewKeyUp += previewKeyDownAsync;
                 zhuanfa.xList.MouseEnter += mouseEnter;
                 zhuanfa.xList.MouseLeave += mouseLeave;
-                zhuanfa.clos.MouseLeftButtonDown += closezhuanfa;
+                zhuanfa.clos.MouseLeftButtonDown += Closezhuanfa;
                 zhuanfa.ShowDialog();
             }
             else
@@ -714,7 +708,7 @@ namespace pelriLin.Pages.IM
             // The selection view is closed before saving; the checked items in listChe are still
             // used below.
             imgGuanbi_MouseLeftButtonDown(null, null);
-            string FilePath = vClientManage.Common.DataExtend.saveLocal();
+            string FilePath = DataExtend.saveLocal();
             // An empty path means the folder dialog was cancelled.
             if (FilePath == "")
             {
@@ -782,7 +776,7 @@ namespace pelriLin.Pages.IM
         {
             this.winIMDialogSaveSelector.Close();
             imgGuanbi_MouseLeftButtonDown(null, null);
-            VLoding3.Loading(true);
+            VLoding2.Loading(true);
             string ids = "";
             foreach (CheckBox item in listChe)
             {
@@ -800,20 +794,20 @@ namespace pelriLin.Pages.IM
                 ids = ids + im.fileUrl + ",";
             }
             saveFileReachCloud result = await CloudPhoneBLL.SaveFileReachCloud(ids);
-            VLoding3.Loading(false);
+            VLoding2.Loading(false);
             // Status 0 means saved and 3 means not enough space; any other value is shown as a
             // failure.
             if (result.status == 0)
             {
-                VToastBoxIM.ShowSuccess("已保存到“/我的云盘”路径");
+                VToastBox.ShowSuccess("已保存到“/我的云盘”路径");
             }
             else if (result.status == 3)
             {
-                VToastBoxIM.ShowWarning("云盘空间不足");
+                VToastBox.ShowWarning("云盘空间不足");
             }
             else
             {
-                VToastBoxIM.ShowError("保存失败");
+                VToastBox.ShowError("保存失败");
             }
         }
     }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using vClientManage.Common;
 using pelriLin.Common;
-using pelriLin.Common.Api;
 using pelriLin.Controls;
 using pelriLin.tools;
 

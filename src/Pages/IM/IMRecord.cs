@@ -131,7 +131,7 @@ namespace pelriLin.Pages.IM
             winIMDialogSaveSelector.Close();
             //获取云机列表
             imgGuanbi_MouseLeftButtonDown(null, null);
-            winIMSave = new winIMSaveToCloudPhone();
+            winIMSave = new winIMCloudPhoneSave();
             winIMSave.Owner = VWindow.MainWindow;
             LoadCloudPhoneList();
             winIMSave.ShowDialog();
@@ -261,11 +261,11 @@ namespace pelriLin.Pages.IM
         /// <returns></returns>
         private async Task IMAllFriendList()
         {
-            VLodingIM.Loading(true);
+            VLoding.Loading(true);
             // An empty name fetches all friends. A null result shows the empty panel; an empty
             // array leaves it to the caller's count check.
             selectFriendListByName[] data = await CloudPhoneBLL.SelectFriendListByName("");
-            VLodingIM.Loading(false);
+            VLoding.Loading(false);
 
             listzhuanfa.Clear();
             if (data != null)
@@ -501,6 +501,7 @@ namespace pelriLin.Pages.IM
 
         }
 
+#if false // 界面由 IMRecord.xaml 生成；此处与 IMRecord.xaml.cs 中的两份代码布局不编译
         /// <summary>
         /// 界面布局
         /// </summary>
@@ -596,5 +597,6 @@ namespace pelriLin.Pages.IM
 
             Content = root;
         }
+#endif
     }
 }

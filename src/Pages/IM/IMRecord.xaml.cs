@@ -402,10 +402,10 @@ namespace pelriLin.Pages.IM
             ListFriendList.ItemsSource = null;
             // Loading is switched off after the await returns. If GetAllFriendInfo throws, the
             // indicator stays on.
-            VLodingIM.Loading(true);
+            VLoding.Loading(true);
            var allFriendInfo1 = await CloudPhoneBLL.GetAllFriendInfo("");
             allFriendInfo = allFriendInfo1;
-            VLodingIM.Loading(false);
+            VLoding.Loading(false);
             if (allFriendInfo != null && allFriendInfo.Count > 0)
             {
                 spchat.Visibility = Visibility.Visible;
@@ -776,7 +776,7 @@ namespace pelriLin.Pages.IM
         #endregion
         #region 保存消息
         winIMDialogSaveSelector winIMDialogSaveSelector;
-        winIMSaveToCloudPhone winIMSave;
+        winIMCloudPhoneSave winIMSave;
         winIMZhuanFaMsg zhuanfa;
         #endregion
         #region 转发文件
@@ -787,6 +787,7 @@ namespace pelriLin.Pages.IM
         public string ZhuanfasurfaceName;
         #endregion
         #region 布局
+#if false // 布局与字段由 IMRecord.xaml 生成
         internal StackPanel splist;
         internal Border bdlist;
         internal ListBox ListFriendList;
@@ -894,6 +895,7 @@ namespace pelriLin.Pages.IM
             Content = root;
             Loaded += Page_Loaded;
         }
+#endif
         #endregion
     }
 }

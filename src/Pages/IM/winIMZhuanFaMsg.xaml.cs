@@ -1,13 +1,3 @@
-using DesktopClient.com.ayla.kernel;
-using DesktopClient.config;
-using DesktopClient.Interface;
-using DesktopClient.pages.im.nim.module;
-using DesktopClient.pages.im.nim.service;
-using DesktopClient.util;
-using DesktopClient.util.api;
-using DesktopClient.util.im;
-using DesktopClient.util.theme;
-using DesktopClient.viewmodels;
 using System.Net.Http;
 using System.Web;
 using System.Windows;

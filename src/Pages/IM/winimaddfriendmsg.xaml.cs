@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using pelriLin.http;
-using pelriLin.minWin;
 using pelriLin.Pages.User;
 using pelriLin.tools;
 

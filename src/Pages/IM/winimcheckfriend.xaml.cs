@@ -5,8 +5,6 @@ using System.Net.Http;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using pelriLin.http;
-using pelriLin.minWin;
 
 namespace pelriLin.Pages.IM
 {

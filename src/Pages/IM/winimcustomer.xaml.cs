@@ -9,7 +9,6 @@ using System.Windows.Input;
 using TheArtOfDev.HtmlRenderer.WPF;
 using TheArtOfDev.HtmlRenderer.Core.Entities;
 using System.Net.Http;
-using pelriLin.http;
 using pelriLin.tools;
 namespace pelriLin.Pages.IM
 {

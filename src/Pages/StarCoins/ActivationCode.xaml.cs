@@ -6,6 +6,7 @@ using System.Windows.Input;
 using pelriLin.Common;
 using pelriLin.tools;
 using pelriLin.Windows;
+using pelriLin.Pages.Wallet;
 
 namespace pelriLin.Pages.StarCoins
 {
@@ -39,6 +40,7 @@ namespace pelriLin.Pages.StarCoins
             textbox.Text = heheh;
 
             textbox.SelectionStart = textbox.Text.Length;
+            e.CancelCommand();
         }
 
         private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)

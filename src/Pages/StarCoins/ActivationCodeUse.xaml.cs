@@ -5,6 +5,8 @@ using System.Windows.Controls;
 using pelriLin.Common;
 using pelriLin.tools;
 using pelriLin.Windows;
+using pelriLin.Pages.Wallet;
+using vClientManage.Common;
 
 namespace pelriLin.Pages.StarCoins
 {

@@ -555,7 +555,7 @@ namespace pelriLin.Pages.StarCoins
         /// Timer tick that queries the result for myOrderNum. Status "5002" returns with the number
         /// kept, so the next tick asks again. Any other answer that has data clears the number,
         /// which stops further queries. The page then goes to StarDiskPayResult when the call
-        /// failed or payResult is 0, and to success2 otherwise; both receive data.price. Exceptions
+        /// failed or payResult is 0, and to its success form (status 0) otherwise; both receive data.price. Exceptions
         /// also clear the number before being rethrown.
         /// </summary>
         private async void anl()
@@ -571,7 +571,7 @@ namespace pelriLin.Pages.StarCoins
                 {
                     return;
                 }
-                PayResult data = result.As();
+                Common.PayResult data = result.As();
                 if (data != null)
                 {
                     if ((!result.IsSuccess) || (data.payResult == 0))
@@ -594,7 +594,7 @@ namespace pelriLin.Pages.StarCoins
                                 UINav.RunText("购买星币",this),
                                 UINav.RunText("支付结果", null)
                             };
-                        UINav.Navigate(new success2(decimal.Parse(data.price)), navs);
+                        UINav.Navigate(new StarDiskPayResult(0, decimal.Parse(data.price), this.rdoWechatPay.IsChecked.Value ? "微信支付" : "支付宝支付"), navs);
                     }
                 }
             }

@@ -20,7 +20,7 @@ namespace pelriLin.Pages.StarCoins
     /// <summary>
     /// Record.xaml 的交互逻辑
     /// </summary>
-    public partial class record : Page
+    public partial class srecord : Page
     {
         /// <summary>
         /// Collection bound to xDataRecord. Each loader clears the old one and assigns a new one,
@@ -29,7 +29,7 @@ namespace pelriLin.Pages.StarCoins
         public ObservableCollection<vrecord> FakeSource;
 
 
-        public record()
+        public srecord()
         {
             InitializeComponent();
             vPaging.PreviousPageEvent += PreviousPageAction;

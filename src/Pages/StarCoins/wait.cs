@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using pelriLin.Pages.CloudPhone;
+using pelriLin.Pages.Wallet;
 
 namespace pelriLin.Pages.StarCoins
 {

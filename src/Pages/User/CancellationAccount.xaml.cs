@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using pelriLin.Common;
+using pelriLin.Windows;
 
 namespace pelriLin.Pages.User
 {
@@ -48,8 +49,24 @@ namespace pelriLin.Pages.User
             return reg.IsMatch(this.txtCode.Text);
         }
 
-        private void btnBind_Click(object sender, RoutedEventArgs e)
+        private async void btnBind_Click(object sender, RoutedEventArgs e)
         {
+            if (txtCode.Text != VerifyCode)
+            {
+                VToastBox.Show(this, "验证码错误", 60, 170, 2000, VToastState.Error);
+                imgCode.Source = VerifyCodeImage.GetImage(out VerifyCode);
+                return;
+            }
+            var res = await Http.PostAsync<ApiResult>(ApiUri.ApplyLogoutUser, new { phone = VContext.User.username2 }.ToJson(),
+                "application/json", 10000, VContext.AuthorizationHeader);
+            if (!res.IsSuccess)
+            {
+                VToastBox.Show(this, res.msg, 60, 170, 2000, VToastState.Error);
+                return;
+            }
+            (UI.GetTag(this) as Window)?.Close();
+            VDialogBox.Show(string.IsNullOrWhiteSpace(res.msg) ? "注销申请已提交" : res.msg, "注销账号", MessageBoxButton.OK);
+            VWindow.MainWindow.ForceLogout();
         }
 
         private void btnChange_Click(object sender, RoutedEventArgs e)

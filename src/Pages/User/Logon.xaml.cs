@@ -25,7 +25,7 @@ namespace pelriLin.Pages.User
         {
             InitializeComponent();
             VContext.DataReporting.Report(
-                new DR<string, long, VDRVisitType>(VContext.User.username, CommonEx.MillisecondTimestampUTC1970,
+                new VDataReportArgs<string, long, VDRVisitType>(VContext.User.username, CommonEx.MillisecondTimestampUTC1970,
                     VDRVisitType._3));
             DataObject.AddPastingHandler(txtPhone, (s, e) =>
             {
@@ -192,7 +192,7 @@ namespace pelriLin.Pages.User
         private void Label_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             VContext.DataReporting.Report(
-                new DR<string, long, VDRVisitType>(VContext.User.username, CommonEx.MillisecondTimestampUTC1970,
+                new VDataReportArgs<string, long, VDRVisitType>(VContext.User.username, CommonEx.MillisecondTimestampUTC1970,
                     VDRVisitType._1));
             var tag = (sender as TextBlock).Tag.ToString();
 

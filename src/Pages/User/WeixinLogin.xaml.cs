@@ -50,8 +50,8 @@ namespace pelriLin.Pages.User
         }
         private bool jianTing = true;
         private bool jiantingQQ = true;
-        private string ss = "http://cloud.example/api/user/v1/client/QQ/qqLoginPage";
-        private string s1 = "http://cloud.example/api/user/v1/client/QQ/getInfoJson";
+        private string ss = ApiUri.QQLoginPage;
+        private string s1 = ApiUri.QQjianT;
         private void MyChrom_Navigating(object sender, NavigatingCancelEventArgs e)
         {
             SetWebBrowserSilent(MyChrom, true);

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using pelriLin.Business;
-using MessagingToolkit.QRCode.Codec;
 using pelriLin.Windows;
 
 namespace pelriLin.Pages.Wallet
@@ -22,6 +21,25 @@ namespace pelriLin.Pages.Wallet
         {
             je.Content = xb;
             zffs.Content = "支付方式：" + fs;
+        }
+        /// <summary>
+        /// 兑换星币成功
+        /// </summary>
+        public success(int count) : this(count.ToString())
+        {
+        }
+        public success(string count) : this()
+        {
+            er.Content = "兑换成功";
+            je.Content = count + "星币";
+        }
+        /// <summary>
+        /// 兑换云手机套餐成功
+        /// </summary>
+        public success(int codeType, string meal) : this()
+        {
+            er.Content = "兑换成功";
+            je.Content = meal;
         }
         void Jump_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {

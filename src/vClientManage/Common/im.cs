@@ -7,7 +7,6 @@
  */
 using System;
 using System.ComponentModel;
-using vClientManage.Common.Toos;
 
 namespace vClientManage.Common
 {
@@ -298,5 +297,89 @@ namespace vClientManage.Common
     }
     public class BurialSiteLog
     {
+    }
+}
+
+namespace vClientManage.Common
+{
+    /// <summary>
+    /// 旧版聊天：按会话查询消息的返回
+    /// </summary>
+    public class findUserMsgById<T>
+    {
+        public int status { get; set; }
+        public T data { get; set; }
+    }
+
+    public class findUserMsg<T>
+    {
+        public string friendName { get; set; }
+        public int? groupId { get; set; }
+        public int? userId { get; set; }
+        public string myImgData { get; set; }
+        public string friendImgData { get; set; }
+        public string surfaceName { get; set; }
+        public int? friendId { get; set; }
+        public T data { get; set; }
+    }
+
+    public class findUser<T>
+    {
+        public System.Collections.Generic.IEnumerable<T> list { get; set; }
+    }
+
+    public class find
+    {
+        public int? id { get; set; }
+        public int? createUserId { get; set; }
+        public int? msgType { get; set; }
+        public long ctime { get; set; }
+        public string content { get; set; }
+        public string coinsNum { get; set; }
+        public string fileName { get; set; }
+        public string thumbnail { get; set; }
+        public string fileUrl { get; set; }
+        public string fileSize { get; set; }
+        public string fileTime { get; set; }
+    }
+}
+
+namespace vClientManage.Common
+{
+    /// <summary>
+    /// 网盘剩余空间是否足够：status 0 足够
+    /// </summary>
+    public class selectCloudDiskSpace
+    {
+        public int status { get; set; }
+        public string msg { get; set; }
+    }
+
+    /// <summary>
+    /// 云盘文件发送到聊天：data 为文件 id
+    /// </summary>
+    public class cloudDiskFileSend
+    {
+        public int status { get; set; }
+        public string msg { get; set; }
+        public long data { get; set; }
+    }
+
+    /// <summary>
+    /// 按手机号找好友的结果
+    /// </summary>
+    public class BaseListResponseF<T>
+    {
+        public int friendType { get; set; }
+        public int? groupId { get; set; }
+        public T userInfo { get; set; }
+    }
+
+    public class BaseIMF
+    {
+        public int? userId { get; set; }
+        public string surfaceName { get; set; }
+        public string headImgUrl { get; set; }
+        public bool whetherFriend { get; set; }
     }
 }

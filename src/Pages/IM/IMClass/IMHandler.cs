@@ -1,4 +1,3 @@
-using CommonLibrary;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
 using System;
@@ -155,6 +154,7 @@ namespace pelriLin.Pages.IM.IMClass
             IMFriendData fdOld = await db.ExecuteReader<IMFriendData>("select * from IMFriend where username='" + msgData.username?.Replace("'", "''") + "'");
             if (fdOld == null)
             {
+                fd.UnreadNumber = 1;
                 fdOld = fd;
             }
             else
@@ -226,7 +226,7 @@ namespace pelriLin.Pages.IM.IMClass
         }
         public async ValueTask<List<IMMessageData>> FindNativeMessageList(string groupid, int start, int end)
         {
-            return await db.ExecuteReaderList<IMMessageData>(string.Format("SELECT * FROM [IMMessage] where groupid='{0}' order by createtime desc limit {1},{2}", groupid?.Replace("'", "''"), start, end));
+            return await db.ExecuteReaderList<IMMessageData>(string.Format("SELECT * FROM [IMMessage] where groupid='{0}' order by createtime desc limit {1},{2}", groupid?.Replace("'", "''"), start, end - start));
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using pelriLin.Business;
 using pelriLin.Common;
 using pelriLin.Pages.IM.IMClass;
-using pelriLin.ViewModels.IM;
 using pelriLin.Windows;
 
 namespace pelriLin.Pages.IM.IMCommon

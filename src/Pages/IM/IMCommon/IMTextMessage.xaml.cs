@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using pelriLin.Common;
 using pelriLin.Pages.IM.IMClass;
-using pelriLin.ViewModels.IM;
 
 namespace pelriLin.Pages.IM.IMCommon
 {

@@ -1,0 +1,54 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using pelriLin.tools;
+using pelriLin.Windows;
+
+namespace pelriLin.Pages.CloudDisk
+{
+    /// <summary>
+    /// 选择云手机，通知其从云盘下载文件
+    /// </summary>
+    public partial class CloudPhoneUpload : Window
+    {
+        public CloudPhoneUpload()
+        {
+            InitializeComponent();
+        }
+
+        private async void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            var phones = await CloudPhoneBLL.GetCloudPhoneObjs();
+            xPhoneList.ItemsSource = phones;
+            txtTips.Visibility = phones == null || phones.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        private void xPhoneList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            btnOk.IsEnabled = xPhoneList.SelectedItem != null;
+        }
+
+        private void btnOk_Click(object sender, RoutedEventArgs e)
+        {
+            if (CloudPhoneBLL.SendCloudDiskTransfer(xPhoneList.SelectedItem as CloudPhoneObj, "download", "/我的云盘"))
+            {
+                VToastBox.ShowSuccess("已通知云手机从云盘下载文件");
+                Close();
+            }
+            else
+            {
+                VToastBox.ShowError("连接已断开，请稍后重试");
+            }
+        }
+
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void Title_Move(object sender, MouseButtonEventArgs e)
+        {
+            DragMove();
+        }
+    }
+}
