@@ -343,7 +343,20 @@ namespace pelriLin
                     if (p == null || reader.IsDBNull(i)) continue;
                     var t = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
                     var v = reader.GetValue(i);
-                    p.SetValue(item, t.IsEnum ? Enum.Parse(t, v.ToString()) : t.IsInstanceOfType(v) ? v : Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture));
+                    if (t.IsInstanceOfType(v))
+                    {
+                        p.SetValue(item, v);
+                        continue;
+                    }
+                    // 行以文本写入（空值为 ''），空文本或无法转换的值保持默认值
+                    if (v is string text && string.IsNullOrWhiteSpace(text)) continue;
+                    try
+                    {
+                        p.SetValue(item, t.IsEnum ? Enum.Parse(t, v.ToString()) : Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture));
+                    }
+                    catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException || ex is ArgumentException)
+                    {
+                    }
                 }
                 list.Add(item);
             }

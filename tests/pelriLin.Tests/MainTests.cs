@@ -11,6 +11,7 @@ namespace pelriLin.Tests
     /// <summary>
     /// The password login: its request body and the remembered account it leaves behind.
     /// </summary>
+    [Collection("NativeConfig")]
     public class LoginTests
     {
         const string Key = "PLACEHOLDER_KEY!";
@@ -67,6 +68,8 @@ namespace pelriLin.Tests
             Assert.Equal(user.password, VAES.AesEncrypt(s.password2, Key, null, CipherMode.ECB, PaddingMode.PKCS7));
             Assert.Equal(LoginMethod._00, s.LoginMethod);
             Assert.Equal("0", s.status);
+            NativeConfig.Remove(s.username2);
+            NativeConfig.Save();
         }
     }
 }
