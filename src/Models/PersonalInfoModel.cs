@@ -43,7 +43,11 @@ namespace pelriLin
         /// 0 打开链接
         /// </summary>
         public string type { get; set; }
-        public ActivityParams BParams { get; set; }
+        /// <summary>
+        /// 跳转参数(json 文本)
+        /// </summary>
+        public string Params { get; set; }
+        public ActivityParams BParams => Params?.Json<ActivityParams>() ?? new ActivityParams();
     }
 
     public class ActivityParams

@@ -214,6 +214,7 @@ namespace pelriLin.Tests
     /// <summary>
     /// NativeConfig: the remembered-accounts store (encrypted file under the app data folder).
     /// </summary>
+    [Collection("NativeConfig")]
     public class NativeConfigTests
     {
         static void Clear()
