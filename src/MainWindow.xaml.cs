@@ -264,6 +264,7 @@ namespace pelriLin
             {
                 ActivityPopup();
             }
+            xgIsCouponTemplet.Visibility = await VLogic.IsCouponTemplet() ? Visibility.Visible : Visibility.Collapsed;
         }
         async void ActivityPopup()
         {
