@@ -11,9 +11,18 @@ namespace pelriLin.Pages.CloudDisk
     /// </summary>
     public partial class CloudPhoneSelector : Window
     {
-        public CloudPhoneSelector()
+        private readonly string msgType;
+        private readonly string success;
+
+        public CloudPhoneSelector() : this("upload", "已通知云手机上传文件到云盘")
+        {
+        }
+
+        protected CloudPhoneSelector(string msgType, string success)
         {
             InitializeComponent();
+            this.msgType = msgType;
+            this.success = success;
         }
 
         private async void Window_Loaded(object sender, RoutedEventArgs e)
@@ -30,9 +39,9 @@ namespace pelriLin.Pages.CloudDisk
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            if (CloudPhoneBLL.SendCloudDiskTransfer(xPhoneList.SelectedItem as CloudPhoneObj, "upload", "/我的云盘"))
+            if (CloudPhoneBLL.SendCloudDiskTransfer(xPhoneList.SelectedItem as CloudPhoneObj, msgType, "/我的云盘"))
             {
-                VToastBox.ShowSuccess("已通知云手机上传文件到云盘");
+                VToastBox.ShowSuccess(success);
                 Close();
             }
             else

@@ -59,7 +59,7 @@ namespace pelriLin.Pages.IM.IMCommon
                 this.xImgError.Visibility = Visibility.Visible;
                 return;
             }
-            var path = await IMImage.GetImagePath(this.IMMessage.fileUrl, this.IMMessage.fileName);
+            var path = await GetPath();
             if (path == null)
             {
                 this.xImgError.Visibility = Visibility.Visible;
@@ -120,5 +120,13 @@ namespace pelriLin.Pages.IM.IMCommon
         public DateTime Time => IMHandler.GetDateTime2(this.IMMessage.createTime);
         public bool IsSelected => this.xRdo.IsChecked.Value;
         public IMMessageData IMMessage { get; }
+
+        /// <summary>
+        /// 图片的本地路径(下载后缓存)
+        /// </summary>
+        protected virtual System.Threading.Tasks.ValueTask<string> GetPath()
+        {
+            return IMImage.GetImagePath(this.IMMessage.fileUrl, this.IMMessage.fileName);
+        }
     }
 }
