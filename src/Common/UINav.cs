@@ -43,7 +43,13 @@ namespace pelriLin.Common
 
         public static void Navigate(Uri page, string title)
         {
-            VWindow.MainFrame.Navigate(new VIndex(page, title));
+            var vindex = VWindow.MainFrame.Content as VIndex;
+            if (vindex == null)
+            {
+                VWindow.MainFrame.Navigate(new VIndex(page, title));
+                return;
+            }
+            vindex.Show(page, title);
         }
 
         /// <summary>

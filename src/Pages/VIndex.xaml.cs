@@ -25,6 +25,14 @@ namespace pelriLin.Pages
         public VIndex(Uri page, string title)
         {
             InitializeComponent();
+            Show(page, title);
+        }
+
+        /// <summary>
+        /// 换上标题并在 xFrame 中打开页面地址
+        /// </summary>
+        public void Show(Uri page, string title)
+        {
             SetTitles(new List<Run> { UINav.RunText(title) });
             xFrame.Navigate(page);
         }

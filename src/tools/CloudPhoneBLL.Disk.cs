@@ -94,7 +94,8 @@ namespace pelriLin.tools
         /// <param name="phone">云手机</param>
         /// <param name="type">upload-云手机上传到云盘 download-云盘下载到云手机</param>
         /// <param name="location">云盘目录</param>
-        public static bool SendCloudDiskTransfer(CloudPhoneObj phone, string type, string location)
+        /// <param name="list">要传输的云盘文件</param>
+        public static bool SendCloudDiskTransfer(CloudPhoneObj phone, string type, string location, List<ListResult2> list = null)
         {
             if (phone == null || !VWindow.WebSocket.IsOpen)
             {
@@ -110,7 +111,7 @@ namespace pelriLin.tools
                     type = type,
                     location = location,
                     userCardId = phone.id,
-                    list = new List<ListResult2>()
+                    list = list ?? new List<ListResult2>()
                 }
             }.ToJson());
             return true;

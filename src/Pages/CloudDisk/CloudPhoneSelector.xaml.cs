@@ -13,6 +13,10 @@ namespace pelriLin.Pages.CloudDisk
     {
         private readonly string msgType;
         private readonly string success;
+        /// <summary>
+        /// 要传输的云盘文件
+        /// </summary>
+        public System.Collections.Generic.List<ListResult2> Items { get; set; }
 
         public CloudPhoneSelector() : this("upload", "已通知云手机上传文件到云盘")
         {
@@ -39,7 +43,7 @@ namespace pelriLin.Pages.CloudDisk
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            if (CloudPhoneBLL.SendCloudDiskTransfer(xPhoneList.SelectedItem as CloudPhoneObj, msgType, "/我的云盘"))
+            if (CloudPhoneBLL.SendCloudDiskTransfer(xPhoneList.SelectedItem as CloudPhoneObj, msgType, "/我的云盘", Items))
             {
                 VToastBox.ShowSuccess(success);
                 Close();

@@ -108,7 +108,7 @@ namespace pelriLin.Pages.CloudDisk
         private void btnCloudPhone_Click(object sender, RoutedEventArgs e)
         {    
             Close();
-            new CloudPhoneUpload() { Owner = VWindow.MainWindow }.ShowDialog();
+            new CloudPhoneUpload() { Owner = VWindow.MainWindow, Items = Files.ConvertAll(x => new ListResult2 { name = x.FileName, path = x.location }) }.ShowDialog();
         }
         private void btnThirdParty_Click(object sender, RoutedEventArgs e)
         {

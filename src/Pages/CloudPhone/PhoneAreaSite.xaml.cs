@@ -114,7 +114,7 @@ namespace pelriLin.Pages.CloudPhone
                     ApiResult<DataEx<AreaSite>> apiResult = await VLogic.AreaSiteSwitchStart(SelectCloudPhoneObj.id, Convert.ToInt32(this.SelectAreaSite.Uid));
                     if (apiResult.IsSuccess)
                     {
-                        VWindow.MainWindow.SelectedMenu(VWindow.MainWindow.bdStarDisk, new List());
+                        VWindow.MainWindow.SelectedMenu(VWindow.MainWindow.xPhoneList, new List());
                     }
                     else
                     {
@@ -136,30 +136,12 @@ namespace pelriLin.Pages.CloudPhone
                 DataEx<AreaSite> data = apiResult.As();
                 if(data != null && data.result != null)
                 {
-                    //测试数据
-                    AreaSite a = new AreaSite();
-                    a.areaId = 7;
-                    a.areaName = "测试a";
-                    a.NetworkSpeed = 150;
-                    data.result.Add(a);
-
-                    a = new AreaSite();
-                    a.areaId = 334;
-                    a.areaName = "测试2";
-                    a.NetworkSpeed = 90;
-                    data.result.Add(a);
-
-                    a = new AreaSite();
-                    a.areaId = 545;
-                    a.areaName = "测试a";
-                    a.NetworkSpeed = 50;
-                    data.result.Add(a);
-
-                    a = new AreaSite();
-                    a.areaId = 787;
-                    a.areaName = "测试a";
-                    a.NetworkSpeed = 100;
-                    data.result.Add(a);
+                    //测速
+                    var replies = await System.Threading.Tasks.Task.WhenAll(data.result.Select(i => CommonEx.PingTest(i.roomIp)));
+                    for (int i = 0; i < replies.Length; i++)
+                    {
+                        data.result[i].NetworkSpeed = replies[i]?.Status == System.Net.NetworkInformation.IPStatus.Success ? replies[i].RoundtripTime : long.MaxValue;
+                    }
 
                     data.result = data.result.OrderBy(o => o.NetworkSpeed).ToList();
 
