@@ -352,9 +352,13 @@ namespace pelriLin
                     if (v is string text && string.IsNullOrWhiteSpace(text)) continue;
                     try
                     {
-                        p.SetValue(item, t.IsEnum ? Enum.Parse(t, v.ToString()) : Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture));
+                        //对象列以 json 文本写入
+                        if (v is string json && t.IsClass)
+                            p.SetValue(item, Newtonsoft.Json.JsonConvert.DeserializeObject(json, t));
+                        else
+                            p.SetValue(item, t.IsEnum ? Enum.Parse(t, v.ToString()) : Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture));
                     }
-                    catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException || ex is ArgumentException)
+                    catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException || ex is ArgumentException || ex is Newtonsoft.Json.JsonException)
                     {
                     }
                 }

@@ -12,6 +12,9 @@ using pelriLin.Common;
 using pelriLin.Models;
 using Xunit;
 
+// Tests share static state (NativeConfig, the SQLite file, the app data folder): run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace System.Runtime.CompilerServices
 {
     [AttributeUsage(AttributeTargets.Method)]
