@@ -1,4 +1,3 @@
-using System;
 using System.Collections.ObjectModel;
 
 namespace QUALEVEX.DNN.PAUploader.PA
@@ -6,27 +5,9 @@ namespace QUALEVEX.DNN.PAUploader.PA
 	/// <summary>
 	/// A file packed into the folder's resource zip
 	/// </summary>
-	public class ResourceFile
+	public class ResourceFile : File
 	{
-		private string _name;
-		private byte[] _data;
-
-		public ResourceFile(string name, byte[] data, long length)
-		{
-			_name = name;
-			_data = new byte[length];
-			Array.Copy(data, _data, length);
-		}
-
-		public string Name
-		{
-			get	{ return _name; }
-		}
-
-		public byte[] Data
-		{
-			get	{ return _data; }
-		}
+		public ResourceFile(string name, byte[] data, long length) : base(name, data, length) {}
 	}
 
 	/// <summary>
