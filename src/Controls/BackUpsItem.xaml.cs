@@ -23,7 +23,7 @@ namespace pelriLin.Controls
         /// <summary>
         /// 显示的名称(备份记录时为备份时间)
         /// </summary>
-        public string PhoneName { get; set; }
+        public string PhoneName { get { return lbPhoneName.Content as string; } set { lbPhoneName.Content = value; } }
         public int AuthPhone { get; set; }
     }
 }

@@ -16,7 +16,7 @@ namespace pelriLin.tools
         public static async Task<string[]> GetWeChatQRCode(string myOrderNum, HttpBaseResponse Msg)
         {
             var res = await Http.PostAsync<ApiResult<string[]>>(ApiUri.CPhoneWeChatPay, new { myOrderNum }.ToJson(), "application/json", 10000, VContext.AuthorizationHeader);
-            return ResultOk(res, Msg) ? res.As() : null;
+            return ApiOk(res, Msg) ? res.As() : null;
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace pelriLin.tools
                 + (phoneId.HasValue ? "&phoneId=" + phoneId.Value : "")
                 + (buyType.HasValue ? "&buyType=" + buyType.Value : "");
             var res = await ApiGet<ApiResult<ActivationCode<PhoneList>>>(url);
-            return ResultOk(res, Msg) ? res.As() : null;
+            return ApiOk(res, Msg) ? res.As() : null;
         }
 
         /// <summary>
@@ -73,19 +73,7 @@ namespace pelriLin.tools
         public static async Task<ActivationCode<ResultData>> ActivationCodeExchange(string code, int? phoneId, int buyType, HttpBaseResponse Msg)
         {
             var res = await ApiPost<ApiResult<ActivationCode<ResultData>>>(ApiUri.ExchangeActivationCode, new { code, phoneId, buyType });
-            return ResultOk(res, Msg) ? res.As() : null;
-        }
-
-        /// <summary>
-        /// 带类型结果的处理：提示信息交给 Msg，返回是否成功
-        /// </summary>
-        private static bool ResultOk<T>(ApiResult<T> res, HttpBaseResponse Msg)
-        {
-            if (Msg != null)
-            {
-                Msg.msg = res?.msg;
-            }
-            return res != null && res.IsSuccess;
+            return ApiOk(res, Msg) ? res.As() : null;
         }
     }
 }

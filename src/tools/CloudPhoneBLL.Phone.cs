@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
+using pelriLin.Business;
 using pelriLin.Common;
 using pelriLin.Controls;
 using pelriLin.Models;
@@ -14,18 +15,6 @@ namespace pelriLin.tools
     /// </summary>
     public static partial class CloudPhoneBLL
     {
-        /// <summary>
-        /// 带类型结果的处理：提示信息交给 Msg，返回是否成功
-        /// </summary>
-        private static bool PhoneOk<T>(ApiResult<T> res, HttpBaseResponse Msg)
-        {
-            if (Msg != null)
-            {
-                Msg.msg = res == null ? "网络异常，请稍后再试" : res.msg;
-            }
-            return res != null && res.IsSuccess;
-        }
-
         private static string Q(object v)
         {
             return Uri.EscapeDataString(v?.ToString() ?? "");
@@ -47,7 +36,7 @@ namespace pelriLin.tools
         public static async Task<CloudPhoneObj> GetPhoneObj(int userCardId, HttpBaseResponse Msg)
         {
             var res = await ApiGet<ApiResult<CloudPhoneObj>>(ApiUri.CPhoneSingleGet + "?userCardId=" + userCardId);
-            return PhoneOk(res, Msg) ? res.As() : null;
+            return ApiOk(res, Msg) ? res.As() : null;
         }
 
         /// <summary>
@@ -56,7 +45,7 @@ namespace pelriLin.tools
         public static async Task<bool> GetTrail()
         {
             var res = await ApiGet<ApiResult<bool>>(ApiUri.CPhoneCardTrialX);
-            return res != null && res.IsSuccess && res.As();
+            return res != null && res.IsSuccess && res.data is true;
         }
 
         /// <summary>
@@ -74,7 +63,7 @@ namespace pelriLin.tools
         public static async Task<RbdObj> GetRbd(int cardId, HttpBaseResponse Msg, long userCardId)
         {
             var res = await ApiGet<ApiResult<RbdObj>>(ApiUri.CPhoneGetRbd + "?userCardId=" + userCardId);
-            return PhoneOk(res, Msg) ? res.As() : null;
+            return ApiOk(res, Msg) ? res.As() : null;
         }
 
         /// <summary>
@@ -99,7 +88,7 @@ namespace pelriLin.tools
         public static async Task<PromoteObj> GetPromote(HttpBaseResponse Msg)
         {
             var res = await ApiGet<ApiResult<PromoteObj>>(ApiUri.CPhonePromote);
-            return PhoneOk(res, Msg) ? res.As() : null;
+            return ApiOk(res, Msg) ? res.As() : null;
         }
 
         /// <summary>
@@ -127,7 +116,7 @@ namespace pelriLin.tools
         public static async Task<int> GetAuthLim(string sn, HttpBaseResponse Msg, long userCardId)
         {
             var res = await ApiGet<ApiResult<int>>(ApiUri.CPhoneGetAuthLim + "?sn=" + Q(sn) + "&userCardId=" + userCardId);
-            return PhoneOk(res, Msg) ? res.As() : 1;
+            return ApiOk(res, Msg) ? res.As() : 1;
         }
 
         /// <summary>
@@ -164,7 +153,7 @@ namespace pelriLin.tools
         public static async Task<SetAuthPhoneMsg> SetAuth(string account, string sn, int days, int isControl, HttpBaseResponse Msg, long? userCardId)
         {
             var res = await ApiPost<ApiResult<SetAuthPhoneMsg>>(ApiUri.CPhoneSetAuth, new { subUser = account, sn, days, authority = isControl, userCardId });
-            return PhoneOk(res, Msg) ? (res.As() ?? new SetAuthPhoneMsg()) : null;
+            return ApiOk(res, Msg) ? (res.As() ?? new SetAuthPhoneMsg()) : null;
         }
 
         /// <summary>
@@ -182,7 +171,7 @@ namespace pelriLin.tools
         public static async Task<List<AuthRecord>> GetAuthList(HttpBaseResponse Msg)
         {
             var res = await ApiGet<ApiResult<List<AuthRecord>>>(ApiUri.CPhoneGetAuthList);
-            return (PhoneOk(res, Msg) ? res.As() : null) ?? new List<AuthRecord>();
+            return (ApiOk(res, Msg) ? res.As() : null) ?? new List<AuthRecord>();
         }
 
         /// <summary>
@@ -191,7 +180,7 @@ namespace pelriLin.tools
         public static async Task<List<AuthRecord>> GetAuthRecords(HttpBaseResponse Msg)
         {
             var res = await ApiGet<ApiResult<List<AuthRecord>>>(ApiUri.CPhoneGetAuthRecordList);
-            return (PhoneOk(res, Msg) ? res.As() : null) ?? new List<AuthRecord>();
+            return (ApiOk(res, Msg) ? res.As() : null) ?? new List<AuthRecord>();
         }
 
         /// <summary>
@@ -200,7 +189,7 @@ namespace pelriLin.tools
         public static async Task<AuthRecord> GetAuthRecordDetails(long id, HttpBaseResponse Msg)
         {
             var res = await ApiGet<ApiResult<AuthRecord>>(ApiUri.CPhoneGetAuthRecordDetails + "?id=" + id);
-            return PhoneOk(res, Msg) ? res.As() : null;
+            return ApiOk(res, Msg) ? res.As() : null;
         }
 
         /// <summary>
@@ -220,7 +209,7 @@ namespace pelriLin.tools
         public static async Task<bool> GetBackUpsAuthorization(string diskName, string username, HttpBaseResponse Msg)
         {
             var res = await ApiGet<ApiResult<bool>>(ApiUri.CPhoneHasAuthorization + "?diskName=" + Q(diskName) + "&username=" + Q(username));
-            return PhoneOk(res, Msg) && res.As();
+            return ApiOk(res, Msg) && res.data is true;
         }
 
         /// <summary>
@@ -236,8 +225,8 @@ namespace pelriLin.tools
         /// </summary>
         public static async Task<List<GetBackUpObj>> GetBackUpList(string diskName, string username, int authPhone, HttpBaseResponse Msg)
         {
-            var res = await ApiGet<ApiResult<List<GetBackUpObj>>>(ApiUri.CPhoneGetBackUpsList + "?diskName=" + Q(diskName) + "&username=" + Q(username) + "&authPhone=" + authPhone);
-            return (PhoneOk(res, Msg) ? res.As() : null) ?? new List<GetBackUpObj>();
+            var res = await VLogic.GetBackupStatus(diskName, username, authPhone);
+            return (ApiOk(res, Msg) ? res.As<List<GetBackUpObj>>("list") : null) ?? new List<GetBackUpObj>();
         }
 
         /// <summary>
@@ -255,8 +244,8 @@ namespace pelriLin.tools
         /// </summary>
         public static async Task<OrderObj> OrderCreate(int mealId, int buyOrRenew, string phoneType, HttpBaseResponse Msg, int quantity, string sn, string diskName, int rbdType, int couponId, long? userCardId)
         {
-            var res = await ApiPost<ApiResult<OrderObj>>(ApiUri.CPhoneOrderCreate, new { mealId, buyOrRenew, buyVipType = phoneType, quantity, sn, diskName, rbdType, couponId, userCardId });
-            return PhoneOk(res, Msg) ? res.As() : null;
+            var res = await ApiPost<ApiResult<OrderObj>>(ApiUri.CPhoneOrderCreate, new { params1 = mealId, params2 = quantity, goodsType = buyOrRenew + 1, payWay = 3, couponId, diskName, userCardId, rbdType });
+            return ApiOk(res, Msg) ? res.As() : null;
         }
 
         /// <summary>
@@ -264,8 +253,7 @@ namespace pelriLin.tools
         /// </summary>
         public static async Task<List<OrderObj>> GetOrderList()
         {
-            var res = await ApiGet<ApiResult<List<OrderObj>>>(ApiUri.CPhoneOrderList);
-            return res != null && res.IsSuccess ? res.As() : null;
+            return await VLogic.GetOrderList(1, 100);
         }
         #endregion
 

@@ -15,7 +15,7 @@ namespace pelriLin.tools
         {
             if (Msg != null)
             {
-                Msg.msg = res?.msg;
+                Msg.msg = res == null ? "网络异常，请稍后再试" : res.msg;
                 Msg.data = res?.data?.ToString();
             }
             return res != null && res.IsSuccess;

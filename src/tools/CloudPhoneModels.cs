@@ -178,7 +178,10 @@ namespace pelriLin
         public string phoneName { get; set; }
         public string phoneType { get; set; }
         public string ctime { get; set; }
-        public string AuthTypeStr { get; set; }
+        /// <summary>
+        /// 授权类型：有授权码为"授权码"，否则为"账号授权"
+        /// </summary>
+        public string AuthTypeStr => string.IsNullOrEmpty(authCode) ? "账号授权" : "授权码";
         public string authCode { get; set; }
         public string subUser { get; set; }
         public int authority { get; set; }

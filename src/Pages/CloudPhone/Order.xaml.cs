@@ -494,13 +494,11 @@ namespace pelriLin.Pages.CloudPhone
                 DiskOrderItem oi = new DiskOrderItem()
                 {
                     OrderNo = temp.myOrderNum,
-                    DiskName = temp.cloudSize,
                     Description = sTypeName,
                     OrderPrice = temp.totalPriceValue,
                     BuyType = temp.buyType,
                     OrderPriceStr = temp.totalPriceValue,
                     ExceptTime = temp.expireTime,
-                    Discount = temp.termOfValidity,
                     PayAway = temp.payType,
                     PayType = "成功",
                     Ctime = temp.ctime,
