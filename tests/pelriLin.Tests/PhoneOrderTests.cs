@@ -17,6 +17,5 @@ namespace pelriLin.Tests
             Assert.Contains("授权码", byCode.AuthTypeStr);
             Assert.DoesNotContain("授权码", byAccount.AuthTypeStr);
         }
-
     }
 }
