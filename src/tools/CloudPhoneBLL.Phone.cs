@@ -244,7 +244,7 @@ namespace pelriLin.tools
         /// </summary>
         public static async Task<OrderObj> OrderCreate(int mealId, int buyOrRenew, string phoneType, HttpBaseResponse Msg, int quantity, string sn, string diskName, int rbdType, int couponId, long? userCardId)
         {
-            var res = await ApiPost<ApiResult<OrderObj>>(ApiUri.CPhoneOrderCreate, new { params1 = mealId, params2 = quantity, goodsType = buyOrRenew + 1, payWay = 3, couponId, diskName, userCardId, rbdType });
+            var res = await ApiPost<ApiResult<OrderObj>>(ApiUri.CPhoneOrderCreate, new { params1 = mealId, params2 = quantity, goodsType = buyOrRenew == 1 ? 1 : 2, payWay = 3, couponId, diskName, userCardId, rbdType });
             return ApiOk(res, Msg) ? res.As() : null;
         }
 
