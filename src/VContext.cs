@@ -67,9 +67,9 @@ namespace pelriLin
         public static VDataReporting DataReporting { get; } = new VDataReporting();
 
         /// <summary>
-        /// 接口请求头（由当前用户的 token 得出，未登录时为 ""）
+        /// 接口请求头（由当前用户的 token 得出；未登录时不带 Authorization，读出为 ""）
         /// </summary>
-        public static Dictionary<string, string> AuthorizationHeader => new Dictionary<string, string> { { "Authorization", User?.token ?? "" } };
+        public static Headers AuthorizationHeader => new Headers(User?.token);
 
         /// <summary>
         /// 云盘（NextCloud）请求头
@@ -126,6 +126,19 @@ namespace pelriLin
         /// 省市（[{name, city:[{name}]}]）
         /// </summary>
         public static dynamic Citys { get; } = CityData.Load();
+    }
+
+    /// <summary>
+    /// 请求头：空的 Authorization 不加入（HttpClient 不接受空值），读取不存在的头得到 ""
+    /// </summary>
+    public class Headers : Dictionary<string, string>
+    {
+        public Headers(string token)
+        {
+            if (!string.IsNullOrEmpty(token)) Add("Authorization", token);
+        }
+
+        public new string this[string key] => TryGetValue(key, out var value) ? value : "";
     }
 
     /// <summary>

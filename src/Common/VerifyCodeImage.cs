@@ -7,14 +7,14 @@ using System.Windows.Media.Imaging;
 namespace pelriLin.Common
 {
     /// <summary>
-    /// 生成图形验证码：随机字符画在带干扰线的图片上
+    /// 生成图形验证码：随机数字画在带干扰线的图片上
     /// </summary>
     public static class VerifyCodeImage
     {
         /// <summary>
-        /// 去掉了易混淆的 0/O、1/I/L
+        /// 只用数字：注销账号只接受四位数字
         /// </summary>
-        private const string Chars = "23456789ABCDEFGHJKMNPQRSTUVWXYZ";
+        private const string Chars = "0123456789";
         private static readonly Random random = new Random();
 
         public static ImageSource GetImage(out string code, int length = 4, int width = 80, int height = 30)

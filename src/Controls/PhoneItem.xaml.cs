@@ -212,7 +212,7 @@ namespace pelriLin.Controls
                                 var result = await VLogic.AreaSiteSwitchSuspend(userCardId);
                                 if (result.IsSuccess)
                                 {
-                                    if (VWindow.MainPage is Pages.CloudPhone.List ls)
+                                    if (VWindow.GetCurenntPage<Pages.CloudPhone.List>() is Pages.CloudPhone.List ls)
                                     {
                                         ls.ReLoad();
                                     }

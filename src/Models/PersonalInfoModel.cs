@@ -36,6 +36,10 @@ namespace pelriLin
         public string id { get; set; }
         public string title { get; set; }
         /// <summary>
+        /// 内容（富文本）
+        /// </summary>
+        public string content { get; set; }
+        /// <summary>
         /// 图片地址
         /// </summary>
         public string fdfsUrlOne { get; set; }

@@ -162,7 +162,7 @@ namespace pelriLin.Windows
                 labTishi.Content = "1-6字符，支持中文、字母、数字及'__'、'-'组合";
                 labTishi.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromRgb(245, 34, 45));
             }
-            else if ((VWindow.MainPage as List) != null && ((List<PhoneItem>)(VWindow.MainPage as List).listPhoneList.ItemsSource).Where(o => o.PhoneName == txtNameStr.Text && txtNameStr.Text != OldName).ToList().Count() >= 1)
+            else if ((VWindow.GetCurenntPage<List>() as List) != null && ((List<PhoneItem>)(VWindow.GetCurenntPage<List>() as List).listPhoneList.ItemsSource).Where(o => o.PhoneName == txtNameStr.Text && txtNameStr.Text != OldName).ToList().Count() >= 1)
             {
                 labTishi.Content = "输入名称有重复";
                 labTishi.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromRgb(245, 34, 45));

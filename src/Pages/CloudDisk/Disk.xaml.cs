@@ -29,10 +29,7 @@ namespace pelriLin.Pages.CloudDisk
 
         public void GoBack()
         {
-            if (xDiskFrame.CanGoBack)
-            {
-                xDiskFrame.GoBack();
-            }
+            UINav.GoBack();
         }
 
         public void GoForward()

@@ -559,7 +559,7 @@ namespace pelriLin.Pages.CloudPhone
                                 EnablePhones.Remove(enablePhone);
                             }
 
-                            List pl = VWindow.MainWindow.xMainFrame.Content as List;
+                            List pl = VWindow.GetCurenntPage<List>() as List;
                             if (pl != null)
                             {
                                 PhoneItem phoneItem1 = pl.phones.FirstOrDefault(i => i.PhoneName == phoneItem.PhoneName);
@@ -669,7 +669,7 @@ namespace pelriLin.Pages.CloudPhone
                                 EnablePhones.Remove(enablePhone);
                             }
 
-                            List pl = VWindow.MainWindow.xMainFrame.Content as List;
+                            List pl = VWindow.GetCurenntPage<List>() as List;
                             if (pl != null)
                             {
                                 PhoneItem phoneItem1 = pl.phones.FirstOrDefault(i => i.PhoneName == phoneItem.PhoneName);

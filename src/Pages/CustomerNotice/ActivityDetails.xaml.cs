@@ -16,7 +16,7 @@ namespace pelriLin.Pages.CustomerNotice
             InitializeComponent();
             this.Loaded += (s ,e)=>
             {
-                this.lbl.Content = noticeType == 0 ? "活动资讯" :"资讯";
+                this.lbl.Content = noticeType == 0 ? "活动资讯" : noticeType == 2 ? "公告" : "资讯";
                 this.titleLabel.Content = title;
                 this.web.Text = content;
             };
@@ -58,7 +58,7 @@ namespace pelriLin.Pages.CustomerNotice
         /// <param name="e"></param>
         private void Jump_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-                VWindow.MainFrame.Navigate(CommonEx.GetRelativeUri(sender as DependencyObject));
+                Common.UINav.GoBack();
         }
         /// <summary>
         /// 加载富文本中的图片

@@ -28,7 +28,8 @@ namespace pelriLin.Pages.User
 
         private void Jump_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            VWindow.MainWindow.xMainFrame.Navigate(new Uri(UI.GetUrl(sender as DependencyObject), UriKind.Relative));
+            (UI.GetTag(this) as Window)?.Close();
+            VDialogPage.ShowDialog(new UnUserPhone(), "注销账号", null, Visibility.Visible);
         }
 
         private void txtCode_TextChanged(object sender, TextChangedEventArgs e)

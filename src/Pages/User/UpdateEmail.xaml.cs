@@ -47,7 +47,9 @@ namespace pelriLin.Pages.User
 
         private void Jump_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            VWindow.MainWindow.xMainFrame.Navigate(new Uri(UI.GetUrl(sender as DependencyObject), UriKind.Relative));
+            PWindow.Close();
+            if (VWindow.MainWindow.xEmail.Text != "未设置")
+                VDialogPage.ShowDialog(new MessagePage(VWindow.MainWindow.xEmail.Text ?? "", "更换邮箱", 1), "绑定邮箱", null);
         }
 
         private void btnVCode_Click(object sender, MouseButtonEventArgs e)

@@ -102,7 +102,8 @@ namespace pelriLin.Pages.User
         /// <param name="e"></param>
         private void Jump_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            VWindow.MainWindow.xMainFrame.Navigate(new Uri(UI.GetUrl(sender as DependencyObject), UriKind.Relative));
+            PWindow.Close();
+            VDialogPage.ShowDialog(new MessagePage(VWindow.MainWindow.xPhone.Text ?? "", "更换手机号", 0), "绑定手机号", null);
         }
         /// <summary>
         /// 绑定手机

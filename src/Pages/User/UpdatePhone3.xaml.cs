@@ -86,7 +86,7 @@ namespace pelriLin.Pages.User
         /// <param name="e"></param>
         private void Jump_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            VWindow.MainWindow.xMainFrame.Navigate(new Uri(UI.GetUrl(sender as DependencyObject), UriKind.Relative));
+            pwindow.Close();
         }
 
         /// <summary>
