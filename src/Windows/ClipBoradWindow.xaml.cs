@@ -356,6 +356,7 @@ namespace pelriLin.Windows
         private void closeImage_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             Close();
+            e.Handled = true;
         }
         /// <summary>
         /// 单击剪贴框进行一条选择
