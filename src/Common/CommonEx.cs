@@ -242,18 +242,13 @@ namespace pelriLin
             return ("#", 26);
         }
 
-        public static ObservableCollection<T> AddRange<T>(IEnumerable<T> items)
-        {
-            return new ObservableCollection<T>(items ?? Enumerable.Empty<T>());
-        }
-
         /// <summary>
         /// 逐项处理(项, 序号)后装入集合
         /// </summary>
-        public static ObservableCollection<T> AddRange<T>(this IEnumerable<T> items, Action<T, int> each)
+        public static ObservableCollection<T> AddRange<T>(this IEnumerable<T> items, Action<T, int> each = null)
         {
             var list = (items ?? Enumerable.Empty<T>()).ToList();
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; each != null && i < list.Count; i++)
             {
                 each(list[i], i);
             }

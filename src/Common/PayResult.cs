@@ -1,3 +1,6 @@
+global using PayResult = pelriLin.Common.PayResult;
+// 钱包页(Pages.Wallet)用它自己的 PayResult(字符串字段)，主页面(Pages.Main)的 PayResult 是页面；其余调用方先找到这个
+
 namespace pelriLin.Common
 {
     /// <summary>

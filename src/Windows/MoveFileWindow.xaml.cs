@@ -106,11 +106,11 @@ namespace pelriLin.Windows
 
                 if (vitem == null)
                 {
-                    data = CommonEx.AddRange(getDepts());
+                    data = getDepts().AddRange();
                 }
                 else
                 {
-                    vitem.Children = CommonEx.AddRange(getDepts(vitem));
+                    vitem.Children = getDepts(vitem).AddRange();
                 }
 
                 treeView.ItemsSource = data;

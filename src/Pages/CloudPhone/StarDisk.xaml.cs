@@ -56,7 +56,7 @@ namespace pelriLin.Pages.CloudPhone
         /// while it is null, ZF_Checked returns at once.
         /// </summary>
         System.Windows.Controls.RadioButton curRdo; //当前选择的单选按钮
-        OrderObj MoneyOrder;
+        MoneyOrder MoneyOrder;
 
         /// <summary>
         /// Single polling timer, created on first use by CheckPayResult and torn down by TimerNull.

@@ -571,7 +571,7 @@ namespace pelriLin.Pages.StarCoins
                 {
                     return;
                 }
-                Common.PayResult data = result.As();
+                PayResult data = result.As();
                 if (data != null)
                 {
                     if ((!result.IsSuccess) || (data.payResult == 0))

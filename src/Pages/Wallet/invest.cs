@@ -29,6 +29,55 @@ namespace pelriLin.Pages.Wallet
     }
 
     /// <summary>
+    /// MoneyOrder
+    /// </summary>
+    public class MoneyOrder
+    {
+        /// <summary>
+        /// 云手机名称
+        /// </summary>
+        public string diskName { get; set; }
+        /// <summary>
+        /// 价格
+        /// </summary>
+        public string totalAmount { get; set; }
+        /// <summary>
+        /// 价格
+        /// </summary>
+        public string priceCoins { get; set; }
+        /// <summary>
+        /// 价格
+        /// </summary>
+        public string price { get; set; }
+        /// <summary>
+        /// 购买类型，0-新购，1-续费
+        /// </summary>
+        public string buyVipType { get; set; }
+        /// <summary>
+        /// 总价
+        /// </summary>
+        public string totalCoins { get; set; }
+        /// <summary>
+        /// 描述
+        /// </summary>
+        public string description { get; set; }
+        public string ctime { get; set; }
+        public string myOrderNum { get; set; }
+    } 
+    
+    /// <summary>
+    /// 订单支付结果查询
+    /// </summary>
+    public class PayResult
+    {
+        public string payResult { get; set; }
+        public string time { get; set; }
+        public string payType { get; set; }
+        public string StarCoin { get; set; }
+        public string price { get; set; }
+    }
+
+    /// <summary>
     /// invest.xaml 的交互逻辑
     /// </summary>
     public partial class invest : Page
@@ -234,7 +283,7 @@ namespace pelriLin.Pages.Wallet
             }
 
             var api_response_1 = await Http.PostAsync(ApiUri.MoneyOrderCreate, json_string, "application/json", 10000, VContext.AuthorizationHeader);
-            var api_result_1 = api_response_1.Json<ApiResult<OrderObj>>();
+            var api_result_1 = api_response_1.Json<ApiResult<MoneyOrder>>();
             if (!api_result_1.IsSuccess)
             {
                 VToastBox.Show(this, $"订单{api_result_1.msg}", 60, 170, 2000); //订单
@@ -313,13 +362,13 @@ namespace pelriLin.Pages.Wallet
 
                     var ls = api_result.As();
                     //0-未支付，1-支付成功等待回调（用于订单支付成功，等待查询方可跳转页面）
-                    if (ls.payResult == 0)
+                    if (ls.payResult == "0")
                         return;
 
                     myOrderNum = "";
                     //停止检查
                     CommonEx.StopX(t);
-                    VWindow.MainWindow.xMainFrame.Navigate(new success(ls.price, ls.payType == -1|| ls.payType == 1 ? "支付宝支付" : "微信支付"));
+                    VWindow.MainWindow.xMainFrame.Navigate(new success(ls.price, ls.payType == "-1"|| ls.payType == "1" ? "支付宝支付" : "微信支付"));
                 }
                 catch (Common.LogoutException ex)
                 {
