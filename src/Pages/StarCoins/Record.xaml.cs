@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using pelriLin.Business;
 using pelriLin.Controls;
 using pelriLin.Windows;
 
@@ -46,17 +47,43 @@ namespace pelriLin.Pages.StarCoins
 
         private void NextPageAction(object sender, RoutedEventArgs e)
         {
-
+            LoadCheckedList(vPaging.CurrentPage, true);
         }
 
         private void PageNumAction(object sender, RoutedEventArgs e)
         {
-
+            LoadCheckedList(vPaging.CurrentPage, true);
         }
 
         private void PreviousPageAction(object sender, RoutedEventArgs e)
         {
+            LoadCheckedList(vPaging.CurrentPage, true);
+        }
 
+        /// <summary>
+        /// 按选中的记录类型加载第 page 页
+        /// </summary>
+        private void LoadCheckedList(int page, bool isPage)
+        {
+            if (getStar.IsChecked.Value)
+                LoadStarCoinGetList(page, isPage);
+            else if (useStar.IsChecked.Value)
+                LoadStarCoinUseList(page, isPage);
+            else
+                LoadStarCoinBuyList(page, isPage);
+        }
+
+        /// <summary>
+        /// 首次加载时设置总条数、总页数
+        /// </summary>
+        private void SetPaging(DataEx<vrecord> result, bool isPage)
+        {
+            if (isPage)
+                return;
+            vPaging.DataCount = result.total;
+            vPaging.Loading();
+            lblPages.Content = vPaging.TotalPage;
+            lblTotalCount.Content = vPaging.DataCount;
         }
 
         #endregion
@@ -88,15 +115,9 @@ namespace pelriLin.Pages.StarCoins
             // The overlay goes up before the request and comes down only after a non-empty list,
             // so a failed or empty result leaves it showing.
             gNone.Visibility = Visibility.Visible;
-            var result = (await Http.GetAsync(ApiUri.StarcoinRecordGet , "application/json", VContext.AuthorizationHeader)).Json<ApiResult<List<vrecord>>>();
-            if (result.status != "0")
-            {
-                VToastBox.Show(result.msg);
-                return;
-            }
-
-           
-            List<vrecord> data = result.As();
+            var result = await VLogic.GetStarCoinGetList(page, vPaging.PageSize);
+            SetPaging(result, isPage);
+            List<vrecord> data = result.list;
             // An empty or missing list returns before FakeSource or ItemsSource is touched.
             if (data == null || data.Count == 0)
                 return;
@@ -120,21 +141,15 @@ namespace pelriLin.Pages.StarCoins
            
         }
         //获取星币使用
-        private async void LoadStarCoinUseList()
+        private async void LoadStarCoinUseList(int page = 1, bool isPage = false)
         {
             xDataHeaderPrice.Visibility = xDataHeaderCount2.Visibility = Visibility.Hidden;
             xDataHeaderContent.Visibility = xDataHeaderCount1.Visibility = Visibility.Visible;
             xDataHeaderTime.Header = "使用时间";
             gNone.Visibility = Visibility.Visible;
-            var result = (await Http.GetAsync(ApiUri.StarcoinRecordUse , "application/json", VContext.AuthorizationHeader)).Json<ApiResult<List<vrecord>>>();
-            if (!result.IsSuccess)
-            {
-                VToastBox.Show(result.msg);
-                return;
-            }
-
-           
-            List<vrecord> data = result.As();
+            var result = await VLogic.GetStarCoinUseList(page, vPaging.PageSize);
+            SetPaging(result, isPage);
+            List<vrecord> data = result.list;
             if (data == null || data.Count == 0)
                 return;
 
@@ -156,21 +171,15 @@ namespace pelriLin.Pages.StarCoins
 
         //获取星币购买记录
 
-        private async void LoadStarCoinBuyList()
+        private async void LoadStarCoinBuyList(int page = 1, bool isPage = false)
         {
             xDataHeaderContent.Visibility = xDataHeaderCount1.Visibility = Visibility.Hidden;
             xDataHeaderPrice.Visibility = xDataHeaderCount2.Visibility = Visibility.Visible;
             xDataHeaderTime.Header = "购买时间";
             gNone.Visibility = Visibility.Visible;
-            // Only this request adds a type query parameter.
-            var result = (await Http.GetAsync(ApiUri.StarcoinRecord5 + "?type=c", "application/json", VContext.AuthorizationHeader)).Json<ApiResult<List<vrecord>>>();
-            if (!result.IsSuccess)
-            {
-                VToastBox.Show(result.msg);
-                return;
-            }
-
-            List<vrecord> data = result.As();
+            var result = await VLogic.GetStarCoinBuyList(page, vPaging.PageSize);
+            SetPaging(result, isPage);
+            List<vrecord> data = result.list;
             if (data == null || data.Count == 0)
                 return;
 
