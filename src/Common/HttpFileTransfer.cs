@@ -277,14 +277,15 @@ namespace pelriLin.Common
             while (true)
             {
                 HttpFileInfo next;
+                lock (running)
                 lock (files)
                 {
                     next = files.FirstOrDefault(x => x.Type == type && x.State == HttpFileState.Waiting);
                     if (next != null) next.State = HttpFileState.Processing;
+                    else running.Remove(type);
                 }
                 if (next == null)
                 {
-                    lock (running) running.Remove(type);
                     return;
                 }
                 Changed(next);

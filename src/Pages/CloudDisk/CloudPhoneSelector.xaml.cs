@@ -17,6 +17,10 @@ namespace pelriLin.Pages.CloudDisk
         /// 要传输的云盘文件
         /// </summary>
         public System.Collections.Generic.List<ListResult2> Items { get; set; }
+        /// <summary>
+        /// 云盘当前打开的目录
+        /// </summary>
+        public string LocationPath { get; set; }
 
         public CloudPhoneSelector() : this("upload", "已通知云手机上传文件到云盘")
         {
@@ -43,7 +47,7 @@ namespace pelriLin.Pages.CloudDisk
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            if (CloudPhoneBLL.SendCloudDiskTransfer(xPhoneList.SelectedItem as CloudPhoneObj, msgType, "/我的云盘", Items))
+            if (CloudPhoneBLL.SendCloudDiskTransfer(xPhoneList.SelectedItem as CloudPhoneObj, msgType, LocationPath ?? "/我的云盘", Items))
             {
                 VToastBox.ShowSuccess(success);
                 Close();

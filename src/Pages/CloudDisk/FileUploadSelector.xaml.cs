@@ -118,7 +118,7 @@ namespace pelriLin.Pages.CloudDisk
         private void btnCloudPhone_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
-            new CloudPhoneSelector() { Owner = VWindow.MainWindow }.ShowDialog();
+            new CloudPhoneSelector() { Owner = VWindow.MainWindow, LocationPath = LocationPath }.ShowDialog();
         }
 
         private void btnThirdParty_Click(object sender, RoutedEventArgs e)
