@@ -501,7 +501,7 @@ namespace pelriLin.Pages.IM
 
         }
 
-#if false // 界面由 IMRecord.xaml 生成；此处与 IMRecord.xaml.cs 中的两份代码布局不编译
+#if false // 与 IMRecord.xaml.cs 的界面布局重复，编译那一份（其控件有文字，多选栏不在弹出框内）
         /// <summary>
         /// 界面布局
         /// </summary>

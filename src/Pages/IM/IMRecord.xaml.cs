@@ -787,7 +787,6 @@ namespace pelriLin.Pages.IM
         public string ZhuanfasurfaceName;
         #endregion
         #region 布局
-#if false // 布局与字段由 IMRecord.xaml 生成
         internal StackPanel splist;
         internal Border bdlist;
         internal ListBox ListFriendList;
@@ -837,7 +836,7 @@ namespace pelriLin.Pages.IM
             btnSave = new Button { Content = "保存" };
             btnTransmit = new Button { Content = "转发" };
             btndel = new Button { Content = "删除" };
-            imgGuanbi = new Image { Width = 16, Height = 16 };
+            imgGuanbi = new Image { Width = 16, Height = 16, Source = new BitmapImage(new Uri("pack://application:,,,/Resource/Images/blank_icon.png")) };
             duoxuan = new StackPanel { Orientation = Orientation.Horizontal };
             duoxuan.Children.Add(btnSave);
             duoxuan.Children.Add(btnTransmit);
@@ -855,7 +854,7 @@ namespace pelriLin.Pages.IM
             sendMes.Children.Add(txtMsg);
             sendMes.Children.Add(btnSendMsg);
 
-            pop3 = new Popup { PlacementTarget = btnSendMsg, StaysOpen = false };
+            pop3 = new Popup { PlacementTarget = btnSendMsg, StaysOpen = false, Child = new TextBlock { Text = "不能发送空白信息", Background = Brushes.White } };
 
             g1 = new Grid();
             g1.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
@@ -877,7 +876,7 @@ namespace pelriLin.Pages.IM
 
             lbCoin = new Label();
             txtGiveCoin = new TextBox { MinWidth = 120 };
-            clearImage = new Image { Width = 16, Height = 16 };
+            clearImage = new Image { Width = 16, Height = 16, Source = new BitmapImage(new Uri("pack://application:,,,/Resource/Images/blank_icon.png")) };
             lbChaochu = new Label();
             StackPanel coinInput = new StackPanel { Orientation = Orientation.Horizontal };
             coinInput.Children.Add(lbCoin);
@@ -894,8 +893,22 @@ namespace pelriLin.Pages.IM
 
             Content = root;
             Loaded += Page_Loaded;
+
+            ListFriendList.SelectionChanged += imRecord_SelectionChanged;
+            sp.MouseWheel += listPhoneList_PreviewMouseWheel;
+            sp.PreviewMouseWheel += listPhoneList_PreviewMouseWheel;
+            btnSendCoin.Click += btnSendCoin_Click;
+            btnSendFile.Click += btnSendFile_Click;
+            btnSendMsg.Click += btnSendMsg_Click;
+            btnSave.Click += btnSave_Click;
+            btnTransmit.Click += btnTransmit_ClickAsync;
+            btndel.Click += btndel_ClickAsync;
+            imgGuanbi.MouseLeftButtonDown += imgGuanbi_MouseLeftButtonDown;
+            txtGiveCoin.TextChanged += txtGiveCoin_TextChanged;
+            txtGiveCoin.PreviewTextInput += txtGiveCoin_PreviewTextInput;
+            clearImage.MouseLeftButtonDown += ClearImage_MouseLeftButtonDown;
+            btnGiveCoin.Click += btnGiveCoin_Click;
         }
-#endif
         #endregion
     }
 }

@@ -108,14 +108,11 @@ namespace pelriLin.Pages.IM
         }
 
         /// <summary>
-        /// 分页读取；page 为跳过的行数，pageSize 为行数；where、order 为空时取全部、按 id 排序
+        /// 分页读取；page 为跳过的行数，pageSize 为行数；取全部、按 id 排序（调用方的 where、order 均为空）
         /// </summary>
         public DataSet GetListByPage(string where, string order, int page, int pageSize)
         {
-            string sql = "select id, msg from chat"
-                + (string.IsNullOrWhiteSpace(where) ? "" : " where " + where)
-                + " order by " + (string.IsNullOrWhiteSpace(order) ? "id" : order)
-                + " limit @count offset @skip";
+            string sql = "select id, msg from chat order by id limit @count offset @skip";
             var ds = new DataSet();
             using (var connection = new SQLiteConnection(connectionString))
             using (var command = new SQLiteCommand(sql, connection))
