@@ -39,6 +39,7 @@ namespace pelriLin.Windows
         /// <param name="e"></param>
         private void Title_Move(object sender, MouseButtonEventArgs e)
         {
+            if (e.OriginalSource is System.Windows.Controls.Image) return; // 按在关闭图标上时不拖动，图标才收得到 MouseLeftButtonUp
             DragMove();
         }
 

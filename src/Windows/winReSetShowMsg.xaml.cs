@@ -32,6 +32,7 @@ namespace pelriLin.Windows
         }
         private void Title_Move(object sender, MouseButtonEventArgs e)
         {
+            if (e.OriginalSource is Image) return; // 按在关闭图标上时不拖动，图标才收得到 MouseLeftButtonUp
 
             DragMove();
         }

@@ -269,6 +269,7 @@ namespace pelriLin.Pages.CloudDisk
 
         private void Title_Move(object sender, MouseButtonEventArgs e)
         {
+            if (e.OriginalSource is Image) return; // 按在返回图标上时不拖动，由图标处理这次按下
             Window.GetWindow(this)?.DragMove();
         }
     }
