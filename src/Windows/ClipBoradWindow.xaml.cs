@@ -490,6 +490,7 @@ namespace pelriLin.Windows
         private void Title_Move(object sender, MouseButtonEventArgs e)
         {
             DragMove();
+            e.Handled = true; // 外层 Grid 也在按下时 DragMove，松开后再调用会抛异常
         }
 
         private void VIconFont_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
