@@ -66,19 +66,18 @@ namespace pelriLin
             if (string.IsNullOrWhiteSpace(path))
                 return default(V);
 
-            // 以 "data" 开头的路径从 data 本身算起（data 可以是数值/文本）；数组下标按数字取
+            // 以 "data" 开头的路径从 data 本身算起（data 可以是数值/文本）
             var keys = path.Split('.');
             dynamic d = keys[0] == "data" ? this.data : null;
             foreach (var item in keys.Skip(keys[0] == "data" ? 1 : 0))
             {
-                object key = int.TryParse(item, out int index) ? (object)index : item;
                 if (d != null)
                 {
-                    d = d[key];
+                    d = d[item];
                 }
                 else
                 {
-                    d = this.data[key];
+                    d = this.data[item];
                 }
             }
 

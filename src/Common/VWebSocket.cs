@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
 using WebSocketSharp;
-
-[assembly: InternalsVisibleTo("pelriLin.Tests")]
 
 namespace pelriLin.Common
 {
@@ -135,7 +132,7 @@ namespace pelriLin.Common
         /// <summary>
         /// 把一条消息交给其 type 对应的处理方法；无法解析或无人处理的消息忽略
         /// </summary>
-        internal void Dispatch(string message)
+        private void Dispatch(string message)
         {
             string type;
             try

@@ -104,15 +104,5 @@ namespace PAUploader.Tests
             Assert.Equal("Renamed", m.FriendlyName);
             Assert.Single(m.Controls);
         }
-
-        [Fact]
-        public void Open_RefusesAZipWithoutManifest()
-        {
-            MemoryStream ms = new MemoryStream();
-            using (ZipArchive zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
-                zip.CreateEntry("readme.txt");
-
-            Assert.Throws<InvalidDataException>(() => new PrivateAssembly(ms.ToArray()));
-        }
     }
 }

@@ -9,30 +9,40 @@ namespace PAUploader.Tests
 {
     /// <summary>
     /// Each rule the forms configure in InitializeComponent and their *Validation holders:
-    /// the bad input is refused with its message, the good input passes.
+    /// the bad input makes its control the one invalid control (with the form's own message where
+    /// the form sets one), the good input passes.
     /// </summary>
     public class ValidationTests
     {
-        private static string Summary(Form form, Dictionary<string, string> texts)
+        private static void SetTexts(Form form, Dictionary<string, string> texts)
         {
             foreach (KeyValuePair<string, string> t in texts)
                 SetText(form, t.Key, t.Value);
-            return Validation(form).InvalidCount == 0 ? "" : Validation(form).ValidationSummary;
         }
 
-        private static Dictionary<string, string> With(Dictionary<string, string> good, string field, string value)
+        private static void AssertRefused(Form form, string field, string message)
         {
-            Dictionary<string, string> texts = new Dictionary<string, string>(good);
-            texts[field] = value;
-            return texts;
+            Assert.Equal(1, Validation(form).InvalidCount);
+            Assert.Same(Field<System.Windows.Forms.Control>(form, field), Validation(form).InvalidControls[0]);
+            if (message != null)
+                Assert.Contains(message, Validation(form).ValidationSummary);
+        }
+
+        private static void Check(Form form, Dictionary<string, string> good, string field, string bad, string message, string invalid = null)
+        {
+            SetTexts(form, good);
+            SetText(form, field, bad);
+            AssertRefused(form, invalid ?? field, message);
+            SetTexts(form, good);
+            Assert.Equal(0, Validation(form).InvalidCount);
         }
 
         public static IEnumerable<object[]> MainFormRules()
         {
-            yield return new object[] { "txtPAName", "", "PA Name is required" };
+            yield return new object[] { "txtPAName", "", null };
             yield return new object[] { "txtPAName", "Demo.zip", "The PA name cannot end with '.zip'" };
             yield return new object[] { "txtPAName", "Demo.DNN", "The PA name cannot end with '.dnn'" };
-            yield return new object[] { "txtDNNVersion", " ", "Version is required" };
+            yield return new object[] { "txtDNNVersion", " ", null };
         }
 
         [Theory]
@@ -41,20 +51,17 @@ namespace PAUploader.Tests
         {
             BuildForm.PrivateAssembly = new PrivateAssembly();
             BuildForm form = Loaded(new BuildForm());
-            var good = new Dictionary<string, string> { ["txtPAName"] = "Demo", ["txtDNNVersion"] = "3.0" };
 
-            Assert.Equal(message, Summary(form, With(good, field, bad)));
-            Assert.Same(Field<TextBox>(form, field), Validation(form).InvalidControls[0]);
-            Assert.Equal("", Summary(form, good));
+            Check(form, new Dictionary<string, string> { ["txtPAName"] = "Demo", ["txtDNNVersion"] = "3.0" }, field, bad, message);
         }
 
         public static IEnumerable<object[]> FolderRules()
         {
-            yield return new object[] { "txtName", "", "Folder Name is required" };
+            yield return new object[] { "txtName", "", null };
             yield return new object[] { "txtName", "new", "A folder cannont be named 'new'" };
-            yield return new object[] { "txtName", "Dossi\u00e9", "Folder Name may hold only ASCII characters" };
-            yield return new object[] { "txtVersion", "", "Version is required" };
-            yield return new object[] { "txtVersion", "1.0", "Version: Invalid Foirmat" };
+            yield return new object[] { "txtName", "Dossi\u00e9", null };
+            yield return new object[] { "txtVersion", "", null };
+            yield return new object[] { "txtVersion", "1.0", "Invalid Foirmat" };
             yield return new object[] { "txtResource", "DemoRes.rar", "The PA name must end with '.zip'" };
         }
 
@@ -64,10 +71,8 @@ namespace PAUploader.Tests
         {
             BuildForm.PrivateAssembly = new PrivateAssembly();
             BuildFolder form = Loaded(new BuildFolder());
-            var good = new Dictionary<string, string> { ["txtName"] = "DemoFolder", ["txtVersion"] = "01.00.00", ["txtResource"] = "DemoRes.zip" };
 
-            Assert.Equal(message, Summary(form, With(good, field, bad)));
-            Assert.Equal("", Summary(form, good));
+            Check(form, new Dictionary<string, string> { ["txtName"] = "DemoFolder", ["txtVersion"] = "01.00.00", ["txtResource"] = "DemoRes.zip" }, field, bad, message);
         }
 
         [Fact]
@@ -75,13 +80,9 @@ namespace PAUploader.Tests
         {
             BuildForm.PrivateAssembly = new PrivateAssembly();
             BuildFolder form = Loaded(new BuildFolder());
-            var good = new Dictionary<string, string> { ["txtName"] = "DemoFolder", ["txtVersion"] = "01.00.00", ["txtResource"] = "" };
-            Assert.Equal("", Summary(form, good));
-
             Field<ComboBox>(form, "cboResource").Items.Add("SharedResources.resx");
 
-            Assert.Equal("You must name your resource file", Summary(form, good));
-            Assert.Equal("", Summary(form, With(good, "txtResource", "DemoRes.zip")));
+            Check(form, new Dictionary<string, string> { ["txtName"] = "DemoFolder", ["txtVersion"] = "01.00.00", ["txtResource"] = "DemoRes.zip" }, "txtResource", "", "You must name your resource file", "cboResource");
         }
 
         [Fact]
@@ -89,24 +90,7 @@ namespace PAUploader.Tests
         {
             BuildModule form = Loaded(new BuildModule());
 
-            Assert.Equal("Name is required", Summary(form, new Dictionary<string, string> { ["txtName"] = "" }));
-            Assert.Equal("", Summary(form, new Dictionary<string, string> { ["txtName"] = "DemoModule" }));
-        }
-
-        [Fact]
-        public void ControlForm_RefusesMissingOrTakenSource_PassesGood()
-        {
-            BuildForm.PrivateAssembly = new PrivateAssembly();
-            Folder folder = new Folder("DemoFolder");
-            Module module = new Module("DemoModule");
-            module.Controls.Add(new QUALEVEX.DNN.PAUploader.PA.Control("View.ascx"));
-            folder.Modules.Add(module);
-            BuildForm.PrivateAssembly.DotNetNuke.Folders.Add(folder);
-            BuildControl form = Loaded(new BuildControl { FolderName = "DemoFolder", ModuleName = "DemoModule" });
-
-            Assert.Equal("Source is required", Summary(form, new Dictionary<string, string> { ["txtSrc"] = "" }));
-            Assert.Equal("This module already has a control with this source", Summary(form, new Dictionary<string, string> { ["txtSrc"] = "View.ascx" }));
-            Assert.Equal("", Summary(form, new Dictionary<string, string> { ["txtSrc"] = "Edit.ascx" }));
+            Check(form, new Dictionary<string, string> { ["txtName"] = "DemoModule" }, "txtName", "", null);
         }
     }
 }

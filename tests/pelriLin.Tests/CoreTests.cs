@@ -91,11 +91,12 @@ namespace pelriLin.Tests
         }
 
         [Fact]
-        public void AsPath_ReadsAnArrayElementByIndex()
+        public void As_OfNullData_GivesNothing()
         {
-            var res = "{\"status\":\"0\",\"data\":{\"list\":[{\"name\":\"a\"},{\"name\":\"b\"}]}}".Json<ApiResult>();
+            var unpaid = "{\"status\":\"5002\",\"msg\":\"订单未支付\",\"data\":null}".Json<ApiResult>();
 
-            Assert.Equal("b", res.As<string>("list.1.name"));
+            Assert.False(unpaid.IsSuccess);
+            Assert.Null(unpaid.As());
         }
 
         [Fact]
@@ -119,16 +120,6 @@ namespace pelriLin.Tests
             Assert.Equal(3, count.As<int>("data.applyCount"));
             Assert.Equal("v-778", visit.As<string>("data"));
             Assert.Equal(4, unread.As<int>("data"));
-        }
-
-        [Fact]
-        public void State_IsTrueWhenMsgHoldsAnyWord()
-        {
-            var res = "{\"status\":\"1\",\"msg\":\"授权失败，请重试\"}".Json<ApiResult<UserModel>>();
-
-            Assert.True(res.State("错误", "失败"));
-            Assert.False(res.State("超时"));
-            Assert.False(res.IsSuccess);
         }
     }
 

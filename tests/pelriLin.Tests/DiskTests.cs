@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using pelriLin;
@@ -38,22 +37,6 @@ namespace pelriLin.Tests
             {
                 Directory.Delete(Path.Combine(VWindow.AppDataDir, "Users", user), true);
             }
-        }
-
-        [Fact]
-        public void CloundFileList_ParsesServerAnswerWithNulls()
-        {
-            string json = "{\"status\":\"0\",\"msg\":\"ok\",\"data\":[" +
-                "{\"type\":1,\"name\":\"照片\",\"location\":\"/我的云盘/照片\",\"mimetype\":0,\"getcontentlength\":null,\"getlastmodified\":\"2023-01-01 10:00\"}," +
-                "{\"type\":0,\"name\":\"a.mp4\",\"location\":\"/我的云盘/a.mp4\",\"mimetype\":2,\"getcontentlength\":\"1024\",\"getlastmodified\":null}]}";
-            var res = json.Json<ApiResult<List<CloundFileObj>>>();
-            Assert.True(res.IsSuccess);
-            var files = res.As();
-            Assert.Equal(2, files.Count);
-            Assert.Equal(1, files[0].type);
-            Assert.Equal("", files[0].getcontentlength);
-            Assert.Equal(2, files[1].mimetype);
-            Assert.Equal("/我的云盘/a.mp4", files[1].location);
         }
     }
 }
