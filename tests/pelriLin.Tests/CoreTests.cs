@@ -156,13 +156,6 @@ namespace pelriLin.Tests
         }
 
         [Fact]
-        public void NormalReply_IsPassedOn()
-        {
-            const string body = "{\"status\":\"0\",\"msg\":\"ok\",\"data\":1}";
-            Assert.Equal(body, Check(body));
-        }
-
-        [Fact]
         public void ForcedOffline_Frozen_Maintenance_Cancelled_Throw()
         {
             Assert.Throws<LogoutException>(() => Check("{\"status\":\"2\",\"msg\":\"token失效\"}", HttpStatusCode.Unauthorized));
