@@ -5,7 +5,7 @@ using Xunit;
 
 namespace pelriLin.Tests
 {
-    public class NoticeTests
+    public class AuthorizationHeaderTests
     {
         /// <summary>
         /// Before login (forgotten password) the request headers go onto an HttpClient as Http adds them, and the main
