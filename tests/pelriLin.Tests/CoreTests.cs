@@ -11,28 +11,28 @@ using pelriLin;
 using pelriLin.Common;
 using pelriLin.Models;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 // Tests share static state (NativeConfig, the SQLite file, the app data folder): run them one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
-
-namespace System.Runtime.CompilerServices
-{
-    [AttributeUsage(AttributeTargets.Method)]
-    internal sealed class ModuleInitializerAttribute : Attribute { }
-}
+[assembly: TestFramework("pelriLin.Tests.WpfAttributeStandIn", "pelriLin.Tests")]
 
 namespace pelriLin.Tests
 {
     /// <summary>
     /// VWindow.AppDataDir (NativeConfig, VLoggin, the transfer list) comes from VWindow.AppGuid, which reads the client's
     /// [assembly: Guid]. Mono resolves every assembly attribute for that, and the client's [assembly: ThemeInfo] lives in
-    /// PresentationFramework, which Mono lacks; Mono also remembers a failed load for good. So before any test runs,
-    /// hand Mono an in-memory PresentationFramework holding only that attribute type.
+    /// PresentationFramework, which Mono lacks; Mono also remembers a failed load for good, even one made before this
+    /// handler is in place (Mono loads client types while it prepares IMTests' constructor, before a module initializer
+    /// would run). xunit creates this test framework before it touches any test class, so the handler is there first:
+    /// it hands Mono an in-memory PresentationFramework holding only that attribute type.
     /// </summary>
-    internal static class WpfAttributeStandIn
+    public class WpfAttributeStandIn : XunitTestFramework
     {
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void Register()
+        public WpfAttributeStandIn(IMessageSink messageSink) : base(messageSink) { }
+
+        static WpfAttributeStandIn()
         {
             // Keep the app data folder out of the real profile: under Mono it follows XDG_DATA_HOME.
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "pelriLin-tests-" + Guid.NewGuid().ToString("N")));
