@@ -3,8 +3,8 @@
  * at the current user's file. Each query helper then opens its own connection, runs one
  * command and closes it. CreateTable uses IsTableExists, IsFieldExists and AddTableField to create
  * a table or add missing nvarchar(500) columns. ExecuteEntity loads an existing row by key through
- * ExecuteReader, merges it with the given object and writes it back with a positional replace
- * into.
+ * ExecuteReader, merges it with the given object and writes it back with a replace into that
+ * names its columns.
  */
 using System;
 using System.Collections.Generic;
@@ -72,9 +72,9 @@ namespace pelriLin.Common
                 str = "";
                 foreach (var item in type.GetProperties())
                 {
-                    // Here the key is marked by PrimaryKeyAttribute on a property, and its Name is
-                    // not read.
-                    if (item.GetCustomAttribute<PrimaryKeyAttribute>() != null)
+                    // The key is a property marked by PrimaryKeyAttribute, or the property named by
+                    // a class-level PrimaryKeyAttribute.
+                    if (item.GetCustomAttribute<PrimaryKeyAttribute>() != null || item.Name == type.GetCustomAttribute<PrimaryKeyAttribute>()?.Name)
                     {
                         str += "," + item.Name + " " + typeStr + " PRIMARY KEY";
                     }
@@ -162,6 +162,7 @@ namespace pelriLin.Common
                     var reader = await command.ExecuteReaderAsync(CommandBehavior.CloseConnection);
                     if (!reader.HasRows)
                     {
+                        reader.Close();
                         return new List<T>();
                     }
                     var obj = reader.ToEntityList<T>();
@@ -190,6 +191,7 @@ namespace pelriLin.Common
                     var reader = await command.ExecuteReaderAsync(CommandBehavior.CloseConnection);
                     if (!reader.HasRows)
                     {
+                        reader.Close();
                         return default(T);
                     }
                     var obj = reader.ToEntityList<T>();
@@ -255,7 +257,7 @@ namespace pelriLin.Common
                 }
                 finally
                 {
-                    trans.Connection.Close();
+                    Connection.Close();
                 }
             }
         }
@@ -292,26 +294,27 @@ namespace pelriLin.Common
             }
             //创建插入Sql
             var str = "";
-            // Values follow GetProperties order with no column list, so they match only while the
-            // table's columns are in that order. Every value is quoted text and null becomes
+            var cols = "";
+            // Values follow GetProperties order with a matching column list, so the table's column
+            // order does not matter. Every value is quoted text and null becomes
             // empty, e.g. a null Name then Age 3 give ,'','3'.
             foreach (var item in type.GetProperties())
             {
                 var val = item.GetValue(itemSrc);
+                cols += "," + item.Name;
                 str += ",'" + (val == null ? "" : val.ToString().Replace("'", "''")) + "'";
             }
 
             // replace into deletes a row with the same key before inserting, so this updates only
             // when the key column is PRIMARY KEY.
-            return await ExecuteNonQuery("replace into " + tname + " values(" + (str.Substring(1)) + ")");
+            return await ExecuteNonQuery("replace into " + tname + "(" + (cols.Substring(1)) + ") values(" + (str.Substring(1)) + ")");
         }
 
 
         public static async ValueTask<int> IsFieldExists(string tableName, string fieldName)
         {
-            // Gives 1 when the stored CREATE text of tableName contains fieldName anywhere, else
-            // 0; it is a text match, not a column lookup.
-            string sql = "select count(name) from sqlite_master where name = '" + tableName + "' and sql like '%" + fieldName + "%'";
+            // Gives 1 when tableName has a column named fieldName, compared without case, else 0.
+            string sql = "select count(name) from pragma_table_info('" + tableName + "') where name = '" + fieldName + "' COLLATE NOCASE";
             return await ExecuteScalar<Int32>(sql);
         }
 
