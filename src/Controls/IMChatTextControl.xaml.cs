@@ -415,8 +415,8 @@ namespace pelriLin.Controls
 
                                         otpho.Width = 150;
                                         otpho.Height = ImgWendangSource.Height / (ImgWendangSource.Width / 150);
-                                        otbg.Height = sepho.Height;
-                                        Otherphoto.Height = sepho.Height;
+                                        otbg.Height = otpho.Height;
+                                        Otherphoto.Height = otpho.Height;
                                     }
                                 }
                                 else
@@ -668,6 +668,8 @@ namespace pelriLin.Controls
                                     if (ImgWendangSource.Height > ImgWendangSource.Width)
                                     {
                                         otgif.Height = 150;
+                                        otgifbg.Height = 150;
+                                        OtherGif.Height = 150;
                                         otgif.Width = ImgWendangSource.Width / (ImgWendangSource.Height / 150);
                                     }
                                     else
