@@ -100,6 +100,8 @@ namespace pelriLin.Controls
         private void Bind()
         {
             IsBind = true;
+            timer?.StopX();
+            xRdos.Children.Clear();
             this.DataContext = BindSource_;
             int inx = 0;
             foreach (var item in BindSource_)
@@ -168,7 +170,7 @@ namespace pelriLin.Controls
             set 
             {
                 BindSource_ = value;
-                if (value == null)
+                if (value == null || !value.Any())
                 {
                     timer?.StopX();
                     ((Border)xImage1.Children[0]).Background = this.ResourceValue<ImageBrush>("bannerImage");
