@@ -38,7 +38,7 @@ namespace pelriLin.Controls
             set
             {
                 int num;
-                int.TryParse(value.Trim(new char[] { '台' }), out num);
+                int.TryParse((value ?? string.Empty).Trim(new char[] { '台' }), out num);
                 if (!string.IsNullOrWhiteSpace(value) && num > 1)
                 {
                     spQuantity.Visibility = Visibility.Visible;
@@ -53,7 +53,7 @@ namespace pelriLin.Controls
             set
             {
                 int num;
-                int.TryParse(this.Quantity.Trim(new char[] { '台' }), out num);
+                int.TryParse((this.Quantity ?? string.Empty).Trim(new char[] { '台' }), out num);
                 if (!string.IsNullOrWhiteSpace(value) && num > 1)
                 {
                     spsingleTotalAmount.Visibility = Visibility.Visible;
@@ -68,7 +68,7 @@ namespace pelriLin.Controls
             set
             {
                 int num;
-                int.TryParse(this.Quantity.Trim(new char[] { '台' }), out num);
+                int.TryParse((this.Quantity ?? string.Empty).Trim(new char[] { '台' }), out num);
                 if (!string.IsNullOrWhiteSpace(value) && num > 1)
                 {
                     sptotalAmount.Visibility = Visibility.Visible;
@@ -83,7 +83,7 @@ namespace pelriLin.Controls
             set
             {
                 int num;
-                int.TryParse(this.Quantity.Trim(new char[] { '台' }), out num);
+                int.TryParse((this.Quantity ?? string.Empty).Trim(new char[] { '台' }), out num);
                 if (!string.IsNullOrWhiteSpace(value) && num > 1)
                 {
                     sptotalAmount.Visibility = Visibility.Visible;
