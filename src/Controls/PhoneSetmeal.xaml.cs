@@ -30,7 +30,7 @@ namespace pelriLin.Controls
         public static readonly DependencyProperty CheckInfoColor3Property = DependencyProperty.Register("CheckInfoColor3", typeof(Brush), typeof(PhoneSetmeal), new PropertyMetadata(new SolidColorBrush(System.Windows.Media.Color.FromRgb(153, 153, 153))));
 
         public static readonly DependencyProperty CheckInfoColor4Property = DependencyProperty.Register("CheckInfoColor4", typeof(Brush), typeof(PhoneSetmeal), new PropertyMetadata(new SolidColorBrush(System.Windows.Media.Color.FromRgb(102, 102, 102))));
-        System.Windows.Media.LinearGradientBrush brt = new LinearGradientBrush() { StartPoint = new Point(0.5, 1), EndPoint = new Point(0.5, 1), GradientStops = new GradientStopCollection() };
+        System.Windows.Media.LinearGradientBrush brt = new LinearGradientBrush() { StartPoint = new Point(0.5, 0), EndPoint = new Point(0.5, 1), GradientStops = new GradientStopCollection() };
         public PhoneSetmeal()
         {
             InitializeComponent();
