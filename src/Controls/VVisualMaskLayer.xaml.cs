@@ -20,9 +20,9 @@ namespace pelriLin.Controls
 
         public void Clear()
         {
-            if (VisualContent.Children.Count == 0) return;
+            if (VisualContent == null || VisualContent.Children.Count == 0) return;
 
-            if (VisualContent.GetType().BaseType == typeof(Frame))
+            if (VisualContent.Children[0] is Frame)
             {
                 (VisualContent.Children[0] as Frame).Content = null;
             }
@@ -42,7 +42,7 @@ namespace pelriLin.Controls
         {
             get
             {
-                return 1;
+                return VisualCollection.Count;
             }
         }
 
