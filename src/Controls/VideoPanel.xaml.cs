@@ -82,6 +82,8 @@ namespace pelriLin.Controls
 
         private bool isConnection;
 
+        private readonly object reconnectLock = new object();
+
         [DllImport("VideoDll.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
         private static extern int Init(string sn, int protoType, int width, int height, RenderEventHandler renderCallBack, FailEventHandler failEventHandler, ScreenEventHandler screenBack);
 
@@ -173,6 +175,7 @@ namespace pelriLin.Controls
 
         private void pingTimerStart()
         {
+            pingTimer.Tick -= pingTimer_Tick;
             pingTimer.Tick += pingTimer_Tick;
             pingTimer.Interval = new TimeSpan(0, 0, 10);
             pingTimer.Start();
@@ -463,9 +466,13 @@ namespace pelriLin.Controls
         /// </summary>
         public  async void TriggerReconnect()
         {
-            if (isConnection)
+            lock (reconnectLock)
             {
-                return;
+                if (isConnection)
+                {
+                    return;
+                }
+                isConnection = true;
             }
             try
             {
@@ -490,7 +497,7 @@ namespace pelriLin.Controls
                 CloseMobile();
                 reconnectCount = 0;
                 isConnection = true;
-                while (isConnection)
+                while (isConnection && !isStopRender)
                 {
                     Console.WriteLine(string.Format("第{0}次重连 Begin", ++reconnectCount));
                     System.Threading.Thread.Sleep(1000);
@@ -500,6 +507,7 @@ namespace pelriLin.Controls
                         isConnection = false;
                     }
                 }
+                isConnection = false;
             }));
             task.Start();
         }
@@ -536,12 +544,12 @@ namespace pelriLin.Controls
                 {
                     return;
                 }
-                if (showRect.Width == 0)
+                d3dImage.Lock();
+                d3dImage.SetBackBuffer(D3DResourceType.IDirect3DSurface9, surface, RenderingTier == 0);
+                if (showRect.Width != d3dImage.PixelWidth || showRect.Height != d3dImage.PixelHeight)
                 {
                     showRect = new Int32Rect(0, 0, d3dImage.PixelWidth, d3dImage.PixelHeight);
                 }
-                d3dImage.Lock();
-                d3dImage.SetBackBuffer(D3DResourceType.IDirect3DSurface9, surface, RenderingTier == 0);
                 d3dImage.AddDirtyRect(showRect);
                 d3dImage.Unlock();
             }));
