@@ -70,9 +70,7 @@ namespace pelriLin
             handle.ClientCertificateOptions = ClientCertificateOption.Manual;
             X509Certificate2 certificats = new X509Certificate2(new X509Certificate(CommonEx.AsBytes(Application.GetResourceStream(CommonEx.GetResource($"/Resource/Certificates/{VConst.Certification}")).Stream)));
             handle.ClientCertificates.Add(certificats);
-            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 |
-                System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 |
-                System.Net.SecurityProtocolType.Tls12;
+            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
             handle.UseProxy = false;
             return handle;
         }
@@ -83,9 +81,7 @@ namespace pelriLin
             handle.ClientCertificateOptions = ClientCertificateOption.Manual;
             X509Certificate2 certificats = new X509Certificate2(new X509Certificate(CommonEx.AsBytes(Application.GetResourceStream(CommonEx.GetResource($"/Resource/Certificates/{VConst.FileServerCertification}")).Stream)));
             handle.ClientCertificates.Add(certificats);
-            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3 |
-                System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 |
-                System.Net.SecurityProtocolType.Tls12;
+            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
             handle.UseProxy = false;
             return handle;
         }
@@ -280,7 +276,7 @@ namespace pelriLin
             try
             {
                 
-                var progressHandler = new ProgressMessageHandler(new HttpClientHandler());
+                var progressHandler = new ProgressMessageHandler();
                 var process = System.Diagnostics.Process.GetCurrentProcess();
                 progressHandler.HttpSendProgress += (_, e) =>
                 {
@@ -549,7 +545,7 @@ namespace pelriLin
                     }
                     using (var httpContent = new StreamContent(fileStream))
                     {
-                        return await IsDisconnect( await client.PutAsync(url, httpContent));
+                        return await IsDisconnect( await client.PostAsync(url, httpContent));
                     }
                 }
             }
@@ -690,6 +686,7 @@ namespace pelriLin
                             client.DefaultRequestHeaders.Add(item.Key, item.Value);
                         }
                     }
+                    postData = postData ?? "";
                     using (HttpContent httpContent = new StringContent(postData, Encoding.UTF8))
                     {
                         if (contentType != null) httpContent.Headers.ContentType = new MediaTypeHeaderValue(contentType);
@@ -786,10 +783,12 @@ namespace pelriLin
                 request.Headers.Add(item.Key, item.Value);
             }
 
-            HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-            StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("utf-8"));
-            string restlut = reader.ReadToEnd();
-            return restlut;
+            using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
+            using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("utf-8")))
+            {
+                string restlut = reader.ReadToEnd();
+                return restlut;
+            }
         }
         public static bool CustomHttpDownLoad(string url, Dictionary<string, string> headDict, string downLoadPath)
         {
@@ -808,17 +807,19 @@ namespace pelriLin
                 request.Headers.Add("versionCode", "0");
                 int l;
                 byte[] buff = new byte[1024];
-                FileStream fs = new FileStream(downLoadPath, FileMode.Create);
-                HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-                Stream bs = response.GetResponseStream();
-                l = bs.Read(buff, 0, buff.Length);
-                while (l > 0)
+                using (FileStream fs = new FileStream(downLoadPath, FileMode.Create))
+                using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
+                using (Stream bs = response.GetResponseStream())
                 {
-                    fs.Write(buff, 0, l);
                     l = bs.Read(buff, 0, buff.Length);
+                    while (l > 0)
+                    {
+                        fs.Write(buff, 0, l);
+                        l = bs.Read(buff, 0, buff.Length);
+                    }
+                    fs.Close();
+                    bs.Close();
                 }
-                fs.Close();
-                bs.Close();
                 return true;
             }
             catch (Exception ex)
@@ -842,6 +843,7 @@ namespace pelriLin
                         }
                     }
                     client.Timeout = new TimeSpan(0, 0, 5);
+                    postData = postData ?? "";
                     using (HttpRequestMessage rmsg = new HttpRequestMessage(HttpMethod.Delete, url))
                     using (HttpContent httpContent = new StringContent(postData, Encoding.UTF8))
                     {
@@ -914,6 +916,7 @@ namespace pelriLin
             catch (Exception ex)
             {
                 VLoggin.Log(ex);
+                throw;
             }
         }
         public static async ValueTask<(Stream value, System.Net.Http.Headers.ContentRangeHeaderValue contentRange)?> DownloadStreamRange(string url, long from, long to, Dictionary<string, string> headers = null, TimeSpan? timeOut = null)
@@ -985,8 +988,12 @@ namespace pelriLin
                             client.DefaultRequestHeaders.Add(item.Key, item.Value);
                         }
                     }
-                    var response = await client.GetAsync(url);
-                    return await response.Content.ReadAsByteArrayAsync();
+                    using (HttpContent httpContent = new StringContent(postData, Encoding.UTF8))
+                    {
+                        if (contentType != null) httpContent.Headers.ContentType = new MediaTypeHeaderValue(contentType);
+                        var response = await client.PostAsync(url, httpContent);
+                        return await response.Content.ReadAsByteArrayAsync();
+                    }
                 }
             }
             catch (Exception ex)
