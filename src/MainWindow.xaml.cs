@@ -53,7 +53,7 @@ namespace pelriLin
             this.Loaded += MainWindow_Loaded;
 
             Closing += (s, a) => {
-                if (this.IsActive && VDialogBox.Show(this, "确定退出双子星云手机系统?", "系统提示", MessageBoxButton.OKCancel))
+                if (this.IsVisible && VDialogBox.Show(this, "确定退出双子星云手机系统?", "系统提示", MessageBoxButton.OKCancel))
                     Shutdown(true);
                 else
                     a.Cancel = true;
@@ -731,8 +731,9 @@ namespace pelriLin
                 xMainFrame.Navigate(new Uri(UI.GetUrl(b), UriKind.Relative));
 
             }
-            catch
+            catch (Exception ex)
             {
+                VLoggin.Log(ex);
                 return;
             }
             finally
@@ -796,7 +797,7 @@ namespace pelriLin
             ApiResult res = (await Http.GetAsync(ApiUri.WebHelp, "application/json", null)).Json<ApiResult>();
             if (res.IsSuccess)
             {
-                string url = Path.Combine(res.As(), "help");
+                string url = res.As().ToString().TrimEnd('/') + "/help";
 
                 Process.Start(url.Contains("http://") || url.Contains("https://") ? url : "http://" + url);
             }
