@@ -189,7 +189,7 @@ namespace pelriLin
         {
             if (Native.Users != null && Native.Users.Count > 0)
             {
-                Native.Users.Remove(Get(item.username));
+                return Native.Users.Remove(Get(item.username2));
             }
             return false;
         }
