@@ -36,6 +36,7 @@ namespace pelriLin.Pages.CloudDisk
         /// 用户订单查询计时器
         /// </summary>
         private DispatcherTimer timer;
+        private bool isCheckingPay;
 
         [DllImport("gdi32", EntryPoint = "DeleteObject")]
         private static extern int DeleteObject(IntPtr o);
@@ -422,6 +423,7 @@ mealId = curRdo.Uid.ToInt32();
             // tiles have already handled the wheel event.
             await Http.GetAsync(string.Format("{0}?type={1}", ApiUri.PayPageReport, 41), "application/json", VContext.AuthorizationHeader);
             VContext.DataReporting.Report(new VDataReportArgs<string, long, VDRVisitType>(VContext.User.username, CommonEx.MillisecondTimestampUTC1970, VDRVisitType._20), null, true);
+            this.sc.RemoveHandler(MouseWheelEvent, new MouseWheelEventHandler(this.WrapPanel_MouseWheel));
             this.sc.AddHandler(MouseWheelEvent, new MouseWheelEventHandler(this.WrapPanel_MouseWheel), true);
             // Not awaited, because LoadDiskSetmeal is async void. Page_Loaded returns while
             // coupons and plans are still loading.
@@ -571,6 +573,7 @@ mealId = curRdo.Uid.ToInt32();
                     }
                     if (bytes == null)
                     {
+                        this.codeImgGif.Visibility = Visibility.Hidden;
                         this.spSetDiskMealList.IsEnabled = true;
                         VToastBox.Show(this, Msg.msg, 60, 170, 2000);
                         return;
@@ -586,6 +589,9 @@ mealId = curRdo.Uid.ToInt32();
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
+                this.codeImgGif.Visibility = Visibility.Hidden;
+                if (this.rbtnDiskWeChat.IsChecked == true)
+                    VToastBox.Show(this, ex.Message, 60, 170, 2000);
             }
             this.spSetDiskMealList.IsEnabled = true;
         }
@@ -622,7 +628,9 @@ mealId = curRdo.Uid.ToInt32();
         /// <param name="e"></param>
         private void xbtn_Click(object sender, RoutedEventArgs e)
         {
-            // Needs OrderObj to be set; it reopens the Alipay page for the current order.
+            // Does nothing once OrderObj is cleared; otherwise it reopens the Alipay page for the
+            // current order.
+            if (OrderObj == null) return;
             WindowsShell.Start(ApiUri.CPhoneAliPay + "?myOrderNum=" + OrderObj.myOrderNum);
         }
         /// <summary>
@@ -717,6 +725,9 @@ mealId = curRdo.Uid.ToInt32();
         /// <returns></returns>
         private async void OrderResult()
         {
+            if (isCheckingPay)
+                return;
+            isCheckingPay = true;
             try
             {
                 //判断当前是否存在订单，页面卸载时OrderObj被清空，不再执行支付结果回调
@@ -746,6 +757,10 @@ mealId = curRdo.Uid.ToInt32();
             catch (Exception ex)
             {
                 OrderObj = null; throw ex;
+            }
+            finally
+            {
+                isCheckingPay = false;
             }
         }
         #endregion
