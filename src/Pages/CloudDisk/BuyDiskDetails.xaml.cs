@@ -52,6 +52,7 @@ namespace pelriLin.Pages.CloudDisk
         /// stops it.
         /// </summary>
         System.Windows.Threading.DispatcherTimer timer = null;
+        private bool isCheckingPay;
         #endregion
 
         public BuyDiskDetails()
@@ -191,6 +192,7 @@ namespace pelriLin.Pages.CloudDisk
                     // shown in the toast.
                     if (bytes == null)
                     {
+                        codeImgGif.Visibility = Visibility.Hidden;
                         VToastBox.Show(this, Msg.msg, 60, 170);
                         return;
                     }
@@ -206,6 +208,9 @@ namespace pelriLin.Pages.CloudDisk
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
+                codeImgGif.Visibility = Visibility.Hidden;
+                if (rbtnDiskWeChat.IsChecked.Value)
+                    VToastBox.Show(this, ex.Message, 60, 170);
                 return;
             }
         }
@@ -372,6 +377,9 @@ namespace pelriLin.Pages.CloudDisk
         /// </summary>
         private async void GetCheckPayResult()
         {
+            if (isCheckingPay)
+                return;
+            isCheckingPay = true;
             try
             {
                 // OrderObj is set to null after an error, so later ticks return here without
@@ -414,6 +422,10 @@ namespace pelriLin.Pages.CloudDisk
             {
                 OrderObj = null;
                 throw ex;
+            }
+            finally
+            {
+                isCheckingPay = false;
             }
         }
     }
