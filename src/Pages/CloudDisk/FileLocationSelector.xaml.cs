@@ -22,6 +22,7 @@ namespace pelriLin.Pages.CloudDisk
     {
         ObservableCollection<CloundFileObj> FakeSource = new ObservableCollection<CloundFileObj>();
         ConcurrentStack<(string, string)> Hrefs = new ConcurrentStack<(string, string)>();
+        private int loadVersion;
         public FileLocationSelector()
         {
             InitializeComponent();
@@ -52,8 +53,11 @@ namespace pelriLin.Pages.CloudDisk
         }
         private async void LoadData(string location = "")
         {
+            var version = ++loadVersion;
             FakeSource.Clear();
-            var result = (await Http.GetAsync(ApiUri.GetCloundList + "?location=" + location + "&mediatypes=0", "application/json", VContext.CloundAuthorizationHeader)).Json<ApiResult<List<CloundFileObj>>>();
+            var result = (await Http.GetAsync(ApiUri.GetCloundList + "?location=" + Uri.EscapeDataString(location) + "&mediatypes=0", "application/json", VContext.CloundAuthorizationHeader)).Json<ApiResult<List<CloundFileObj>>>();
+            if (version != loadVersion)
+                return;
             if (!result.IsSuccess)
             {
                 VToastBox.Show(this, result.msg);
@@ -71,7 +75,7 @@ namespace pelriLin.Pages.CloudDisk
                         file.father_href = "/";
                     }
                     if (file.name.Length > 40)
-                        file.name2 = System.IO.Path.GetFileNameWithoutExtension(file.name).Substring(0, 40) + "..." + System.IO.Path.GetExtension(file.name);
+                        file.name2 = System.IO.Path.GetFileNameWithoutExtension(file.name).Substring(0, Math.Min(40, System.IO.Path.GetFileNameWithoutExtension(file.name).Length)) + "..." + System.IO.Path.GetExtension(file.name);
                     else
                         file.name2 = file.name;
                     file.icon = "../../Images/CloudDisk/传输列表/wenjianjia_icon.png";
@@ -202,6 +206,8 @@ namespace pelriLin.Pages.CloudDisk
         }
         private void Close_Click(object sender, RoutedEventArgs e)
         {
+            PathSelector = "";
+            NameSelector = "";
             this.Close();
         }
     }
