@@ -222,7 +222,7 @@ namespace pelriLin.Pages.CloudDisk
             {
                 Owner = VWindow.MainWindow,
                 DocumentMentList = list,
-                delOption = list[0].type == 1 ? 
+                delOption = list.Any(x => x.m_isSelected && x.type == 1) ? 
                 DeleteFileWindow.DeleteOption.FolderAndFile :
                 DeleteFileWindow.DeleteOption.File
             };
@@ -391,35 +391,45 @@ namespace pelriLin.Pages.CloudDisk
         {
             Task task = new Task(() =>
             {
-                bool isSuccess = false;
-                string tempPath = "temp";
-                string fullPath = string.Format("{0}\\{1}\\{2}", Directory.GetCurrentDirectory(), tempPath, fileName);
-                if (!Directory.Exists(tempPath))
+                try
                 {
-                    Directory.CreateDirectory(tempPath);
+                    bool isSuccess = false;
+                    string tempPath = "temp\\" + string.Join("_", path.Split(Path.GetInvalidFileNameChars()));
+                    string fullPath = string.Format("{0}\\{1}\\{2}", Directory.GetCurrentDirectory(), tempPath, fileName);
+                    if (!Directory.Exists(tempPath))
+                    {
+                        Directory.CreateDirectory(tempPath);
+                    }
+                    Dispatcher.Invoke(() => {
+                        VLoding.Loading(true);
+                    });
+                    if (!File.Exists(fullPath))
+                    {
+                        isSuccess = CloudPhoneBLL.DownLoadClondFile(path, fileName, fullPath);
+                    }
+                    else
+                    {
+                        isSuccess = true;
+                    }
+                    Dispatcher.Invoke(() => {
+                        VLoding.Loading(false);
+                    });
+                    if (isSuccess)
+                    {
+                        Process.Start(fullPath);
+                    }
+                    else
+                    {
+                        Dispatcher.Invoke(() => {
+                            VToastBox.Show("文件下载失败");
+                        });
+                    }
                 }
-                Dispatcher.Invoke(() => {
-                    VLoding.Loading(true);
-                });
-                if (!File.Exists(fullPath))
-                {
-                    isSuccess = CloudPhoneBLL.DownLoadClondFile(path, fileName, fullPath);
-                }
-                else
-                {
-                    isSuccess = true;
-                }
-                Dispatcher.Invoke(() => {
-                    VLoding.Loading(false);
-                });
-                if (isSuccess)
-                {
-                    Process.Start(fullPath);
-                }
-                else
+                catch (Exception)
                 {
                     Dispatcher.Invoke(() => {
-                        VToastBox.Show("文件下载失败");
+                        VLoding.Loading(false);
+                        VToastBox.Show("文件预览异常");
                     });
                 }
             });
