@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using pelriLin.Common;
@@ -15,6 +16,7 @@ namespace pelriLin.Pages.CloudDisk
     {
         public OrderObj orderObj { get; set; }
         System.Timers.Timer DiskPaycheckTimer = new System.Timers.Timer();
+        private int isCheckingPayResult;
         public RenewDiskPayResult()
         {
             InitializeComponent();
@@ -31,19 +33,30 @@ namespace pelriLin.Pages.CloudDisk
 
         private async void CheckTimer_Elapsed1(object sender, System.Timers.ElapsedEventArgs e)
         {
-            PayResult payResult = null;
-            if (orderObj != null)
+            if (!((System.Timers.Timer)sender).Enabled || Interlocked.Exchange(ref isCheckingPayResult, 1) == 1)
             {
-                payResult = await CloudPhoneBLL.GetOrderResultAsync(orderObj.myOrderNum);
-                if (payResult != null)
+                return;
+            }
+            try
+            {
+                PayResult payResult = null;
+                if (orderObj != null)
                 {
-
-                    this.Dispatcher.Invoke(new Action(() =>
+                    payResult = await CloudPhoneBLL.GetOrderResultAsync(orderObj.myOrderNum);
+                    if (payResult != null && ((System.Timers.Timer)sender).Enabled)
                     {
-                        ShowDiskPayResult(payResult);
-                        DiskPaycheckTimer.Stop();
-                    }));
+
+                        this.Dispatcher.Invoke(new Action(() =>
+                        {
+                            ShowDiskPayResult(payResult);
+                            DiskPaycheckTimer.Stop();
+                        }));
+                    }
                 }
+            }
+            finally
+            {
+                Interlocked.Exchange(ref isCheckingPayResult, 0);
             }
         }
 
