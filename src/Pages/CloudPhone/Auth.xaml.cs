@@ -58,9 +58,10 @@ namespace pelriLin.Pages.CloudPhone
                     g3.Visibility = Visibility.Collapsed;
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                VLoding.Loading(false);
+                VToastBox.ShowWarning(ex.Message);
             }
             CheckFormat();
         }
