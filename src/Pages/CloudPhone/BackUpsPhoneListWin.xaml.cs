@@ -23,6 +23,7 @@ namespace pelriLin.Pages.CloudPhone
             if (!result.IsSuccess)
             {
                 VToastBox.Show(result.msg, 60, 170, 2000);
+                return;
             }
 
             var lists = result.As().diskInfo;
