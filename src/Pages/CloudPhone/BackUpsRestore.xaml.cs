@@ -34,6 +34,7 @@ namespace pelriLin.Pages.CloudPhone
             if (getBackUpObjs != null && backUpsItem != null)
             {
                 lbPhoneName.Content = backUpsItem.PhoneName + "的数据备份记录";
+                backUpsItems.Clear();
                 foreach (GetBackUpObj item in getBackUpObjs)
                 {
                     BackUpsItem backUpsItem1 = new BackUpsItem()
