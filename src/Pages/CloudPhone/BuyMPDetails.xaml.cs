@@ -37,6 +37,7 @@ namespace pelriLin.Pages.CloudPhone
         public string phoneType;
         public bool flag = false;
         bool BackFlag = true;
+        int checkVersion = 0;
         int dianjicishu = 0;
         internal int PhoneQuantity;
 
@@ -351,6 +352,8 @@ namespace pelriLin.Pages.CloudPhone
         }
         private void xbtn_Click(object sender, RoutedEventArgs e)
         {
+            if (OrderObj == null)
+                return;
             WindowsShell.Start(ApiUri.CPhoneAliPay + "?myOrderNum=" + OrderObj.myOrderNum);
         }
 
@@ -372,11 +375,12 @@ namespace pelriLin.Pages.CloudPhone
 
         private void CheckPayResult(string myOrderNum)
         {
+            int version = System.Threading.Interlocked.Increment(ref checkVersion);
             System.Threading.ThreadPool.QueueUserWorkItem(async (s) =>
             {
                 try
                 {
-                    while (BackFlag)
+                    while (BackFlag && version == System.Threading.Volatile.Read(ref checkVersion))
                     {
                         ApiResult<PayResult> p = await VLogic.GetOrderResult(myOrderNum);
                         if (p.status == "5002")
@@ -393,6 +397,7 @@ namespace pelriLin.Pages.CloudPhone
                                 });
                                 break;
                             }
+                            await Task.Delay(1000);
                         }
                     }
                 }
@@ -402,6 +407,10 @@ namespace pelriLin.Pages.CloudPhone
                     {
                         ((App)Application.Current).OFFLineException(err);
                     });//踢下线
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex);
                 }
             });
         }
