@@ -30,6 +30,8 @@ namespace pelriLin.Pages.CloudPhone
 
         private System.Timers.Timer checkTimer;
 
+        private int isChecking = 0;
+
         #region 方法
 
         public BuyMPPayResult ()
@@ -122,6 +124,11 @@ namespace pelriLin.Pages.CloudPhone
 
             if (orderObj != null)
             {
+                if (System.Threading.Interlocked.Exchange (ref isChecking, 1) == 1)
+                {
+                    return;
+                }
+
                 PayResult result =  await CloudPhoneBLL.GetOrderResultAsync (orderObj.myOrderNum);
 
                 payResult = result;
@@ -160,6 +167,8 @@ namespace pelriLin.Pages.CloudPhone
                         checkTimer.Stop();
                     });
                 }
+
+                System.Threading.Interlocked.Exchange (ref isChecking, 0);
                 
             }
         }
