@@ -130,11 +130,11 @@ namespace pelriLin.Pages.CloudPhone
             if (payOrderListObjs != null)
             {
 
-                if (payOrderListObjs.Count > 0)
+                if (xp.IsChecked == true && payOrderListObjs.Count > 0)
                 {
                     spOrderDefault.Visibility = Visibility.Hidden;
                 }
-                if (payOrderListObjs.Count == 0)
+                if (xp.IsChecked == true && payOrderListObjs.Count == 0)
                 {
                     spOrderDefault.Visibility = Visibility.Visible;
                     lbNulldingdan.Content = "无云手机扩容订单记录";
@@ -169,6 +169,11 @@ namespace pelriLin.Pages.CloudPhone
                 StarOrderList.ItemsSource = null;
                 StarOrderList.ItemsSource = payOrderListObjs;
             }
+            else
+            {
+                VLoding.Loading(false);
+                StarOrderList.ItemsSource = null;
+            }
 
 
 
@@ -182,12 +187,12 @@ namespace pelriLin.Pages.CloudPhone
             VLoding.Loading(true);
             List<OrderObj> orderObjs = await CloudPhoneBLL.GetOrderList();
 
-            if (orderObjs != null && orderObjs.Count > 0)
+            if (ysj.IsChecked == true && orderObjs != null && orderObjs.Count > 0)
             {
                 spOrderDefault.Visibility = Visibility.Hidden;
             }
 
-            if (orderObjs == null || orderObjs.Count == 0)
+            if (ysj.IsChecked == true && (orderObjs == null || orderObjs.Count == 0))
             {
                 spOrderDefault.Visibility = Visibility.Visible;
                 lbNulldingdan.Content = "无云手机订单记录";
@@ -258,7 +263,7 @@ namespace pelriLin.Pages.CloudPhone
                     }
 
 
-                    sDescription = (temp.buyVipType == "VIP" ? "星动" : "星曜") + "云手机 " + temp.description + "套餐";
+                    sDescription += (temp.buyVipType == "VIP" ? "星动" : "星曜") + "云手机 " + temp.description + "套餐";
 
                     OrderItem oi = new OrderItem()
                     {
@@ -461,12 +466,12 @@ namespace pelriLin.Pages.CloudPhone
             orderObjs = await CloudPhoneBLL.GetDiskSpaceDetails() ?? new List<DiskSpaceObj>();
             List<DiskOrderItem> orderItems = new List<DiskOrderItem>();
             string sTypeName = "", sCouponValue = "";
-            if (orderObjs != null && orderObjs.Count > 0)
+            if (yp.IsChecked == true && orderObjs != null && orderObjs.Count > 0)
             {
                 spOrderDefault.Visibility = Visibility.Hidden;
             }
 
-            if (orderObjs == null || orderObjs.Count == 0)
+            if (yp.IsChecked == true && (orderObjs == null || orderObjs.Count == 0))
             {
                 spOrderDefault.Visibility = Visibility.Visible;
                 lbNulldingdan.Content = "无云盘订单记录";
