@@ -1,6 +1,6 @@
 /*
  * Drives the page that enlarges a cloud phone's storage. On load it fetches coupons and then the
- * user's phones, fills the phone combo and builds one radio button per size package of the first
+ * user's phones, fills the phone combo and builds one radio button per size package of the selected
  * phone; checking a package reprices it through Rdo_Checked and Rdo_Checked2. curRdo, cmbChoneList
  * and xCouponsList hold the current package, phone and coupon that every pricing and ordering step
  * reads. Choosing a payment type places an order in ZF_Checked: WeChat shows a QR image built from
@@ -62,6 +62,7 @@ namespace pelriLin.Pages.CloudPhone
         /// Single polling timer, created on first use by CheckPayResult and torn down by TimerNull.
         /// </summary>
         DispatcherTimer timer;
+        bool isCheckingPay;
         /// <summary>
         /// Order that the timer polls and that xbtn reopens in the browser; setting it empty makes
         /// each tick return early without stopping the timer.
@@ -133,6 +134,7 @@ namespace pelriLin.Pages.CloudPhone
         {
             // handledEventsToo is true, so wheel events already handled by controls inside the
             // scroll viewer still reach WrapPanel_MouseWheel.
+            xScrollViewer.RemoveHandler(MouseWheelEvent, new MouseWheelEventHandler(WrapPanel_MouseWheel));
             xScrollViewer.AddHandler(
                  MouseWheelEvent,
                   new MouseWheelEventHandler(WrapPanel_MouseWheel),
@@ -193,13 +195,18 @@ namespace pelriLin.Pages.CloudPhone
                         cmbChoneList.SelectedIndex = 0;
                     }
 
-                    // When every phone was filtered out, the list is empty but g0 stays visible
-                    // with no packages; this check keeps LoadData from indexing an empty list.
+                    // When every phone was filtered out, the list is empty and the buy-phone
+                    // view is shown instead; this check keeps LoadData from indexing an empty list.
                     if (ListData.Count > 0)
                     {
-                        // Packages are always built from the first phone in the list, whichever
-                        // phone the selection above points to.
-                        LoadData(ListData[0]);
+                        // Packages are built from the phone the selection above points to, or
+                        // from the first phone when nothing is selected.
+                        LoadData(cmbChoneList.SelectedItem as StarDiskRuleBuyDetails ?? ListData[0]);
+                    }
+                    else
+                    {
+                        g0.Visibility = Visibility.Collapsed;
+                        g1.Visibility = Visibility.Visible;
                     }
                 }
                 else
@@ -271,9 +278,9 @@ namespace pelriLin.Pages.CloudPhone
 
             if (curRdo != null)
             {
-                // Reprices the package already checked; the packages themselves are not rebuilt
-                // for the newly selected phone.
-                Rdo_Checked2(curRdo, null);
+                // Rebuilds the packages for the newly selected phone, which checks and prices
+                // its first package.
+                LoadData(item);
             }
         }
 
@@ -543,7 +550,7 @@ namespace pelriLin.Pages.CloudPhone
             if (!api.IsSuccess)
             {
                 // A busy-system message is shown as a warning, and any other failure as an error.
-                if (api.msg.Contains("系统繁忙"))
+                if (api.msg != null && api.msg.Contains("系统繁忙"))
                     VToastBox.Show(this, api.msg, 60, 170, 2000, VToastState.Warning);
                 else
                     VToastBox.Show(this, api.msg ?? "", 60, 170, 2000, VToastState.Error);
@@ -694,6 +701,9 @@ namespace pelriLin.Pages.CloudPhone
             if (timer == null)
                 timer = VTimer.Timer(2000, async t =>
                 {
+                    if (isCheckingPay)
+                        return;
+                    isCheckingPay = true;
                     try
                     {
                         //获取定时器检查前的订单ID,防止此时用户点击其他付款方式微信付款才检查到支付成功
@@ -740,6 +750,10 @@ namespace pelriLin.Pages.CloudPhone
                     {
                         myOrderNum = "";
                         throw ex;
+                    }
+                    finally
+                    {
+                        isCheckingPay = false;
                     }
                 });
         }
@@ -797,7 +811,7 @@ namespace pelriLin.Pages.CloudPhone
 
             if (!api.IsSuccess)
             {
-                if (api.msg.Contains("系统繁忙"))
+                if (api.msg != null && api.msg.Contains("系统繁忙"))
                     VToastBox.Show(this, api.msg, 60, 170, 2000, VToastState.Warning);
                 else
                     VToastBox.Show(this, api.msg ?? "", 60, 170, 2000, VToastState.Error);//提示前端下单失败
