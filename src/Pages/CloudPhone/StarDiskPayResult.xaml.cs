@@ -41,6 +41,9 @@ namespace pelriLin.Pages.CloudPhone
     /// </summary>
     public partial class StarDiskPayResult : Page
     {
+        private const int MaxStarPayRetries = 5;
+        private int starPayRetries;
+        private string pendingStarPayOrder;
         public StarDiskPayResult()
         {
             InitializeComponent();
@@ -98,10 +101,18 @@ namespace pelriLin.Pages.CloudPhone
             }
             catch (TaskCanceledException)
             {
-                await Task.Delay(1000);
-                CheckStarPay(myOrderNum);
-                return;
-
+                if (starPayRetries < MaxStarPayRetries)
+                {
+                    starPayRetries++;
+                    await Task.Delay(1000);
+                    if (!IsLoaded)
+                    {
+                        pendingStarPayOrder = myOrderNum;
+                        return;
+                    }
+                    CheckStarPay(myOrderNum);
+                    return;
+                }
             }
             catch (Exception ex)
             {
@@ -153,6 +164,12 @@ namespace pelriLin.Pages.CloudPhone
 
         private async void Page_Loaded(object sender, RoutedEventArgs e)
         {
+            if (pendingStarPayOrder != null)
+            {
+                var orderNum = pendingStarPayOrder;
+                pendingStarPayOrder = null;
+                CheckStarPay(orderNum);
+            }
             var slogan = await Http.GetAsync<ApiResult>(ApiUri.GetSlogan, "application/json", VContext.AuthorizationHeader);
             if (slogan.IsSuccess)
             {
