@@ -12,6 +12,7 @@ namespace pelriLin.Pages.Coupon
     /// </summary>
     public partial class DiscountCoupons : System.Windows.Controls.Page
     {
+        private int loadVersion = 0;
         public DiscountCoupons()
         {
             InitializeComponent();
@@ -66,9 +67,13 @@ namespace pelriLin.Pages.Coupon
         {
             wpNotUseList.Children.Clear();
 
+            int version = ++loadVersion;
+
             VLoding.Loading(true);
 
             var result = await CloudPhoneBLL.GetEffectiveCoupon();
+
+            if (version != loadVersion) return;
 
             VLoding.Loading(false);
 
@@ -113,9 +118,13 @@ namespace pelriLin.Pages.Coupon
         {
             wpUseList.Children.Clear();
 
+            int version = ++loadVersion;
+
             VLoding.Loading(true);
 
             var result = await CloudPhoneBLL.GetInvalidCoupon();
+
+            if (version != loadVersion) return;
 
             VLoding.Loading(false);
 
@@ -162,9 +171,13 @@ namespace pelriLin.Pages.Coupon
         {
             wpInvalidList.Children.Clear();
 
+            int version = ++loadVersion;
+
             VLoding.Loading(true);
 
             var result = await CloudPhoneBLL.GetInvalidCoupon();
+
+            if (version != loadVersion) return;
 
             VLoding.Loading(false);
 
