@@ -31,6 +31,8 @@ namespace pelriLin.Pages.Coupon
             public int overdueCount { get; set; }
         }
 
+        private int requestVersion;
+
         public Index()
         {
             InitializeComponent();
@@ -47,6 +49,8 @@ namespace pelriLin.Pages.Coupon
         {
             if (!this.IsLoaded)
                 return;
+
+            var version = ++requestVersion;
 
             wp.Children.Clear();
 
@@ -68,6 +72,9 @@ namespace pelriLin.Pages.Coupon
 
                         coupons = (await Http.GetAsync(ApiUri.getEffectiveCoupon, "application/json", VContext.AuthorizationHeader))
                             .Json<ApiResult<CouponTemplets>>().As();
+
+                        if (version != requestVersion)
+                            return;
 
                         SetVisible(coupons);
 
@@ -149,6 +156,9 @@ namespace pelriLin.Pages.Coupon
                         coupons = (await Http.GetAsync(ApiUri.getInvalidCoupon, "application/json", VContext.AuthorizationHeader))
                             .Json<ApiResult<CouponTemplets>>().As();
 
+                        if (version != requestVersion)
+                            return;
+
                         SetVisible(coupons);
 
                         if (coupons != null)
@@ -185,6 +195,9 @@ namespace pelriLin.Pages.Coupon
 
                         coupons = (await Http.GetAsync(ApiUri.getInvalidCoupon, "application/json", VContext.AuthorizationHeader))
                             .Json<ApiResult<CouponTemplets>>().As();
+
+                        if (version != requestVersion)
+                            return;
 
                         SetVisible(coupons);
 
