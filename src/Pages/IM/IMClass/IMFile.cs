@@ -38,7 +38,7 @@ namespace pelriLin.Pages.IM.IMClass
                     Directory.CreateDirectory(FILE_PATH);
                 }
                 var dir = new DirectoryInfo(FILE_PATH);
-                FileInfo[] files = dir.GetFiles(ext ?? "*");//注意file的类型是FileInfo,是定义的
+                FileInfo[] files = dir.GetFiles("*" + ext);//注意file的类型是FileInfo,是定义的
                 foreach (var file in files)
                 {
                     if (file.Name.ToString() == (name ?? ""))
@@ -88,7 +88,7 @@ namespace pelriLin.Pages.IM.IMClass
                     Directory.CreateDirectory(FILE_PATH);
                 }
                 var dir = new DirectoryInfo(FILE_PATH);
-                FileInfo[] files = dir.GetFiles(ext ?? "*");//注意file的类型是FileInfo,是定义的
+                FileInfo[] files = dir.GetFiles("*" + ext);//注意file的类型是FileInfo,是定义的
                 foreach (var file in files)
                 {
                     if (file.Name.ToString() == (name ?? ""))
@@ -136,7 +136,7 @@ namespace pelriLin.Pages.IM.IMClass
                 }
 
                 var dir = new DirectoryInfo(FILE_PATH);
-                FileInfo[] files = dir.GetFiles(ext ?? "*"); // 注意file的类型是FileInfo,是定义的
+                FileInfo[] files = dir.GetFiles("*" + ext); // 注意file的类型是FileInfo,是定义的
                 foreach (var file in files)
                 {
                     if (file.Name.ToString() == (name ?? ""))
