@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using pelriLin.Common;
 using pelriLin.tools;
@@ -13,6 +14,7 @@ namespace pelriLin.Pages.IM.IMClass
     public class IMHandler
     {
         IMDb db;
+        private readonly SemaphoreSlim friendLock = new SemaphoreSlim(1, 1);
         public event EventHandler<IMMessage> OnIMMessage;
         public event EventHandler<ApiResult<IMMessageReturnData>> OnIMMessageReturnResult;
 
@@ -136,38 +138,50 @@ namespace pelriLin.Pages.IM.IMClass
 
         public async void InsertIMFriendData(IMMessageData msgData)
         {
-            string vals = "";
-            IMFriendData fd = new IMFriendData
+            await friendLock.WaitAsync();
+            try
             {
-                friendType = msgData.friendType,
-                remarkName = msgData.remarkName,
-                createUserId = msgData.createUserId ?? 0,
-                groupId = msgData.groupId ?? 0,
-                content = msgData.content,
-                ctime = msgData.createTime,
-                headImgUrl = msgData.headImgUrl,
-                surfaceName = msgData.surfaceName,
-                Username = msgData.username,
-            };
-            fd.UnreadNumber = await db.ExecuteScalar<int>("select UnreadNumber+1 from IMFriend where username='" + msgData.username?.Replace("'", "''") + "'");
+                string vals = "";
+                IMFriendData fd = new IMFriendData
+                {
+                    friendType = msgData.friendType,
+                    remarkName = msgData.remarkName,
+                    createUserId = msgData.createUserId ?? 0,
+                    groupId = msgData.groupId ?? 0,
+                    content = msgData.content,
+                    ctime = msgData.createTime,
+                    headImgUrl = msgData.headImgUrl,
+                    surfaceName = msgData.surfaceName,
+                    Username = msgData.username,
+                };
+                fd.UnreadNumber = await db.ExecuteScalar<int>("select UnreadNumber+1 from IMFriend where username='" + msgData.username?.Replace("'", "''") + "'");
 
-            IMFriendData fdOld = await db.ExecuteReader<IMFriendData>("select * from IMFriend where username='" + msgData.username?.Replace("'", "''") + "'");
-            if (fdOld == null)
-            {
-                fd.UnreadNumber = 1;
-                fdOld = fd;
-            }
-            else
-            {
-                fdOld.ToEntityByCopy(fd);
-            }
+                IMFriendData fdOld = await db.ExecuteReader<IMFriendData>("select * from IMFriend where username='" + msgData.username?.Replace("'", "''") + "'");
+                if (fdOld == null)
+                {
+                    fd.UnreadNumber = 1;
+                    fdOld = fd;
+                }
+                else
+                {
+                    fdOld.ToEntityByCopy(fd);
+                }
 
-            foreach (System.Reflection.PropertyInfo pi in fdOld.GetType().GetProperties())
-            {
-                object obj2 = pi.GetValue(fdOld, null);
-                vals += ",'" + (obj2 == null ? "" : obj2.ToString().Replace("'", "''")) + "'";
+                foreach (System.Reflection.PropertyInfo pi in fdOld.GetType().GetProperties())
+                {
+                    object obj2 = pi.GetValue(fdOld, null);
+                    vals += ",'" + (obj2 == null ? "" : obj2.ToString().Replace("'", "''")) + "'";
+                }
+                await db.ExecuteNonQuery("replace into IMFriend values(" + vals.Substring(1) + ")");
             }
-            await db.ExecuteNonQuery("replace into IMFriend values(" + vals.Substring(1) + ")");
+            catch (Exception ex)
+            {
+                VLoggin.Log(ex);
+            }
+            finally
+            {
+                friendLock.Release();
+            }
         }
 
         public async void InsertIMFriendData(IMFriendData fd)
@@ -193,30 +207,37 @@ namespace pelriLin.Pages.IM.IMClass
 
         public async void InsertIMMessageData(IMMessageData msgData)
         {
-            if (!string.IsNullOrWhiteSpace(msgData.ctime) && msgData.ctime != "0")
+            try
             {
-                msgData.timestamp = msgData.ctime;
-            }
-            else if (!string.IsNullOrWhiteSpace(msgData.createTime))
-            {
-                msgData.timestamp = msgData.createTime;
-            }
-
-            string vals = "";
-            foreach (System.Reflection.PropertyInfo pi in msgData.GetType().GetProperties())
-            {
-                object obj2 = pi.GetValue(msgData, null);
-
-                if (pi.PropertyType == typeof(IMCustomerContent) && obj2 != null)
+                if (!string.IsNullOrWhiteSpace(msgData.ctime) && msgData.ctime != "0")
                 {
-                    vals += ",'" + obj2.Json().Replace("'", "''") + "'";
+                    msgData.timestamp = msgData.ctime;
                 }
-                else
+                else if (!string.IsNullOrWhiteSpace(msgData.createTime))
                 {
-                    vals += ",'" + (obj2 == null ? "" : obj2.ToString().Replace("'", "''")) + "'";
+                    msgData.timestamp = msgData.createTime;
                 }
+
+                string vals = "";
+                foreach (System.Reflection.PropertyInfo pi in msgData.GetType().GetProperties())
+                {
+                    object obj2 = pi.GetValue(msgData, null);
+
+                    if (pi.PropertyType == typeof(IMCustomerContent) && obj2 != null)
+                    {
+                        vals += ",'" + obj2.Json().Replace("'", "''") + "'";
+                    }
+                    else
+                    {
+                        vals += ",'" + (obj2 == null ? "" : obj2.ToString().Replace("'", "''")) + "'";
+                    }
+                }
+                await db.ExecuteNonQuery("replace into IMMessage values(" + vals.Substring(1) + ")");
             }
-            await db.ExecuteNonQuery("replace into IMMessage values(" + vals.Substring(1) + ")");
+            catch (Exception ex)
+            {
+                VLoggin.Log(ex);
+            }
         }
 
 
@@ -389,7 +410,7 @@ namespace pelriLin.Pages.IM.IMClass
         {
             var now = DateTime.Now;
             var format = "yyyy/MM/dd";
-            DateTime dtStart = GetDateTime(timeStamp);
+            DateTime dtStart = DateTime.SpecifyKind(GetDateTime(timeStamp), DateTimeKind.Utc).ToLocalTime();
             var ts2 = now.Date - dtStart.Date;
 
             if (ts2.TotalDays == 1)
