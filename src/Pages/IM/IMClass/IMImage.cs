@@ -30,8 +30,7 @@ namespace pelriLin.Pages.IM.IMClass
         public static readonly string GIF_PATH = Path.Combine(VWindow.AppDataDir, "Users/" + VContext.User.username + "/gifs");
         /// <summary>
         /// Loads the current user's own avatar from IMAGE_PATH/&lt;username&gt;.jpg and downloads
-        /// it by username2 when no such file exists; any failure, including a folder that has not
-        /// been created yet, yields the bundled default icon.
+        /// it by username2 when no such file exists; any failure yields the bundled default icon.
         /// </summary>
         public static async ValueTask<ImageSource> GetTouxiang()
         {
@@ -55,6 +54,7 @@ namespace pelriLin.Pages.IM.IMClass
                             return new BitmapImage(new Uri("pack://application:,,,/Resource/Images/touxiang_icon.png"));
                         // The write relies on the stream being a MemoryStream; otherwise the cast
                         // gives null and the call throws into the catch.
+                        Directory.CreateDirectory(IMAGE_PATH);
                         using (var file = new FileStream(filename, FileMode.OpenOrCreate))
                         {
                             (tempstream as MemoryStream).WriteTo(file);
@@ -95,7 +95,7 @@ namespace pelriLin.Pages.IM.IMClass
             try
             {
                 if (string.IsNullOrWhiteSpace(uri))
-                    return BitmapFrame.Create(new Uri("pack://application:,,,../../Resource/Images/touxiang_icon.png"));
+                    return BitmapFrame.Create(new Uri("pack://application:,,,/Resource/Images/touxiang_icon.png"));
                 // With "?" removed, "?id=5" becomes "id=5"; that text is both hashed into the
                 // cache name and appended after a fresh "?" in the request, so the same query
                 // always maps to the same file.
@@ -123,9 +123,9 @@ namespace pelriLin.Pages.IM.IMClass
                 {
                     // Empty reply: default icon, and nothing is written.
                     if (tempstream.Length == 0)
-                        return BitmapFrame.Create(new Uri("pack://application:,,,../../Resource/Images/touxiang_icon.png"));
+                        return BitmapFrame.Create(new Uri("pack://application:,,,/Resource/Images/touxiang_icon.png"));
 
-                    using (var file = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    using (var file = new FileStream(imgpath, FileMode.Create))
                     {
                         (tempstream as MemoryStream).WriteTo(file);
                     }
@@ -135,7 +135,7 @@ namespace pelriLin.Pages.IM.IMClass
             catch (Exception e)
             {
                 VLoggin.Log(e);
-                imgsrc = BitmapFrame.Create(new Uri("pack://application:,,,../../Resource/Images/touxiang_icon.png"));
+                imgsrc = BitmapFrame.Create(new Uri("pack://application:,,,/Resource/Images/touxiang_icon.png"));
             }
             return imgsrc;
         }
@@ -155,7 +155,7 @@ namespace pelriLin.Pages.IM.IMClass
                 // GetPathInFolder throws for a name that resolves outside IMAGE_PATH, and the
                 // catch turns that into null before any download.
                 var imgpath = GetPathInFolder(IMAGE_PATH, name);
-                var ext = Path.GetExtension(name);
+                var ext = "*" + Path.GetExtension(name);
                 if (!Directory.Exists(IMAGE_PATH))
                 {
                     Directory.CreateDirectory(IMAGE_PATH);
@@ -178,7 +178,7 @@ namespace pelriLin.Pages.IM.IMClass
                 {
                     if (tempstream.Length == 0)
                         return null;
-                    using (var file = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    using (var file = new FileStream(imgpath, FileMode.Create))
                     {
                         (tempstream as MemoryStream).WriteTo(file);
 
@@ -208,7 +208,7 @@ namespace pelriLin.Pages.IM.IMClass
                     return null;
                 uri = uri.Replace("?", "");
                 var imgpath = GetPathInFolder(IMAGE_PATH, name);
-                var ext = Path.GetExtension(name);
+                var ext = "*" + Path.GetExtension(name);
                 if (!Directory.Exists(IMAGE_PATH))
                 {
                     Directory.CreateDirectory(IMAGE_PATH);
@@ -241,7 +241,7 @@ namespace pelriLin.Pages.IM.IMClass
                     // null.
                     if (tempstream == null || tempstream.Length == 0)
                         return null;
-                    using (var file = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    using (var file = new FileStream(imgpath, FileMode.Create))
                     {
                         (tempstream as MemoryStream).WriteTo(file);
 
@@ -270,7 +270,7 @@ namespace pelriLin.Pages.IM.IMClass
                     return null;
                 uri = uri.Replace("?", "");
                 var imgpath = GetPathInFolder(IMAGE_PATH, name);
-                var ext = Path.GetExtension(name);
+                var ext = "*" + Path.GetExtension(name);
                 if (!Directory.Exists(IMAGE_PATH))
                 {
                     Directory.CreateDirectory(IMAGE_PATH);
@@ -289,7 +289,7 @@ namespace pelriLin.Pages.IM.IMClass
                     if (tempstream.Length == 0)
                         return null;
 
-                    using (var file = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    using (var file = new FileStream(imgpath, FileMode.Create))
                     {
                         (tempstream as MemoryStream).WriteTo(file);
 
@@ -318,7 +318,7 @@ namespace pelriLin.Pages.IM.IMClass
                     return null;
                 uri = uri.Replace("?", "");
                 var imgpath = GetPathInFolder(VIDEO_PATH, name);
-                var ext = Path.GetExtension(name);
+                var ext = "*" + Path.GetExtension(name);
                 if (!Directory.Exists(VIDEO_PATH))
                 {
                     Directory.CreateDirectory(VIDEO_PATH);
@@ -337,7 +337,7 @@ namespace pelriLin.Pages.IM.IMClass
                     if (tempstream.Length == 0)
                         return null;
 
-                    using (var file = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    using (var file = new FileStream(imgpath, FileMode.Create))
                     {
                         (tempstream as MemoryStream).WriteTo(file);
 
@@ -372,7 +372,7 @@ namespace pelriLin.Pages.IM.IMClass
                     Directory.CreateDirectory(IMAGE_PATH);
                 }
                 var dir = new DirectoryInfo(IMAGE_PATH);
-                FileInfo[] files = dir.GetFiles(ext ?? "*");// 注意file的类型是FileInfo,是定义的
+                FileInfo[] files = dir.GetFiles("*" + ext);// 注意file的类型是FileInfo,是定义的
                 foreach (var file in files)
                 {
                     if (file.Name.ToString() == (name ?? ""))
@@ -385,7 +385,7 @@ namespace pelriLin.Pages.IM.IMClass
                     if (tempstream.Length == 0)
                         return null;
 
-                    using (var file = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    using (var file = new FileStream(imgpath, FileMode.Create))
                     {
                         (tempstream as MemoryStream).WriteTo(file);
                     }
@@ -434,7 +434,7 @@ namespace pelriLin.Pages.IM.IMClass
                     if (tempstream.Length == 0)
                         return null;
 
-                    using (var file = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    using (var file = new FileStream(imgpath, FileMode.Create))
                     {
                         (tempstream as MemoryStream).WriteTo(file);
                     }
@@ -476,11 +476,12 @@ namespace pelriLin.Pages.IM.IMClass
                         return CommonEx.Image(imgpath);
                     }
                 }
-                // There is no empty-reply check here, so a zero-length response is still written
-                // to the cache before loading.
+                // An empty reply gives the default icon, and nothing is written.
                 using (var tempstream = await Http.DownloadStream(ApiUri.Headphoto + "?" + uri, null, VContext.AuthorizationHeader))
                 {
-                    using (var file = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    if (tempstream.Length == 0)
+                        return BitmapFrame.Create(new Uri("pack://application:,,,/Resource/Images/touxiang_icon.png"));
+                    using (var file = new FileStream(imgpath, FileMode.Create))
                     {
                         (tempstream as MemoryStream).WriteTo(file);
                     }
@@ -490,7 +491,7 @@ namespace pelriLin.Pages.IM.IMClass
             catch (Exception e)
             {
                 VLoggin.Log(e);
-                imgsrc = BitmapFrame.Create(new Uri("pack://application:,,,../../Resource/Images/touxiang_icon.png"));
+                imgsrc = BitmapFrame.Create(new Uri("pack://application:,,,/Resource/Images/touxiang_icon.png"));
             }
             return imgsrc;
         }
