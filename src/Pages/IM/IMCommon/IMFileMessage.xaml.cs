@@ -144,7 +144,7 @@ namespace pelriLin.Pages.IM.IMCommon
 
             gRecv.Visibility = Visibility.Collapsed;
 
-            gError1.Visibility = Visibility.Collapsed;
+            gError2.Visibility = Visibility.Collapsed;
 
             if (xLoading1 != null && xLoading1.Visibility == Visibility.Collapsed)
             {
