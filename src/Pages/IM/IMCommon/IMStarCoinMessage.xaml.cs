@@ -118,7 +118,7 @@ namespace pelriLin.Pages.IM.IMCommon
             {
                 xRdo.Visibility = Visibility.Collapsed;
                 xRdo.IsChecked = false;
-                gRoot.Margin = new Thickness(20, 0, 0, 0);
+                gRoot.Margin = IMMessage.SendOrReceive == 0 ? new Thickness(0, 0, 20, 0) : new Thickness(20, 0, 0, 0);
             }
         }
 
