@@ -116,6 +116,10 @@ namespace pelriLin.Pages.IM
                 var apiResult = await VLogic.AddIMFriend(iMFriendInfo.userInfo.userId.ToString());
 
                 var model = apiResult.As();
+                if (model == null)
+                {
+                    return;
+                }
                 iMHandler.InsertIMMessageData(new IMMessageData
                 {
                     uid = Guid.NewGuid().ToString("N"),
