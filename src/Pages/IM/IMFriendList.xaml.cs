@@ -77,6 +77,13 @@ namespace pelriLin.Pages.IM
                         }
                     }
 
+                    if (DataList.Count == 0)
+                    {
+                        gNoneMessageRecord.Visibility = Visibility.Visible;
+                        gRoot.Visibility = Visibility.Collapsed;
+                        return;
+                    }
+
                     xFriends.ItemsSource = DataList;
 
                     CollectionViewSource.GetDefaultView(xFriends.ItemsSource).GroupDescriptions.Add(new PropertyGroupDescription("GroupType"));
@@ -104,7 +111,8 @@ namespace pelriLin.Pages.IM
             CurrentInfo = item;
 
             var info = (await VLogic.GetFriendInfo(item.userId.ToString())).As();
-            var userInfo = info.userInfo;
+            var userInfo = info?.userInfo;
+            if (userInfo == null) return;
 
             lbFriendName.Content = userInfo.surfaceName;
             lbphone.Content = Regex.Replace(userInfo.phoneNumber, @"(\d{3})\d{4}(\d{4})", "$1****$2");
@@ -219,6 +227,8 @@ namespace pelriLin.Pages.IM
             if (result)
             {
                 lblremark.Content = winRemark.txtRemark.Text;
+                CurrentInfo.remarkName = remarkName;
+                CurrentInfo.NewName = string.IsNullOrWhiteSpace(remarkName) ? CurrentInfo.surfaceName : remarkName;
                 await iMHandler.UpdateIMFriendName(remarkName, username);
             }
             else
