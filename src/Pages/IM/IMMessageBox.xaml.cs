@@ -1157,6 +1157,7 @@ namespace pelriLin.Pages.IM
             this.gRoot.Visibility = Visibility.Visible;
             iMMainWindow.IsNoneMessageRecord(false);
             xTxtMessage.Focus();
+            var list = new List<IMMessageBoxFriend>();
             foreach (var item in fds)
             {
                 var messageBoxFriend = new IMMessageBoxFriend
@@ -1178,13 +1179,14 @@ namespace pelriLin.Pages.IM
                 messageBoxFriend.btnDelete.MouseLeftButtonDown += BtnDelete_MouseLeftButtonDown;
 
                 messageBoxFriend.Selected += Friend_Selected;
-                Friends.Add(messageBoxFriend);
+                list.Add(messageBoxFriend);
             }
+            Friends = list;
             this.LoadMessageBoxFriendsData();//绑定数据
             MessageCount();
             if (isLoad)
             {
-                Friend_Selected(LoadedFriendUsername != null ? Friends.Find(x => x.Username == LoadedFriendUsername) : Friends.First(), null);
+                Friend_Selected((LoadedFriendUsername != null ? Friends.Find(x => x.Username == LoadedFriendUsername) : null) ?? Friends.First(), null);
             }
         }
 
@@ -1258,7 +1260,7 @@ namespace pelriLin.Pages.IM
             //从本地查找历史记录
             var datas = await iMHandler.FindNativeMessageList(groupid, MessageList.Count, MessageList.Count + MaxLoadedMessageCount);
             DateTime time = DateTime.MinValue;
-            var first = MessageList.First();
+            var first = MessageList.FirstOrDefault();
             foreach (var item in datas)
             {
                 var elm = GetElement(item, item.type);
@@ -1270,7 +1272,8 @@ namespace pelriLin.Pages.IM
 
 
             }
-            xMessageList.ScrollIntoView(first);
+            if (first != null)
+                xMessageList.ScrollIntoView(first);
         }
 
         #endregion
