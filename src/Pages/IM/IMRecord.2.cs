@@ -50,8 +50,7 @@ namespace pelriLin.Pages.IM {
                 // A full page of 20 suggests older records remain. LoadId moves to the smallest id
                 // so the next request continues below it.
                 var moreRecordOnServer = chats.Count() == 20;
-                if (moreRecordOnServer == true)
-                    LoadId = chats.Min(d => d.id);
+                LoadId = chats.Min(d => d.id);
 
                 Dictionary<int, WebAllUserList> BaseInfos = new Dictionary<int, WebAllUserList>();
                 // Sender ids of zero or below are left out of the name lookup.
