@@ -164,6 +164,7 @@ namespace pelriLin.Pages.IM
             if (friend == 0)
             {
                 //主界面控制
+                MainWindow.iMWindow.ImgGoBack.MouseLeftButtonDown -= imgback;
                 MainWindow.iMWindow.ImgGoBack.MouseLeftButtonDown += imgback;//返回箭头
                 MainWindow.iMWindow.lbsurfaceName.Visibility = Visibility.Hidden;
                 MainWindow.iMWindow.bdsousuo.BorderThickness = new Thickness(0, 0, 0, 0);
@@ -569,8 +570,10 @@ namespace pelriLin.Pages.IM
                     }.Json(Newtonsoft.Json.Formatting.None));
                 }
             }
-            catch (Exception)
+            catch (Exception er)
             {
+                VLoggin.Log2(er.Message);
+                VToastBox.ShowError("发送失败");
             }
 
         }
