@@ -95,10 +95,10 @@ namespace pelriLin.Pages.IM
         /// Extension groups compared against file extensions; case matters unless the caller
         /// normalizes it, which is why video1 repeats ppt in lower case.
         /// </summary>
-        public static List<string> ppt = new List<string>() { ".PPT", ".PPS", ".POT", ".PPA", ".PPTx" };
+        public static List<string> ppt = new List<string>() { ".PPT", ".PPS", ".POT", ".PPA", ".PPTX" };
         public static List<string> photo = new List<string>() { ".BMP", ".JPG", ".JPEG", ".PNG" };
         public static List<string> video = new List<string>() { ".MP4", ".AVI", ".MPEG", ".MPG", ".DAT", ".MOV" };
-        public static List<string> video1 = new List<string>() { ".ppt", ".pps", ".pot", ".ppa", ".ppts"};
+        public static List<string> video1 = new List<string>() { ".ppt", ".pps", ".pot", ".ppa", ".pptx"};
         public static List<string> mp3 = new List<string>() { ".MP3", ".CDA", ".WAV" };
 
 
