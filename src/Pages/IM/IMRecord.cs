@@ -30,11 +30,10 @@ namespace pelriLin.Pages.IM
         {
             listphone.Clear();
             var reslut = JsonExtends.Json<ApiResult<DiskInfoList<CloudPhoneObj>>>(await Http.GetAsync(ApiUri.CPhoneListGet, "application/json", VContext.AuthorizationHeader));
-            // On failure a toast is shown but execution continues to read diskInfo from the
-            // result.
             if (!reslut.IsSuccess)
             {
                 VToastBox.Show(reslut.msg);
+                return;
             }
             List<CloudPhoneObj> newList = reslut.As().diskInfo;
             if (newList != null && newList.Count > 0)
@@ -442,15 +441,15 @@ namespace pelriLin.Pages.IM
                             lif.MouseLeftButtonUp += new MouseButtonEventHandler(iMFriendList_MouseLeftButtonUp);
                             lif.btndelRecord.MouseLeftButtonUp += new MouseButtonEventHandler(btndelRecord_MouseLeftButtonUp);
                             lif.ImgSource = await IMImage.GetHeadPhoto(ZhuanfaheadUrl);
-                            // Here c is read before its null check, so the preview lines below
-                            // need a matching pending message.
+                            // Here c may be null, so the preview lines below are set only when a
+                            // pending message matches.
                             var c = zhuanfaMes.Where(m => m.ctime == ims.timestamp).FirstOrDefault();
                             lif.Time = GetTime(ims.timestamp);
-                            if (c.msgType == 0)
+                            if (c != null && c.msgType == 0)
                             {
                                 lif.Msg = c.contentMes.Length > 12 ? (c.contentMes.Substring(0, 10) + "...") : c.contentMes;
                             }
-                            else
+                            else if (c != null)
                             {
                                 lif.Msg = this.ToFileName((int)c.msgType);
                             }
