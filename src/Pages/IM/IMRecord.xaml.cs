@@ -272,7 +272,7 @@ namespace pelriLin.Pages.IM
         /// 接收语音消息
         /// </summary>
         /// <param name="data"></param>
-        public void OnvoiceMsg(string data)
+        public async void OnvoiceMsg(string data)
         {
             var json = data.Json<receMes<WebAllFriendInfo>>();
             if (json != null && json.status == 0)
@@ -280,7 +280,8 @@ namespace pelriLin.Pages.IM
                 var friendMsg = json.data;
                 if (friendMsg != null)
                 {
-                    webreceiveAsync(friendMsg);
+                    await webreceiveAsync(friendMsg);
+                    VWindow.WebSocket.Send(new { TYPE = "im", CLIENTTYPE = "replyMsg", id = friendMsg.id }.Json());
                 }
             }
         }
