@@ -51,11 +51,22 @@ namespace pelriLin.Pages.IM
             }
             else
             {
-                using var stream = await Http.DownloadStream(args.Data.Src, null, IsApiHost(args.Data.Src) ? VContext.AuthorizationHeader : null);
-                if (stream == null || stream.Length == 0)
-                    return;
+                args.Data.Handled = true;
+                try
+                {
+                    using var stream = await Http.DownloadStream(args.Data.Src, null, IsApiHost(args.Data.Src) ? VContext.AuthorizationHeader : null);
+                    if (stream == null || stream.Length == 0)
+                    {
+                        args.Data.Callback();
+                        return;
+                    }
 
-                args.Data.Callback(CommonEx.ImageeFormStream(stream));
+                    args.Data.Callback(CommonEx.ImageeFormStream(stream));
+                }
+                catch (Exception)
+                {
+                    args.Data.Callback();
+                }
             }
 
 
