@@ -96,6 +96,21 @@ namespace pelriLin.Pages.Main
             {
                 (System.Windows.Application.Current as App).OFFLineException(ex);
             }
+            catch (System.Exception)
+            {
+                Dispatcher.BeginInvoke(new System.Action(() =>
+                {
+                    lbPayMsg.Content = "支付失败";
+                    ckPayResult.IsChecked = false;
+                    spPayMoney.Height = 0;
+                    btnOrder.Visibility = System.Windows.Visibility.Collapsed;
+                    btnBack.Visibility = System.Windows.Visibility.Visible;
+                    //计时器显示
+                    this.spPaying.Height = 0;
+                    //结果显示
+                    this.spPayResult.Height = double.NaN;
+                }));
+            }
         }
 
         /// <summary>
