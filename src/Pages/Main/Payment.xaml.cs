@@ -34,6 +34,7 @@ namespace pelriLin.Pages.Main
         /// and TimerNull resets it.
         /// </summary>
         private DispatcherTimer timer = null;
+        private bool isCheckingPay;
 
         /// <summary>
         /// Navigation trail handed to UINav.Navigate; a "支付结果" entry is appended before moving to
@@ -175,6 +176,7 @@ namespace pelriLin.Pages.Main
                     if (!i.IsSuccess)
                     {
                         VToastBox.Show(this, i.msg);
+                        codeImgGif.Visibility = Visibility.Hidden;
                         return;
                     }
                     imgPayQCode.Source = BytesToBitmapImage(str);
@@ -185,6 +187,7 @@ namespace pelriLin.Pages.Main
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                codeImgGif.Visibility = Visibility.Hidden;
                 return;
             }
         }
@@ -273,6 +276,9 @@ namespace pelriLin.Pages.Main
         /// </summary>
         private async void ant()
         {
+            if (isCheckingPay)
+                return;
+            isCheckingPay = true;
             try
             {
                 if (OrderObj == null) { return; }
@@ -307,6 +313,10 @@ namespace pelriLin.Pages.Main
             {
                 OrderObj = null;
                 throw e;
+            }
+            finally
+            {
+                isCheckingPay = false;
             }
         }
 
