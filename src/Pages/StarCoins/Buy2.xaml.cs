@@ -50,6 +50,7 @@ namespace pelriLin.Pages.StarCoins
         /// unloads.
         /// </summary>
         private DispatcherTimer timer;
+        private bool isCheckingPay;
 
         /// <summary>
         /// Depth-first search of the visual tree that returns the first descendant of type T,
@@ -127,6 +128,7 @@ namespace pelriLin.Pages.StarCoins
 
             // handledEventsToo is true, so wheel events that inner controls have already handled
             // still reach WrapPanel_MouseWheel.
+            this.RemoveHandler(FrameworkElement.MouseWheelEvent, new MouseWheelEventHandler(this.WrapPanel_MouseWheel));
             this.AddHandler(FrameworkElement.MouseWheelEvent, new MouseWheelEventHandler(this.WrapPanel_MouseWheel), true);
 
             // Coupons must be in place before the packages below. Checking the first package runs
@@ -518,7 +520,7 @@ namespace pelriLin.Pages.StarCoins
         /// <summary>
         /// Creates the order for the checked package and coupon, then navigates to the Payment page
         /// with it, passing breadcrumbs back to srecord and a new Buy2. The button stays disabled
-        /// after navigation and is re-enabled only when an exception is caught.
+        /// after navigation; a refused order or a caught exception shows a toast and re-enables it.
         /// </summary>
         private async void btnPay_Click(object sender, RoutedEventArgs e)
         {
@@ -533,6 +535,12 @@ namespace pelriLin.Pages.StarCoins
                 };
                 var CouponId = this.xCouponsList.SelectedValue == null ? "0" : this.xCouponsList.SelectedValue.ToString();
                 var order = await VLogic.StarCoinsPayOrder(UI.GetTag(this.curRdo).ToString(), CouponId);
+                if (!order.IsSuccess)
+                {
+                    VToastBox.Show(this, "订单" + order.msg, 60.0, 170.0);
+                    btn.IsEnabled = true;
+                    return;
+                }
                 UINav.Navigate(new Payment {
                     CouponId = CouponId,
                     OrderObj = order.As(),
@@ -545,6 +553,7 @@ namespace pelriLin.Pages.StarCoins
             }
             catch (Exception ex)
             {
+                VToastBox.Show(this, ex.Message, 60.0, 170.0);
                 btn.IsEnabled = true;
             }
 
@@ -560,6 +569,9 @@ namespace pelriLin.Pages.StarCoins
         /// </summary>
         private async void anl()
         {
+            if (isCheckingPay)
+                return;
+            isCheckingPay = true;
             try
             {
                 if (string.IsNullOrWhiteSpace(this.myOrderNum))
@@ -607,6 +619,10 @@ namespace pelriLin.Pages.StarCoins
             {
                 this.myOrderNum = "";
                 throw ex2;
+            }
+            finally
+            {
+                isCheckingPay = false;
             }
         }
 
