@@ -14,6 +14,7 @@ namespace pelriLin.Pages.StarCoins
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            if (value == null) return null;
             var image = new BitmapImage(new Uri(value.ToString(), UriKind.Relative));
             return image;
         }
