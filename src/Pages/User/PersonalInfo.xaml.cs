@@ -167,7 +167,7 @@ namespace pelriLin.Pages.User
             Label g1Lb2 = new Label();
             g1.Children.Add(g1Lb2);
             xCity.Children.Add(g1);
-            if (xCity.Children.Count == 0)
+            if (xCity.Children.Count == 1)
             {
                 txtCity.Text = (gSender.Children[0] as Label).Content.ToString();
                 popProvince_Closed(sender,null);
@@ -276,7 +276,7 @@ namespace pelriLin.Pages.User
                 surfaceName = txtNickname.Text,
                 education = txtEducation.SelectedValue == null ? "" : txtEducation.SelectedValue.ToString(),
                 job =  txtOccupation.SelectedValue == null ? "" : txtOccupation.SelectedValue.ToString(),
-                workAddr = txtCity.Tag.ToString(),
+                workAddr = txtCity.Tag == null ? "" : txtCity.Tag.ToString(),
                 sex = rbGirl.IsChecked.Value ? rbGirl.Content.ToString().Trim() : rbMan.Content.ToString().Trim()
             };
             var result = await Http.PutAsync(ApiUri.UserInfo,
