@@ -168,12 +168,12 @@ namespace pelriLin.Pages.User
                 , "application/json", 10000, VContext.AuthorizationHeader)).Json<ApiResult>();
             if (!ret.IsSuccess)
             {
-                VToastBox.Show(ret.msg, ret.msg.Contains("错误") ? VToastState.Warn : VToastState.Success);
+                VToastBox.Show(ret.msg, VToastState.Warn);
                 return;
             }
             VWindow.MainWindow.MyInformation();
             this.PWindow.Close();
-            VToastBox.Show(VWindow.MainWindow, new BitmapImage(new Uri("pack://application:,,,../../Resource/Images/EmailToastSuccess.png")));
+            VToastBox.Show(VWindow.MainWindow, new BitmapImage(new Uri("pack://application:,,,/Resource/Images/EmailToastSuccess.png")));
         }
 
         private void Image_MouseLeftButtonDown_2(object sender, MouseButtonEventArgs e)
