@@ -97,6 +97,8 @@ namespace pelriLin.Pages.User
         private async void btnVCode_Click(object sender, RoutedEventArgs e)
         {
 
+            btnVCode.IsEnabled = false;
+
             #region 倒计时
             byte ms = 60; //60
 
