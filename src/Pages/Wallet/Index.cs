@@ -176,7 +176,7 @@ namespace pelriLin.Pages.Wallet
 
             var res1 = api_result.As();
             var res = api_result.As().list;
-            if (res == null || res.Count == 0) return;
+            if (res == null) res = new List<UserMoneyRecordList.UserMoneyRecord>();
 
             if (FakeSource != null && FakeSource.Count > 0)
             {
