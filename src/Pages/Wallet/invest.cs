@@ -343,7 +343,7 @@ namespace pelriLin.Pages.Wallet
                 CommonEx.StopX(timer);
             }
 
-            VTimer.Timer(2000, async t =>
+            timer = VTimer.Timer(2000, async t =>
             {
                 try
                 {
