@@ -260,6 +260,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
 				frm.ModuleName = this.ModuleName;
 				this.Hide();
 				frm.ShowDialog();
+				frm.Dispose();
 				this.Show();
 				this.RefreshControlList();
 			}
@@ -275,6 +276,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
 				frm.ControlName = this.cboControls.SelectedItem.ToString();
 				this.Hide();
 				frm.ShowDialog();
+				frm.Dispose();
 				this.Show();
 				this.RefreshControlList();
 			}
@@ -296,6 +298,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
 					//new mod
 					this.ModuleName = this.txtName.Text.Trim();
 					BuildForm.PrivateAssembly.DotNetNuke.Folders[this.FolderName].Modules.Add(new QUALEVEX.DNN.PAUploader.PA.Module(ModuleName));
+					this.btnDelete.Enabled = true;
 				}
 				BuildForm.PrivateAssembly.DotNetNuke.Folders[this.FolderName].Modules[this.ModuleName].FriendlyName = this.txtName.Text.Trim();
 				this.ModuleName = this.txtName.Text.Trim();
