@@ -176,7 +176,7 @@ namespace pelriLin
             {
                 unchecked
                 {
-                    return ((TypeName != null ? StringComparer.InvariantCulture.GetHashCode(TypeName) : 0) * 397) ^ (FrameSignature != null ? FrameSignature.GetHashCode() : 0);
+                    return ((TypeName != null ? StringComparer.InvariantCulture.GetHashCode(TypeName) : 0) * 397) ^ (FrameSignature != null ? FrameSignature.Aggregate(17, (h, s) => h * 31 + (s != null ? s.GetHashCode() : 0)) : 0);
                 }
             }
 
