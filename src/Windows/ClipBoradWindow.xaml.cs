@@ -102,7 +102,15 @@ namespace pelriLin.Windows
         /// </summary>
         private void GetClipBoardData()
         {
-            IDataObject iData = System.Windows.Clipboard.GetDataObject();
+            IDataObject iData;
+            try
+            {
+                iData = System.Windows.Clipboard.GetDataObject();
+            }
+            catch (System.Runtime.InteropServices.ExternalException)
+            {
+                return;
+            }
             // Only text is taken; updates carrying other formats reach here but add nothing.
             if (iData.GetDataPresent(System.Windows.DataFormats.Text))
             {
@@ -152,6 +160,7 @@ namespace pelriLin.Windows
                 if (!File.Exists(xmlPath))
                 {
                     CreateFile(info);
+                    countText.Text = $"（{clipBoardList.Count}/10)";
                     return;
                 }
                 // One more entry would make eleven, so the oldest at index 0 leaves both the list
