@@ -122,6 +122,7 @@ namespace pelriLin.Windows
             try
             {
                 List<DoucmentItem> itemFiles = new List<DoucmentItem>();
+                bool unchanged = false;
                 foreach (DoucmentItem item in DocumentMentList)
                 {
                     if (item.m_isSelected)
@@ -134,8 +135,8 @@ namespace pelriLin.Windows
                             if (item.location == destPath)
                             {
                                 VToastBox.ShowInvalid("文件位置无更改");
-
-                                return;
+                                unchanged = true;
+                                continue;
                             }
                             if (oldPath != destPath)
                             {
@@ -151,8 +152,8 @@ namespace pelriLin.Windows
                             else
                             {
                                 VToastBox.ShowInvalid("文件夹位置无更改");
-
-                                return;
+                                unchanged = true;
+                                continue;
                             }
                         }
                         else
@@ -169,8 +170,8 @@ namespace pelriLin.Windows
                             else
                             {
                                 VToastBox.ShowInvalid("文件位置无更改");
-
-                                return;
+                                unchanged = true;
+                                continue;
                             }
                         }
                     }
@@ -183,7 +184,7 @@ namespace pelriLin.Windows
                     }
                     VToastBox.ShowSuccess("移动操作成功");
                 }
-                else
+                else if (!unchanged)
                 {
                     VToastBox.ShowError("移动操作失败");
                 }
