@@ -29,6 +29,7 @@ namespace pelriLin.Windows {
             vd.xFrame.Navigate(page);
             page.Loaded += Page_Loaded;
             UI.SetTag(page, vd);
+            vd.Owner = owner;
             vd.Show();
         }
 
@@ -40,13 +41,14 @@ namespace pelriLin.Windows {
             vd.xFrame.Navigate(page);
             page.Loaded += Page_Loaded;
             UI.SetTag(page, vd);
+            vd.Owner = owner;
             return vd.ShowDialog();
         }
 
         static void Page_Loaded(object sender, RoutedEventArgs e) {
             var page = sender as Page;
             var window = UI.GetTag(page) as Window;
-            CommonEx.CenterOwner(VWindow.MainWindow, window);
+            CommonEx.CenterOwner(window.Owner ?? VWindow.MainWindow, window);
         }
 
         private void Border_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
