@@ -50,6 +50,10 @@ namespace pelriLin.Windows
         /// </summary>
         private List<string> idlist = new List<string>();
         /// <summary>
+        /// Number of picked images whose upload has not finished yet.
+        /// </summary>
+        private int uploadingCount;
+        /// <summary>
         /// Starts empty and is replaced by LoadPhoneObjs with only phones that have time left and a
         /// phoneAuthStatus of "0"; LoadFeedBackType later concatenates its extra entries onto it.
         /// </summary>
@@ -59,10 +63,10 @@ namespace pelriLin.Windows
         /// </summary>
         public string deviceType = "PC端";
         /// <summary>
-        /// Pattern tested in txtMsg_TextChanged; Regex.IsMatch is unanchored, so the text passes
-        /// when at least one run of characters from this class appears anywhere in it.
+        /// Pattern tested in txtMsg_TextChanged, anchored there to the whole text, so the text
+        /// passes only when every character, line breaks included, is in this class.
         /// </summary>
-        string str = "[0-9a-zA-Z一-龥\\.\\*\\)\\(\\+\\$\\[\\?\\\\\\^\\{\\|\\]\\}%%%@'\" ,。‘、-【】 ·！_——=:￥;/&\\-；<>《》‘’“”!#~]+";
+        string str = "[0-9a-zA-Z一-龥\\.\\*\\)\\(\\+\\$\\[\\?\\\\\\^\\{\\|\\]\\}%%%@'\" ,。‘、-【】 ·！_——=:￥;/&\\-；<>《》‘’“”!#~，？：（）…～\\r\\n]+";
 
         public winFeedBack()
         {
@@ -122,12 +126,10 @@ namespace pelriLin.Windows
             // user can submit.
             GetLocalInfo();
             LoadFeedBackType("problem_feedback_type");
-            // LoadPhoneObjs and LoadFeedBackType are async void and return at their first await;
-            // the "mobile_phone_other" call below reads phoneObjs only when its own request
-            // completes, and then sets the list's source to the merged result.
+            // LoadPhoneObjs is async void and returns at its first await; it starts the
+            // "mobile_phone_other" load once its own request has finished, and that load then
+            // sets the list's source to the merged result.
             LoadPhoneObjs();
-            System.Threading.Thread.Sleep(300);
-            LoadFeedBackType("mobile_phone_other");
         }
 
         /// <summary>
@@ -208,8 +210,10 @@ namespace pelriLin.Windows
             }
             catch
             {
-
+                VLoding.Loading(false);
+                VToastBox.Show(this, "云手机列表加载失败", 60, 170, 2000, VToastState.Warning);
             }
+            LoadFeedBackType("mobile_phone_other");
 
         }
 
@@ -257,7 +261,8 @@ namespace pelriLin.Windows
             }
             catch
             {
-
+                VLoding.Loading(false);
+                VToastBox.Show(this, "数据加载失败", 60, 170, 2000, VToastState.Warning);
             }
 
         }
@@ -369,9 +374,9 @@ namespace pelriLin.Windows
         {
             if (txtMsg.Text.Length > 0)
             {
-                // When the pattern finds no match, the warning toast is shown and the method
-                // returns early, leaving the counter and the submit button as they were.
-                if (!Regex.IsMatch(this.txtMsg.Text, str))
+                // When any character is outside the pattern's class, the warning toast is shown and
+                // the method returns early, leaving the counter and the submit button as they were.
+                if (!Regex.IsMatch(this.txtMsg.Text, "^" + str + "$"))
                 {
                     this.Dispatcher.Invoke(new Action(() =>
                     {
@@ -473,6 +478,7 @@ namespace pelriLin.Windows
             }
             // Sends the raw description and contact text, the diskName saved by
             // xPhoneList_Selected, and the device values gathered in GetLocalInfo.
+            this.btnSubmit.IsEnabled = false;
             var result = await CloudPhoneBLL.SubmitFeedBackQuestion(this.problemTypeValue, this.txtMsg.Text, this.diskName, this.txtPhone.Text, versionNumber, deviceType, deviceBrand, equipmentVersion, resolution, list);
             if (result)
             {
@@ -486,6 +492,7 @@ namespace pelriLin.Windows
             {
                 // On failure the window stays open with all inputs and uploads intact, so the user
                 // can submit again.
+                this.btnSubmit.IsEnabled = true;
                 VToastBox.Show(this, "提交失败,请稍候再试", 60, 170, 2000, VToastState.Warning);
             }
         }
@@ -533,13 +540,14 @@ namespace pelriLin.Windows
             string[] strlist = DataExtend.OpenImgFileDialogByPostfix(";*.jpg;*.png;*.jpeg;");
             if (strlist != null)
             {
-                // The limit counts only successful uploads in feedBacks plus this selection: 4
-                // uploaded and 3 picked gives 7, so none of the 3 is added.
-                if (strlist.Length + feedBacks.Count > 6)
+                // The limit counts successful uploads in feedBacks, uploads still in progress and
+                // this selection: 4 uploaded and 3 picked gives 7, so none of the 3 is added.
+                if (strlist.Length + feedBacks.Count + uploadingCount > 6)
                 {
                     VToastBox.Show(this, "只支持同时上传6张图片", 60, 170, 2000, VToastState.Warning);
                     return;
                 }
+                uploadingCount += strlist.Length;
                 foreach (var item in strlist)
                 {
                     //创建空控件到面板
@@ -560,17 +568,18 @@ namespace pelriLin.Windows
 
                         this.Dispatcher.Invoke(new Action(() =>
                         {
-                            // Bytes transferred are summed, and the tile's Size is the uploaded
-                            // fraction scaled by 360: 50 of 200 KB gives "90".
-                            curSize += args.BytesTransferred;
+                            // BytesTransferred is the running total, and the tile's Size is the
+                            // uploaded fraction scaled by 360: 50 of 200 KB gives "90".
+                            curSize = args.BytesTransferred;
                             createImg.Size = ((curSize / info.Length) * (360)).ToString();
-                            if (curSize == info.Length)
+                            if (curSize >= info.Length)
                             {
                                 createImg.gImg.Visibility = Visibility.Visible;
                                 createImg.bdBar.Visibility = Visibility.Collapsed;
                             }
                         }));
                     });
+                    uploadingCount--;
                     // Attached for failed uploads too, so any tile can be removed.
                     createImg.imgDel.MouseLeftButtonUp += imgDel_MouseLeftButtonUp;
                     //成功!
