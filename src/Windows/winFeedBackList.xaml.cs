@@ -32,6 +32,7 @@ namespace pelriLin.Windows
             if (!apiResult.IsSuccess)
             {
                 VToastBox.Show(apiResult.msg, 60, 170, delayMsec: 2000);
+                return;
             }
             List<QuestionList> list = apiResult.As().list;
             // bdlist and gwushouji sit in the same grid row, so only one of them is made visible.
