@@ -61,6 +61,7 @@ namespace pelriLin.Windows
         VWebSocket ws;
 
         public bool BackFlag = false;
+        private volatile int authLoopId;
         private int AuthUserState = 0;
         public int OperationType { get; set; }//0:完全控制;1:只能看屏幕;2:可以拷贝云盘文件，不能控制
         public int sceen = 1;
@@ -264,11 +265,12 @@ namespace pelriLin.Windows
             if (this.HasAuth)
             {
                 this.videoPanel.LockSend(this.OperationType);
+                int loopId = ++authLoopId;
                 ThreadPool.QueueUserWorkItem( s=>
                 {
                     try
                     {
-                        while (!BackFlag)
+                        while (!BackFlag && loopId == authLoopId)
                         {
                             HttpBaseResponse Msg = new HttpBaseResponse();
                             if (this.videoPanel == null)
@@ -325,6 +327,7 @@ namespace pelriLin.Windows
                 if (ws != null)
                 {
                     ws.RemoveMessageEvent("recoveryAuth");
+                    ws.RemoveMessageEvent("removeAuth");
                     ws = null;
                 }
                 var Msg1 = new HttpBaseResponse();
@@ -816,9 +819,11 @@ namespace pelriLin.Windows
             if (this.HasAuth)
             {
                 this.BackFlag = true;
+                authLoopId++;
                 if (ws != null)
                 {
                     ws.RemoveMessageEvent("recoveryAuth");
+                    ws.RemoveMessageEvent("removeAuth");
                     ws = null;
                 }
 
@@ -872,6 +877,11 @@ namespace pelriLin.Windows
             var Msg = new HttpBaseResponse();
 
             var PhoneObj = await CloudPhoneBLL.GetPhoneObj(DataExtend.ToInt32(phoneItem.userCardId), Msg);
+            if (chaofen)
+            {
+                VLoding2.Loading(false, "正在切换云手机");
+                return;
+            }
 
             var connectStart = DateTime.Now;
             if (PhoneObj == null)
@@ -909,7 +919,7 @@ namespace pelriLin.Windows
                 if (chaofen)
                 {
                     VLoding2.Loading(false, "正在切换云手机");
-                    this.Close();
+                    return;
 
                 }
                 if (result22 != null)
@@ -984,6 +994,11 @@ namespace pelriLin.Windows
                     Thread.Sleep(WaitMillSec - MillSec);
                     this.Dispatcher.Invoke(new System.Action(() =>
                     {
+                        if (chaofen)
+                        {
+                            VLoding2.Loading(this, false, null);
+                            return;
+                        }
                         var bl = Connect(1);
                         VLoding2.Loading(this, false, null);
                         if (bl)
@@ -1028,6 +1043,10 @@ namespace pelriLin.Windows
                     this.Dispatcher.Invoke(new System.Action(() =>
                     {
                         VLoding2.Loading(this, false, null);
+                        if (chaofen)
+                        {
+                            return;
+                        }
                         var bl = Connect(1);
                         if (bl)
                         {
