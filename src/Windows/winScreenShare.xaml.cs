@@ -54,11 +54,13 @@ namespace pelriLin.Windows
         {
             // Link format: share endpoint + "/" + SN + "/" + username, so SN "X" and user "u" give
             // ".../X/u".
-            var bmp = DataExtend.UrlToQRImage(ApiUri.CPhoneShareON + "/" + SN + "/" + VContext.User.username).GetHbitmap();
+            var qrImage = DataExtend.UrlToQRImage(ApiUri.CPhoneShareON + "/" + SN + "/" + VContext.User.username);
+            var bmp = qrImage.GetHbitmap();
             BitmapSource qrBitmap = Imaging.CreateBitmapSourceFromHBitmap(bmp, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             // CreateBitmapSourceFromHBitmap copies the pixels, so the handle can be freed right
             // after the copy while the image keeps showing.
             DeleteObject(bmp);
+            qrImage.Dispose();
             imgshare.Source = qrBitmap;
         }
 
