@@ -54,9 +54,10 @@ namespace pelriLin.Windows
         /// </summary>
         private List<FeedBackImage> feedBacks = new List<FeedBackImage>();
         private List<string> idlist = new List<string>();
+        private int uploadingCount = 0;
 
         //使用正则屏蔽特殊字符和表情(表情输入->表情也包含了特殊字符,已屏蔽的)
-        String str = @"[0-9a-zA-Z一-龥\.\*\)\(\+\$\[\?\\\^\{\|\]\}%%%@'"" ,。‘、-【】 ·！_——=:￥;/&\-；<>《》‘’“”!#~]+";
+        String str = @"[0-9a-zA-Z一-龥\.\*\)\(\+\$\[\?\\\^\{\|\]\}%%%@'"" ,。‘、-【】 ·！_——=:￥;/&\-；<>《》‘’“”!#~，？：（）…～\r\n]+";
 
         public winFeedBackAdd()
         {
@@ -133,14 +134,15 @@ namespace pelriLin.Windows
             {
                 //只能选择6张图片
 
-                if (files.Length + feedBacks.Count > 6)
+                if (files.Length + feedBacks.Count + uploadingCount > 6)
                 {
-                    // Counts only successful uploads already held, and rejects the whole
-                    // selection: with four images kept, picking three gives 7 and nothing is
-                    // uploaded.
+                    // Counts successful uploads already held and those still uploading, and
+                    // rejects the whole selection: with four images kept, picking three gives 7
+                    // and nothing is uploaded.
                     VToastBox.Show(this, "只支持同时上传6张图片", 60, 170, 2000, VToastState.Warning);
                     return;
                 }
+                uploadingCount += files.Length;
                 // Files upload one after another, since each await finishes before the next tile
                 // is created.
                 foreach (var item in files)
@@ -163,11 +165,11 @@ namespace pelriLin.Windows
                         //提交
                         this.Dispatcher.Invoke(() =>
                         {
-                            curSize += progress.BytesTransferred;
+                            curSize = progress.BytesTransferred;
                             // Size is the transferred fraction scaled to 360: with 50,000 of
                             // 100,000 bytes counted it becomes "180".
                             createImg.Size = ((curSize / info.Length) * 360).ToString();
-                            if (curSize == info.Length)
+                            if (curSize >= info.Length)
                             {
                                 createImg.gImg.Visibility = Visibility.Visible;
                                 createImg.bdBar.Visibility = Visibility.Collapsed;
@@ -175,6 +177,7 @@ namespace pelriLin.Windows
                         });
 
                     }));
+                    uploadingCount--;
                     //添加删除事件
                     createImg.imgDel.MouseLeftButtonUp += imgDel_MouseLeftButtonUp;
 
@@ -232,6 +235,7 @@ namespace pelriLin.Windows
             };
             // Posts title, the typed text, numberid and picture as JSON with a 10000 timeout and the question
             // authorization header, then parses the reply as ApiResult.
+            btnSubmit.IsEnabled = false;
             var result = (await Http.PostAsync(ApiUri.Increase, add.ToJson(Newtonsoft.Json.Formatting.None), "application/json", 10000, VContext.QuestionAuthorizationHeader)).Json<ApiResult>();
 
             if (result.IsSuccess)
@@ -244,6 +248,7 @@ namespace pelriLin.Windows
             }
             else
             {
+                btnSubmit.IsEnabled = true;
                 VToastBox.Show(this, result.msg, 60, 170, 2000, VToastState.Warning);
             }
 
@@ -270,6 +275,9 @@ namespace pelriLin.Windows
             if (del)
             {
                 feedBacks.Remove(fbimg);
+                var urls = new List<string>((picture ?? "").Split(','));
+                if (urls.Remove(fbimg.pictureId))
+                    picture = string.Join(",", urls);
             }
             // At least one slot may now be free, so the add tile is shown again.
             gridImg.Visibility = Visibility.Visible;
@@ -292,10 +300,10 @@ namespace pelriLin.Windows
             //使用正则过滤不符合条件的特殊字符
             if (txtMsg.Text.Length > 0)
             {
-                // The pattern has no anchors, so IsMatch succeeds when any run of listed
-                // characters appears. The warning shows only when none appears, and the return
+                // The pattern is anchored to the whole text, so IsMatch succeeds only when every
+                // character is listed. The warning shows when any other appears, and the return
                 // then leaves the counter and submit button unchanged.
-                if (!Regex.IsMatch(txtMsg.Text, str))
+                if (!Regex.IsMatch(txtMsg.Text, "^" + str + "$"))
                 {
                     this.Dispatcher.Invoke(
                         () =>
