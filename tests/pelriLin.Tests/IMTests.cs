@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using pelriLin.Common;
 using pelriLin.Pages.IM.IMClass;
 using Xunit;
 
@@ -88,6 +89,52 @@ namespace pelriLin.Tests
             Assert.Equal(2, f.UnreadNumber);
             Assert.Equal("again", f.content);
             Assert.True(await handler.IsIMFriend("friend9"));
+        }
+
+        [TableName("Note")]
+        [PrimaryKey("uid")]
+        public class NoteRow
+        {
+            public string uid { get; set; }
+            public string id { get; set; }
+            public string text { get; set; }
+        }
+
+        [Fact]
+        public async Task ExecuteNonQueryTrans_ReturnsTheRowCount()
+        {
+            await handler.IsIMFriend("nobody");
+
+            Assert.Equal(1, await VSQLite.ExecuteNonQueryTrans("insert into IMFriend(Username) values('t1')"));
+            Assert.True(await handler.IsIMFriend("t1"));
+        }
+
+        [Fact]
+        public async Task ExecuteEntity_OnAClassLevelKey_KeepsOneRowPerKey()
+        {
+            await handler.IsIMFriend("nobody");
+            await VSQLite.CreateTable<NoteRow>();
+
+            await VSQLite.ExecuteEntity(new NoteRow { uid = "a", text = "one" });
+            await VSQLite.ExecuteEntity(new NoteRow { uid = "a", text = "two" });
+
+            Assert.Equal(1, await VSQLite.ExecuteScalar<int>("select count(*) from Note"));
+            Assert.Equal("two", (await VSQLite.ExecuteReader<NoteRow>("select * from Note where uid='a'")).text);
+        }
+
+        [Fact]
+        public async Task CreateTable_AddsANewColumnWhoseNameIsInsideAnOldOne_AndExecuteEntityFillsIt()
+        {
+            await handler.IsIMFriend("nobody");
+            // 旧版本的表：还没有 id 列
+            await VSQLite.ExecuteNonQuery("CREATE TABLE Note(uid nvarchar (500) PRIMARY KEY,text nvarchar (500))");
+            await VSQLite.CreateTable<NoteRow>();
+
+            await VSQLite.ExecuteEntity(new NoteRow { uid = "a", id = "7", text = "hello" });
+
+            var row = await VSQLite.ExecuteReader<NoteRow>("select * from Note where uid='a'");
+            Assert.Equal("7", row.id);
+            Assert.Equal("hello", row.text);
         }
     }
 }
