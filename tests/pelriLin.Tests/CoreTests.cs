@@ -254,6 +254,17 @@ namespace pelriLin.Tests
         }
 
         [Fact]
+        public void Remove_ByAccount_RemovesItAndSaysSo()
+        {
+            Clear();
+            var user = User("13700000001");
+            NativeConfig.Add(user);
+
+            Assert.True(NativeConfig.Remove(user));
+            Assert.False(NativeConfig.IsCount());
+        }
+
+        [Fact]
         public void Agreement_IsTrueOnlyAfterSavingTrue()
         {
             NativeConfig.SaveAgreement("false");
