@@ -141,7 +141,7 @@ namespace pelriLin.Pages.IM.IMClass
             await friendLock.WaitAsync();
             try
             {
-                string vals = "";
+                string vals = "", cols = "";
                 IMFriendData fd = new IMFriendData
                 {
                     friendType = msgData.friendType,
@@ -170,9 +170,10 @@ namespace pelriLin.Pages.IM.IMClass
                 foreach (System.Reflection.PropertyInfo pi in fdOld.GetType().GetProperties())
                 {
                     object obj2 = pi.GetValue(fdOld, null);
+                    cols += "," + pi.Name;
                     vals += ",'" + (obj2 == null ? "" : obj2.ToString().Replace("'", "''")) + "'";
                 }
-                await db.ExecuteNonQuery("replace into IMFriend values(" + vals.Substring(1) + ")");
+                await db.ExecuteNonQuery("replace into IMFriend(" + cols.Substring(1) + ") values(" + vals.Substring(1) + ")");
             }
             catch (Exception ex)
             {
@@ -196,13 +197,14 @@ namespace pelriLin.Pages.IM.IMClass
                 fdOld.ToEntityByCopy(fd);
             }
 
-            string vals = "";
+            string vals = "", cols = "";
             foreach (System.Reflection.PropertyInfo pi in fdOld.GetType().GetProperties())
             {
                 object obj2 = pi.GetValue(fdOld, null);
+                cols += "," + pi.Name;
                 vals += ",'" + (obj2 == null ? "" : obj2.ToString().Replace("'", "''")) + "'";
             }
-            await db.ExecuteNonQuery("replace into IMFriend values(" + vals.Substring(1) + ")");
+            await db.ExecuteNonQuery("replace into IMFriend(" + cols.Substring(1) + ") values(" + vals.Substring(1) + ")");
         }
 
         public async void InsertIMMessageData(IMMessageData msgData)
@@ -218,10 +220,11 @@ namespace pelriLin.Pages.IM.IMClass
                     msgData.timestamp = msgData.createTime;
                 }
 
-                string vals = "";
+                string vals = "", cols = "";
                 foreach (System.Reflection.PropertyInfo pi in msgData.GetType().GetProperties())
                 {
                     object obj2 = pi.GetValue(msgData, null);
+                    cols += "," + pi.Name;
 
                     if (pi.PropertyType == typeof(IMCustomerContent) && obj2 != null)
                     {
@@ -232,7 +235,7 @@ namespace pelriLin.Pages.IM.IMClass
                         vals += ",'" + (obj2 == null ? "" : obj2.ToString().Replace("'", "''")) + "'";
                     }
                 }
-                await db.ExecuteNonQuery("replace into IMMessage values(" + vals.Substring(1) + ")");
+                await db.ExecuteNonQuery("replace into IMMessage(" + cols.Substring(1) + ") values(" + vals.Substring(1) + ")");
             }
             catch (Exception ex)
             {
