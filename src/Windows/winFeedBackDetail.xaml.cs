@@ -50,7 +50,7 @@ namespace pelriLin.Windows
                     Directory.CreateDirectory(IMAGE_PATH);
                 }
                 DirectoryInfo TheFolder = new DirectoryInfo(IMAGE_PATH);
-                FileInfo[] files = TheFolder.GetFiles(filesNames ?? "*");
+                FileInfo[] files = TheFolder.GetFiles("*" + filesNames);
 
                 foreach (FileInfo file in files)
                 {
@@ -63,7 +63,7 @@ namespace pelriLin.Windows
                 using (var ms = await Http.DownloadStream(uri, null, VContext.AuthorizationHeader))
                 {
                     if (ms == null || ms.Length <= 0) return null;
-                    using (var stream = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    using (var stream = new FileStream(imgpath, FileMode.Create))
                     {
                         (ms as MemoryStream).WriteTo(stream);
                         return CommonEx.Image(imgpath);

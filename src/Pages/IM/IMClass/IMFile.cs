@@ -53,7 +53,7 @@ namespace pelriLin.Pages.IM.IMClass
 
                     // The write relies on the downloaded stream being a MemoryStream; otherwise
                     // the cast gives null and the catch returns null.
-                    using (var file = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    using (var file = new FileStream(imgpath, FileMode.Create))
                     {
                         (tempstream as MemoryStream).WriteTo(file);
 
@@ -101,7 +101,7 @@ namespace pelriLin.Pages.IM.IMClass
                 {
                     if (tempstream.Length == 0)
                         return null;
-                    using (var file = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    using (var file = new FileStream(imgpath, FileMode.Create))
                     {
                         (tempstream as MemoryStream).WriteTo(file);
                     }
