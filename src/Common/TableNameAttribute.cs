@@ -17,7 +17,7 @@ namespace pelriLin.Common
 
 
     /// <summary>
-    /// ExecuteEntity reads Name from the class; CreateTable&lt;T&gt; only checks properties for it.
+    /// ExecuteEntity and CreateTable&lt;T&gt; take the key from a property marked with it, or the property that it names on the class.
     /// </summary>
     public class PrimaryKeyAttribute : Attribute
     {
