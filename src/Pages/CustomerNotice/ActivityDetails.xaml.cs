@@ -76,12 +76,22 @@ namespace pelriLin.Pages.CustomerNotice
             {
                 //url格式图片会阻塞界面线程，因此单独处理，防止图片加载慢的话影响界面；下载时为图片添加鉴权处理。
                 args.Data.Handled = true;
-                using (var stream = await Http.DownloadStream(args.Data.Src, null, VContext.AuthorizationHeader))
+                try
                 {
-                    if (stream == null || stream.Length == 0)
-                        return;
+                    using (var stream = await Http.DownloadStream(args.Data.Src, null, VContext.AuthorizationHeader))
+                    {
+                        if (stream == null || stream.Length == 0)
+                        {
+                            args.Data.Callback();
+                            return;
+                        }
 
-                    args.Data.Callback(CommonEx.ImageeFormStream(stream));
+                        args.Data.Callback(CommonEx.ImageeFormStream(stream));
+                    }
+                }
+                catch (Exception)
+                {
+                    args.Data.Callback();
                 }
             }
         }
