@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -31,6 +32,8 @@ namespace pelriLin.Pages.IM
         /// </summary>
         public IEnumerable<string> FileNames { get; private set; }
 
+        private int loadVersion;
+
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             LoadData("");
@@ -38,9 +41,12 @@ namespace pelriLin.Pages.IM
 
         private async void LoadData(string location)
         {
+            var version = ++loadVersion;
             xLocation.Text = location;
             xBack.Visibility = locations.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
-            var result = (await Http.GetAsync(ApiUri.GetCloundList + "?location=" + location + "&mediatypes=0", "application/json", VContext.CloundAuthorizationHeader)).Json<ApiResult<List<CloundFileObj>>>();
+            var result = (await Http.GetAsync(ApiUri.GetCloundList + "?location=" + Uri.EscapeDataString(location) + "&mediatypes=0", "application/json", VContext.CloundAuthorizationHeader)).Json<ApiResult<List<CloundFileObj>>>();
+            if (version != loadVersion)
+                return;
             if (!result.IsSuccess)
             {
                 VToastBox.Show(this, result.msg);
