@@ -610,7 +610,9 @@ namespace pelriLin.Pages.IM
                 chat.Duoxuanze.Visibility = this.Visibility;
                 chat.Duoxuanze.IsChecked = false;
                 chat.Duoxuanze.Tag = chat;
+                chat.Duoxuanze.Checked -= CheckList;
                 chat.Duoxuanze.Checked += CheckList;
+                chat.Duoxuanze.Unchecked -= UnCheckList;
                 chat.Duoxuanze.Unchecked += UnCheckList;
             }
             timer = new DispatcherTimer();
