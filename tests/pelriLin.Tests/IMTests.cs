@@ -91,6 +91,21 @@ namespace pelriLin.Tests
             Assert.True(await handler.IsIMFriend("friend9"));
         }
 
+        [Fact]
+        public async Task IncomingMessagesOnSeveralThreads_LoseNoUnreadCount()
+        {
+            var msg = new IMMessageData { groupId = 9, username = "friend9", content = "hi", createTime = "1700000000001" };
+            await Task.WhenAll(Enumerable.Range(0, 20).Select(i => Task.Run(() => handler.InsertIMFriendData(msg))));
+
+            int unread = 0;
+            for (int i = 0; i < 50 && unread < 20; i++)
+            {
+                await Task.Delay(100);
+                unread = (await handler.FindNativeFriendList()).Sum(f => f.UnreadNumber);
+            }
+            Assert.Equal(20, unread);
+        }
+
         [TableName("Note")]
         [PrimaryKey("uid")]
         public class NoteRow
