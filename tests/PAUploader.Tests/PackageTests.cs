@@ -104,5 +104,18 @@ namespace PAUploader.Tests
             Assert.Equal("Renamed", m.FriendlyName);
             Assert.Single(m.Controls);
         }
+
+        [Fact]
+        public void NewModule_SavedForItsControls_CanBeDeleted()
+        {
+            BuildForm.PrivateAssembly = new PrivateAssembly();
+            BuildForm.PrivateAssembly.DotNetNuke.Folders.Add(new Folder("DemoFolder"));
+            BuildModule module = Loaded(new BuildModule { FolderName = "DemoFolder" });
+            SetText(module, "txtName", "DemoModule");
+
+            Assert.True(Sync(module));
+
+            Assert.True(Field<System.Windows.Forms.Button>(module, "btnDelete").Enabled);
+        }
     }
 }
