@@ -281,7 +281,7 @@ namespace pelriLin.Pages.User
             VWindow.MainWindow.MyInformation();
             PWindow.Close();
 
-            VToastBox.Show(VWindow.MainWindow, new BitmapImage(new Uri("pack://application:,,,../../Resource/Images/PhoneToastSuccess.png")), 244, 60,toastCallback:null,toastDuration:2000);
+            VToastBox.Show(VWindow.MainWindow, new BitmapImage(new Uri("pack://application:,,,/Resource/Images/PhoneToastSuccess.png")), 244, 60,toastCallback:null,toastDuration:2000);
         }
 
         /// <summary>
