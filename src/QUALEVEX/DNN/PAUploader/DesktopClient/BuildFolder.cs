@@ -137,6 +137,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
 				frm.FolderName = FolderName;
 				this.Hide();
 				frm.ShowDialog();
+				frm.Dispose();
 				this.Show();
 				RefreshModuleList();
 			}
@@ -151,6 +152,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
 				frm.ModuleName = cboModule.SelectedItem.ToString();
 				this.Hide();
 				frm.ShowDialog();
+				frm.Dispose();
 				this.Show();
 				RefreshModuleList();
 			}
@@ -202,6 +204,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
 			{
 				FolderName = txtName.Text.Trim();
 				BuildForm.PrivateAssembly.DotNetNuke.Folders.Add(new PA.Folder(FolderName));
+				btnDelete.Enabled = true;
 			}
 			f = BuildForm.PrivateAssembly.DotNetNuke.Folders[this.FolderName];
 			FolderName = txtName.Text.Trim();

@@ -320,6 +320,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
 				BuildFolder frm = new BuildFolder();
 				this.Hide();
 				frm.ShowDialog();
+				frm.Dispose();
 				this.Show();
 				RefreshFolderList();
 			}
@@ -333,6 +334,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
 				frm.FolderName = cboFolders.SelectedItem.ToString();
 				this.Hide();
 				frm.ShowDialog();
+				frm.Dispose();
 				this.Show();
 				RefreshFolderList();
 			}
