@@ -106,10 +106,17 @@ namespace PAUploader.Tests
         }
 
         [Fact]
-        public void NewModule_SavedForItsControls_CanBeDeleted()
+        public void NewFolderAndModule_SavedForWhatTheyHold_CanBeDeleted()
         {
             BuildForm.PrivateAssembly = new PrivateAssembly();
-            BuildForm.PrivateAssembly.DotNetNuke.Folders.Add(new Folder("DemoFolder"));
+            BuildFolder folder = Loaded(new BuildFolder());
+            SetText(folder, "txtName", "DemoFolder");
+            SetText(folder, "txtDescription", "A demo module");
+            SetText(folder, "txtVersion", "01.00.00");
+
+            Assert.True(Sync(folder));
+
+            Assert.True(Field<System.Windows.Forms.Button>(folder, "btnDelete").Enabled);
             BuildModule module = Loaded(new BuildModule { FolderName = "DemoFolder" });
             SetText(module, "txtName", "DemoModule");
 
