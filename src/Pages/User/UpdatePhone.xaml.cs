@@ -36,6 +36,7 @@ namespace pelriLin.Pages.User
 
         private async void vCode_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            this.vCode.IsEnabled = false;
             var ms = 60;
             VTimer.Timer(1000, x =>
             {

@@ -121,6 +121,7 @@ namespace pelriLin.Pages.User
                 return;
             }
 
+            btnVCode.IsEnabled = false;
             #region 倒计时
             byte ms = 60;
 
