@@ -104,5 +104,25 @@ namespace PAUploader.Tests
             Assert.Equal("Renamed", m.FriendlyName);
             Assert.Single(m.Controls);
         }
+
+        [Fact]
+        public void NewFolderAndModule_SavedForWhatTheyHold_CanBeDeleted()
+        {
+            BuildForm.PrivateAssembly = new PrivateAssembly();
+            BuildFolder folder = Loaded(new BuildFolder());
+            SetText(folder, "txtName", "DemoFolder");
+            SetText(folder, "txtDescription", "A demo module");
+            SetText(folder, "txtVersion", "01.00.00");
+
+            Assert.True(Sync(folder));
+
+            Assert.True(Field<System.Windows.Forms.Button>(folder, "btnDelete").Enabled);
+            BuildModule module = Loaded(new BuildModule { FolderName = "DemoFolder" });
+            SetText(module, "txtName", "DemoModule");
+
+            Assert.True(Sync(module));
+
+            Assert.True(Field<System.Windows.Forms.Button>(module, "btnDelete").Enabled);
+        }
     }
 }

@@ -38,7 +38,7 @@ namespace pelriLin.Pages.IM.IMClass
                     Directory.CreateDirectory(FILE_PATH);
                 }
                 var dir = new DirectoryInfo(FILE_PATH);
-                FileInfo[] files = dir.GetFiles(ext ?? "*");//注意file的类型是FileInfo,是定义的
+                FileInfo[] files = dir.GetFiles("*" + ext);//注意file的类型是FileInfo,是定义的
                 foreach (var file in files)
                 {
                     if (file.Name.ToString() == (name ?? ""))
@@ -53,7 +53,7 @@ namespace pelriLin.Pages.IM.IMClass
 
                     // The write relies on the downloaded stream being a MemoryStream; otherwise
                     // the cast gives null and the catch returns null.
-                    using (var file = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    using (var file = new FileStream(imgpath, FileMode.Create))
                     {
                         (tempstream as MemoryStream).WriteTo(file);
 
@@ -88,7 +88,7 @@ namespace pelriLin.Pages.IM.IMClass
                     Directory.CreateDirectory(FILE_PATH);
                 }
                 var dir = new DirectoryInfo(FILE_PATH);
-                FileInfo[] files = dir.GetFiles(ext ?? "*");//注意file的类型是FileInfo,是定义的
+                FileInfo[] files = dir.GetFiles("*" + ext);//注意file的类型是FileInfo,是定义的
                 foreach (var file in files)
                 {
                     if (file.Name.ToString() == (name ?? ""))
@@ -101,7 +101,7 @@ namespace pelriLin.Pages.IM.IMClass
                 {
                     if (tempstream.Length == 0)
                         return null;
-                    using (var file = new FileStream(imgpath, FileMode.OpenOrCreate))
+                    using (var file = new FileStream(imgpath, FileMode.Create))
                     {
                         (tempstream as MemoryStream).WriteTo(file);
                     }
@@ -136,7 +136,7 @@ namespace pelriLin.Pages.IM.IMClass
                 }
 
                 var dir = new DirectoryInfo(FILE_PATH);
-                FileInfo[] files = dir.GetFiles(ext ?? "*"); // 注意file的类型是FileInfo,是定义的
+                FileInfo[] files = dir.GetFiles("*" + ext); // 注意file的类型是FileInfo,是定义的
                 foreach (var file in files)
                 {
                     if (file.Name.ToString() == (name ?? ""))
