@@ -471,7 +471,7 @@ namespace pelriLin.Pages.IM
                         // Incoming messages are processed first and then acknowledged with
                         // replyMsg carrying the message id.
                         await webreceiveAsync(ims);
-                        VWindow.WebSocket.Send(JsonExtends.Json(new af<string, string, int>("im", "replyMsg", ims.id), Formatting.None));
+                        VWindow.WebSocket.Send(JsonExtends.Json(new ImReplyMessage<string, string, int>("im", "replyMsg", ims.id), Formatting.None));
                     }
                 }
                 if (resultIm.status == 3)

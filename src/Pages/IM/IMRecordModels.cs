@@ -162,9 +162,9 @@ namespace pelriLin.Pages.IM
     /// <summary>
     /// 聊天回执 {type, im, data}，与 IMHandler 发出的回执同形
     /// </summary>
-    public class af<T1, T2, T3>
+    public class ImReplyMessage<T1, T2, T3>
     {
-        public af(T1 type, T2 im, T3 data)
+        public ImReplyMessage(T1 type, T2 im, T3 data)
         {
             this.type = type;
             this.im = im;
