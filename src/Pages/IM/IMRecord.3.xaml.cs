@@ -325,7 +325,7 @@ namespace pelriLin.Pages.IM
 
 
 
-            var codephone = await Http.PostAsync(ApiUri.VCodePhone, new ag<string, string>("send_star_coin", VContext.User.username2).ToJson(Newtonsoft.Json.Formatting.None), "application/json", 10000, VContext.AuthorizationHeader);
+            var codephone = await Http.PostAsync(ApiUri.VCodePhone, new PhoneCodeRequest<string, string>("send_star_coin", VContext.User.username2).ToJson(Newtonsoft.Json.Formatting.None), "application/json", 10000, VContext.AuthorizationHeader);
             var codephones = codephone.Json<ApiResult>();
             if (!codephones.IsSuccess)
             {
@@ -379,7 +379,7 @@ namespace pelriLin.Pages.IM
                 winCode.lblReSend.Text = string.Format("{0}s后重试", --ms);
             });
 
-            var codephone = await Http.PostAsync(ApiUri.VCodePhone, new ag<string, string>("send_star_coin", VContext.User.username2).ToJson(Newtonsoft.Json.Formatting.None), "application/json", 10000, VContext.AuthorizationHeader);
+            var codephone = await Http.PostAsync(ApiUri.VCodePhone, new PhoneCodeRequest<string, string>("send_star_coin", VContext.User.username2).ToJson(Newtonsoft.Json.Formatting.None), "application/json", 10000, VContext.AuthorizationHeader);
             var codephones = codephone.Json<ApiResult>();
             if (!codephones.IsSuccess)
             {

@@ -179,9 +179,9 @@ namespace pelriLin.Pages.IM
     /// <summary>
     /// 验证码请求 {type, phone}
     /// </summary>
-    public class ag<T1, T2>
+    public class PhoneCodeRequest<T1, T2>
     {
-        public ag(T1 type, T2 phone)
+        public PhoneCodeRequest(T1 type, T2 phone)
         {
             this.type = type;
             this.phone = phone;
