@@ -275,11 +275,11 @@ namespace pelriLin.Pages.Wallet
             var json_string = "";
             if (rdoMoney.Name == "m0")
             {
-                json_string = new ba<int, string>(0, txtAmount.Text).Json<ba<int, string>>(Newtonsoft.Json.Formatting.None);
+                json_string = new MoneyOrderByAmount<int, string>(0, txtAmount.Text).Json<MoneyOrderByAmount<int, string>>(Newtonsoft.Json.Formatting.None);
             }
             else
             {
-                json_string = new bb<int, int>(Convert.ToInt32(UI.GetTag(rdoMoney)), 0).Json<bb<int, int>>(Newtonsoft.Json.Formatting.None);
+                json_string = new MoneyOrderByRule<int, int>(Convert.ToInt32(UI.GetTag(rdoMoney)), 0).Json<MoneyOrderByRule<int, int>>(Newtonsoft.Json.Formatting.None);
             }
 
             var api_response_1 = await Http.PostAsync(ApiUri.MoneyOrderCreate, json_string, "application/json", 10000, VContext.AuthorizationHeader);
