@@ -9,7 +9,7 @@ namespace pelriLin.Windows {
     }
 
 
-    public class da {
+    public class DeleteRecords {
         public string uId;
         public List<int> ids;
     }

@@ -1088,7 +1088,7 @@ namespace pelriLin.Windows
                 }
                 if (ids.Count > 0)
                 {
-                    da model = new da();
+                    DeleteRecords model = new DeleteRecords();
                     model.uId = ID.ToString();
                     model.ids = ids;
                     var a = await Http.DeleteAsync(ApiUri.delJlu, model.ToJson(), "application/json", VContext.AuthorizationHeader);
