@@ -548,7 +548,7 @@ namespace pelriLin.Controls
                         }
                         // The extension is matched by substring, ignoring case, so ".docx" matches
                         // "DOC" and ".xlsx" matches "XLS". The order of the checks decides which
-                        // icon wins. PowerPoint is looked up in the Colle.ppt collection instead,
+                        // icon wins. PowerPoint is looked up in the FileExtensions.ppt collection instead,
                         // and anything else falls back to the unknown-file icon.
                         houzhui = System.IO.Path.GetExtension(contentMes);
                         if (houzhui.ToUpper().Contains("txt".ToUpper()))
@@ -567,7 +567,7 @@ namespace pelriLin.Controls
                         {
                             ImgWendangSource = pdf1.Source;
                         }
-                        else if (Colle.ppt.Contains(houzhui.ToUpper()))
+                        else if (FileExtensions.ppt.Contains(houzhui.ToUpper()))
                         {
                             ImgWendangSource = ppt1.Source;
                         }

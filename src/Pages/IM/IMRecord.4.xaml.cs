@@ -438,18 +438,18 @@ namespace pelriLin.Pages.IM
                 if (extension.ToUpper().Contains("txt".ToUpper()) ||
                   extension.ToUpper().Contains("doc".ToUpper()) ||
                    extension.ToUpper().Contains("xls".ToUpper()) ||
-                  Colle.ppt.Contains(extension.ToUpper()) ||
+                  FileExtensions.ppt.Contains(extension.ToUpper()) ||
                   extension.ToUpper().Contains("pdf".ToUpper()))
                 {
                     result.msgType = 6;
                 }
                 //判断是不是视频
-                else if (Colle.video.Contains(extension.ToUpper()))
+                else if (FileExtensions.video.Contains(extension.ToUpper()))
                 {
                     result.msgType = 5;
                 }
                 //判断是不是图片类型
-                else if (Colle.photo.Contains(extension.ToUpper()))
+                else if (FileExtensions.photo.Contains(extension.ToUpper()))
                 {
                     result.msgType = 3;
                 }
@@ -463,7 +463,7 @@ namespace pelriLin.Pages.IM
 
                     result.msgType = 1;
                 }
-                else if (Colle.mp3.Contains(extension.ToUpper()))
+                else if (FileExtensions.mp3.Contains(extension.ToUpper()))
                 {
                     result.msgType = 8;
                 }

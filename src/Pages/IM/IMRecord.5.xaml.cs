@@ -85,9 +85,9 @@ namespace pelriLin.Pages.IM
     }
 
 
-    public class Colle
+    public class FileExtensions
     {
-        public Colle()
+        public FileExtensions()
         {
 
         }
