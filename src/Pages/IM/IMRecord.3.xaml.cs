@@ -565,7 +565,7 @@ namespace pelriLin.Pages.IM
                         {
                             timestamp = time,
                             id = groupId,
-                            list = selectedFile.ToListByCopy<tlist>()
+                            list = selectedFile.ToListByCopy<FileListItem>()
                         }
                     }.Json(Newtonsoft.Json.Formatting.None));
                 }

@@ -228,10 +228,10 @@ namespace pelriLin.Pages.IM
     {
         public string timestamp { get; set; }
         public int? id { get; set; }
-        public List<tlist> list { get; set; }
+        public List<FileListItem> list { get; set; }
     }
 
-    public class tlist
+    public class FileListItem
     {
         public string name { get; set; }
         public string location { get; set; }
