@@ -383,9 +383,7 @@ namespace pelriLin.Windows
             }
             foreach (var item in clipBoardList)
             {
-                // The object casts force a reference comparison, so two entries with the same text
-                // are still told apart.
-                if ((object)item == (object)info)
+                if (item == info)
                 {
                     item.IsSelected = true;
                 }
