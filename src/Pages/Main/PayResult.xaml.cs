@@ -79,18 +79,7 @@ namespace pelriLin.Pages.Main
                    
                     return;
                 }
-                Dispatcher.Invoke(() =>
-                {
-                    lbPayMsg.Content = "支付失败";
-                    ckPayResult.IsChecked = false;
-                    spPayMoney.Height = 0;
-                    btnOrder.Visibility = System.Windows.Visibility.Collapsed;
-                    btnBack.Visibility = System.Windows.Visibility.Visible;
-                    //计时器显示
-                    this.spPaying.Height = 0;
-                    //结果显示
-                    this.spPayResult.Height = double.NaN;
-                });
+                Dispatcher.Invoke(ShowPayFailed);
             }
             catch (LogoutException ex)
             {
@@ -98,19 +87,24 @@ namespace pelriLin.Pages.Main
             }
             catch (System.Exception)
             {
-                Dispatcher.BeginInvoke(new System.Action(() =>
-                {
-                    lbPayMsg.Content = "支付失败";
-                    ckPayResult.IsChecked = false;
-                    spPayMoney.Height = 0;
-                    btnOrder.Visibility = System.Windows.Visibility.Collapsed;
-                    btnBack.Visibility = System.Windows.Visibility.Visible;
-                    //计时器显示
-                    this.spPaying.Height = 0;
-                    //结果显示
-                    this.spPayResult.Height = double.NaN;
-                }));
+                Dispatcher.BeginInvoke(new System.Action(ShowPayFailed));
             }
+        }
+
+        /// <summary>
+        /// 显示支付失败
+        /// </summary>
+        private void ShowPayFailed()
+        {
+            lbPayMsg.Content = "支付失败";
+            ckPayResult.IsChecked = false;
+            spPayMoney.Height = 0;
+            btnOrder.Visibility = System.Windows.Visibility.Collapsed;
+            btnBack.Visibility = System.Windows.Visibility.Visible;
+            //计时器显示
+            this.spPaying.Height = 0;
+            //结果显示
+            this.spPayResult.Height = double.NaN;
         }
 
         /// <summary>
