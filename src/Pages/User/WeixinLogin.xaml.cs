@@ -113,9 +113,9 @@ namespace pelriLin.Pages.User
                                         {
                                             ResuWx resu = WeixinModel.As();
                                             resu.authorizationType = "1";
-                                            var WxRes = Http.Post<ApiResult<UserModel>>(ApiUri.wxLogin, "{\"uid\": \"" + resu.uid + "\" ,\"openId\": \"" + resu.openId + "\" ," +
-                                        "\"unionid\": \"" + resu.unionid + "\", \"accessToken\": \"" + resu.accessToken + "\"  ,\"name\": \"" + resu.name + "\" ,\"gender\": \"" + resu.gender + "\"" +
-                                        ",\"authorizationType\": \"" + 1 + "\" ,\"iconurl\": \"" + resu.iconurl + "\" ,\"client\": \"" + 3 + "\" }", "application/json", 30);
+                                            var WxRes = Http.Post<ApiResult<UserModel>>(ApiUri.wxLogin, new { uid = resu.uid, openId = resu.openId,
+                                        unionid = resu.unionid, accessToken = resu.accessToken, name = resu.name, gender = resu.gender,
+                                        authorizationType = "1", iconurl = resu.iconurl, client = "3" }.ToJson(), "application/json", 30);
                                             if (session == resu.sessionId)
                                             {
                                                 if (WxRes.status == "3")
