@@ -220,7 +220,7 @@ namespace pelriLin.Pages.User
                                         {
                                             ResuWx resu = WeixinModel.As();
                                             resu.authorizationType = "2";
-                                            var WxRes = Http.Post<ApiResult<UserModel>>(ApiUri.wxLogin, "{\"gender\": \"" + resu.gender + "\"  ,\"openId\": \"" + resu.openId + "\" ,\"name\": \"" + resu.name + "\" ,\"iconurl\": \"" + resu.iconurl + "\" ,\"sessionId\": \"" + resu.sessionId + "\"  ,\"client\": \"" + 3 + "\" ,\"authorizationType\": \"" + 2 + "\" ,\"accessToken\": \"" + resu.accessToken + "\"}", "application/json", 30);
+                                            var WxRes = Http.Post<ApiResult<UserModel>>(ApiUri.wxLogin, new { gender = resu.gender, openId = resu.openId, name = resu.name, iconurl = resu.iconurl, sessionId = resu.sessionId, client = "3", authorizationType = "2", accessToken = resu.accessToken }.ToJson(), "application/json", 30);
                                             if (session != resu.sessionId)
                                             {
                                                 break;
