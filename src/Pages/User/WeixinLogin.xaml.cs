@@ -176,7 +176,7 @@ namespace pelriLin.Pages.User
                                         }
                                     }
                                 }
-                                catch (LogoutException)
+                                catch (Exception)
                                 {
                                     this.Dispatcher.Invoke(() =>
                                     {
