@@ -245,8 +245,8 @@ namespace pelriLin.Pages.User
                                                         {
 
                                                         }
-                                                        this.Close();
                                                     }
+                                                    this.Close();
                                                 });
                                             }
                                             else if (WxRes.status == "0" || WxRes.status == "2")
