@@ -147,7 +147,8 @@ namespace pelriLin.Pages.User
 
             string result = await Http.PostAsync(ApiUri.VCodePhone, new
             {
-                modify_phone = txtPhone.Text
+                type = "modify_phone",
+                phone = txtPhone.Text
             }.ToJson(), "application/json", 10000, VContext.AuthorizationHeader);
 
             ApiResult get_result = result.Json<ApiResult>();
