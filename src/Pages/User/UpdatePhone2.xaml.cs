@@ -253,7 +253,7 @@ namespace pelriLin.Pages.User
             //检查验证码
 
             ApiResult get_result_check = await Http.PostAsync<ApiResult>(ApiUri.VCodePhoneCheck,
-            new { modify_phone = txtPhone.Text, vcode = txtCode.Text }.ToJson(),
+            new { type = "modify_phone", phone = txtPhone.Text, code = txtCode.Text }.ToJson(),
             "application/json", 10000, VContext.AuthorizationHeader);
 
             if (!get_result_check.IsSuccess)
