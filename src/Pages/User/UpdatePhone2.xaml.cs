@@ -265,7 +265,7 @@ namespace pelriLin.Pages.User
             }
 
             string result = await Http.PostAsync(ApiUri.UserNotify,
-              new { relevance_info = txtPhone.Text, binding_source = "phone" }.ToJson(),
+              new { content = txtPhone.Text, type = "phone" }.ToJson(),
               "application/json", 10000, VContext.AuthorizationHeader);
 
             ApiResult get_result = result.Json<ApiResult>();
