@@ -227,7 +227,7 @@ namespace pelriLin.Pages.IM
                             im.Duoxuanyp.Click += DuoxuanClick;
                             im.Saveyp.Tag = im;
                             im.zhuanfayp.Tag = im;
-                            im.shanchuO.Tag = im;
+                            im.shanchuyp.Tag = im;
                             im.Saveyp.Click += SingBao;
                             im.zhuanfayp.Click += zhuanfaClickAsync;
                             im.shanchuyp.Click += shanchuClickAsync;
@@ -427,7 +427,7 @@ namespace pelriLin.Pages.IM
                             im.Duoxuanyp.Click += DuoxuanClick;
                             im.Saveyp.Tag = im;
                             im.zhuanfayp.Tag = im;
-                            im.shanchuO.Tag = im;
+                            im.shanchuyp.Tag = im;
                             im.Saveyp.Click += SingBao;
                             im.zhuanfayp.Click += zhuanfaClickAsync;
                             im.shanchuyp.Click += shanchuClickAsync;
@@ -631,7 +631,7 @@ namespace pelriLin.Pages.IM
                         im.Duoxuanyp.Click += DuoxuanClick;
                         im.Saveyp.Tag = im;
                         im.zhuanfayp.Tag = im;
-                        im.shanchuO.Tag = im;
+                        im.shanchuyp.Tag = im;
                         im.Saveyp.Click += SingBao;
                         im.zhuanfayp.Click += zhuanfaClickAsync;
                         im.shanchuyp.Click += shanchuClickAsync;
