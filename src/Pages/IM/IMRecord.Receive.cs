@@ -63,7 +63,7 @@ namespace pelriLin.Pages.IM
                         // "ABCDEFGHIJK" (11 characters) becomes "ABCDEFGH...". A name of exactly
                         // 10 characters is kept whole.
                         list.FriendName = da.surfaceName.Length > 10 ? da.surfaceName.Substring(0, 8) + "..." : da.surfaceName;
-                        if (MainWindow.iMWindow != null)
+                        if (MainWindow.iMWindow != null && da.groupId == this.groupId)
                             MainWindow.iMWindow.lbsurfaceName.Content = da.surfaceName;
                     }
 
