@@ -308,8 +308,8 @@ namespace pelriLin.Pages.IM
                     else
                     {
                         // This is a background conversation. The message counts as unread and the
-                        // badge is shown. Its bubble is still added to listIMChat and saved, even
-                        // though another conversation is on screen.
+                        // badge is shown. Its bubble is only saved, not added to listIMChat, which
+                        // holds the conversation on screen; opening this one reads it back.
                         list.timestamp = da.createTime;
                         list.unReadNum = list.unReadNum + 1;
                         // The badge shows the count up to 99 and "..." from 100 on. unReadNum
@@ -491,7 +491,6 @@ namespace pelriLin.Pages.IM
                         im.showCAsync(0);
 
 
-                        listIMChat.Add(im);
                         ChatIm.save(im, im.groupId);
 
                     }
