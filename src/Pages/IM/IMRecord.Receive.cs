@@ -542,7 +542,7 @@ namespace pelriLin.Pages.IM
                     }
 
                     // The bubble is built and saved even when the IM window is closed. In that
-                    // case lif is not rebuilt and still holds whatever entry the field had before.
+                    // case lif is not rebuilt, so no entry is added to the list below.
                     var im = new IMChatTextControl
                     {
                         id = da.id,
@@ -695,15 +695,17 @@ namespace pelriLin.Pages.IM
 
 
                     // The new entry goes at index 0 without sorting, because it holds the newest
-                    // message. When the window was closed, the stale or null lif is inserted
-                    // instead.
-                    this.list.Insert(0, this.lif);
-                    ListFriendList.ItemsSource = null;
-                    ListFriendList.ItemsSource = this.list;
-                    // The new conversation is opened at once by simulating a click on the first
-                    // row. The handler is called with a null event args, so it must not use the
-                    // args.
-                    iMFriendList_MouseLeftButtonUp(this.list[0], null);
+                    // message. It was built only when the window is open.
+                    if (MainWindow.iMWindow != null)
+                    {
+                        this.list.Insert(0, this.lif);
+                        ListFriendList.ItemsSource = null;
+                        ListFriendList.ItemsSource = this.list;
+                        // The new conversation is opened at once by simulating a click on the first
+                        // row. The handler is called with a null event args, so it must not use the
+                        // args.
+                        iMFriendList_MouseLeftButtonUp(this.list[0], null);
+                    }
                 }
             }
         }
