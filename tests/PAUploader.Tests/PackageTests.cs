@@ -124,5 +124,22 @@ namespace PAUploader.Tests
 
             Assert.True(Field<System.Windows.Forms.Button>(module, "btnDelete").Enabled);
         }
+
+        [Fact]
+        public void MainForm_WithAFolder_StillAddsAnother()
+        {
+            BuildThroughForms();
+            BuildForm main = Loaded(new BuildForm());
+
+            Assert.True(Field<System.Windows.Forms.Button>(main, "btnAddFolder").Enabled);
+            BuildFolder second = Loaded(new BuildFolder());
+            SetText(second, "txtName", "SecondFolder");
+            SetText(second, "txtVersion", "01.00.00");
+            SetText(second, "txtResource", "SecondRes.zip");
+            Assert.True(Sync(second));
+
+            PrivateAssembly opened = new PrivateAssembly(BuildForm.PrivateAssembly.PAZipFile());
+            Assert.Equal(new[] { "DemoFolder", "SecondFolder" }, opened.DotNetNuke.Folders.Select(f => f.Name));
+        }
     }
 }

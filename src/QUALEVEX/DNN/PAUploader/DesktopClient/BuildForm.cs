@@ -404,7 +404,7 @@ namespace QUALEVEX.DNN.PAUploader.DesktopClient
 			if(cboFolders.Items.Count >= 1)
 			{
 				cboFolders.SelectedIndex = 0;
-				btnAddFolder.Enabled = false;
+				btnAddFolder.Enabled = true;
 				btnModifyFolder.Enabled = true;
 			}
 			else if (cboFolders.Items.Count > 0)
