@@ -142,18 +142,6 @@ namespace pelriLin.Pages.CloudPhone
                         checkTimer.Stop ();
                     });
                 }
-                else
-                {
-                    this.Dispatcher.Invoke (() =>
-                    {
-                        payResult = new PayResult ();
-                        payResult.payResult = 0;
-                        payResult.payType = (int)PayType.XingBiPay;
-
-                        ShowPayResult (payResult);
-                        checkTimer.Stop ();
-                    });
-                }
                 
                 if(isStarPay && !xingbiRe)
                 {
