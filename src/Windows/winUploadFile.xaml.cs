@@ -522,6 +522,7 @@ namespace pelriLin.Windows
         {
             await Task.Delay(1);
             long alreadySpace = 0;
+            List<UploadItem> added = new List<UploadItem>();
             FrameworkElement targetElement = sender as FrameworkElement;
             try
             {
@@ -573,6 +574,7 @@ namespace pelriLin.Windows
                         item.lbUploadStateClick.MouseLeftButtonDown += StaOrEnd;
                         Uploa.Add(item);
                         WaitUploadList.Add(item);
+                        added.Add(item);
                     }
                     else
                     {
@@ -584,8 +586,8 @@ namespace pelriLin.Windows
                 //判断空间空间是否满足
                 if (space != null && alreadySpace > space.residueSpace)
                 {
-                    Uploa.Clear();
-                    WaitUploadList.Clear();
+                    Uploa.RemoveAll(added.Contains);
+                    WaitUploadList.RemoveAll(added.Contains);
                     VToastBox.Show(this, "上传空间空间不足", 60, 170, 2000, VToastState.Warning);
                     return;
                 }
@@ -597,8 +599,8 @@ namespace pelriLin.Windows
                     {
                         if (alreadySpace > totalSize)
                         {
-                            Uploa.Clear();
-                            WaitUploadList.Clear();
+                            Uploa.RemoveAll(added.Contains);
+                            WaitUploadList.RemoveAll(added.Contains);
                             VToastBox.Show(this, "上传文件总大小不能超过6G", 60, 170, 2000, VToastState.Warning);
                             return;
                         }
@@ -607,8 +609,8 @@ namespace pelriLin.Windows
                     {
                         if (alreadySpace > 4194304000)
                         {
-                            Uploa.Clear();
-                            WaitUploadList.Clear();
+                            Uploa.RemoveAll(added.Contains);
+                            WaitUploadList.RemoveAll(added.Contains);
                             VToastBox.Show(this, "上传应用文件大小不能超过4G", 60, 170, 2000, VToastState.Warning);
                             return;
                         }
@@ -620,8 +622,8 @@ namespace pelriLin.Windows
                     {
                         if (alreadySpace > totalSize)
                         {
-                            Uploa.Clear();
-                            WaitUploadList.Clear();
+                            Uploa.RemoveAll(added.Contains);
+                            WaitUploadList.RemoveAll(added.Contains);
                             VToastBox.Show(this, "上传文件总大小不能超过6G", 60, 170, 2000, VToastState.Warning);
                             return;
                         }
@@ -630,8 +632,8 @@ namespace pelriLin.Windows
                     {
                         if (alreadySpace > 1024*1024*1024)
                         {
-                            Uploa.Clear();
-                            WaitUploadList.Clear();
+                            Uploa.RemoveAll(added.Contains);
+                            WaitUploadList.RemoveAll(added.Contains);
                             VToastBox.Show(this, "上传文件大小不能超过1G", 60, 170, 2000, VToastState.Warning);
                             return;
                         }
