@@ -553,7 +553,18 @@ namespace pelriLin.Pages.IM
                 }
                 if (ret)
                 {
-                    Process.Start(savePath);
+                    // 只直接打开聊天认得的文档、视频、图片、动图和音频（与发送时的分类相同）；其他文件（可能是可执行文件）只在文件夹中选中
+                    string extension = Path.GetExtension(savePath).ToUpper();
+                    if (extension.Contains("TXT") || extension.Contains("DOC") || extension.Contains("XLS") || extension.Contains("PDF") ||
+                        FileExtensions.ppt.Contains(extension) || FileExtensions.video.Contains(extension) || FileExtensions.photo.Contains(extension) ||
+                        extension.Contains(".GIF") || FileExtensions.mp3.Contains(extension))
+                    {
+                        Process.Start(savePath);
+                    }
+                    else
+                    {
+                        Process.Start("explorer.exe", "/select,\"" + savePath + "\"");
+                    }
                 }
                 else
                 {
