@@ -372,7 +372,6 @@ namespace pelriLin.Pages.IM
                 image.zhuanfaG.Click += zhuanfaClickAsync;
                 image.shanchuG.Click += shanchuClickAsync;
             }
-            // The filesize set here is replaced a few lines below by result.fileTime.
             if (image.msgType == 8)
             {
                 image.fileUrl = result.fileUrl;
@@ -385,8 +384,11 @@ namespace pelriLin.Pages.IM
                 image.zhuanfayp.Click += zhuanfaClickAsync;
                 image.shanchuyp.Click += shanchuClickAsync;
             }
-            // This runs for every type and overwrites any earlier filesize.
-            image.filesize = result.fileTime;
+            // For video, filesize holds fileTime: that is what the video bubble displays.
+            if (image.msgType == 5)
+            {
+                image.filesize = result.fileTime;
+            }
             // Saved to the local store before the list is refreshed, so reloading history shows
             // the finished state.
             ChatIm.save(image, image.groupId);

@@ -448,7 +448,11 @@ namespace pelriLin.Pages.IM
                             ImMesg.zhuanfaG.Click += zhuanfaClickAsync;
                             ImMesg.shanchuG.Click += shanchuClickAsync;
                         }
-                        ImMesg.filesize = me.fileTime;
+                        //视频气泡显示的是时长
+                        if (me.msgType == 5)
+                        {
+                            ImMesg.filesize = me.fileTime;
+                        }
                         ImMesg.showCAsync();
                         listIMChat.Add(ImMesg);
                         ChatIm.save(ImMesg, ImMesg.groupId);
