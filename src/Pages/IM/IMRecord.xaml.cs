@@ -598,9 +598,8 @@ namespace pelriLin.Pages.IM
         {
             try
             {
-                // Constructing the image checks that the path parses as an absolute URI. An
-                // invalid path throws and falls through to return false.
-                new BitmapImage(new Uri(istrImagePath, UriKind.Absolute));
+                // istrImagePath is the head photo query that xiazaituoxiangAsync downloads and
+                // saves as istrImagePath + ".png"; the check below looks for that file.
                 // savePath is stored on the instance and is later used by xiazaituoxiangAsync, so
                 // SavePhoto must run first to set it.
                 savePath = string.Format(@"{0}\{1}\", System.IO.Directory.GetCurrentDirectory(), picPath);
@@ -614,7 +613,7 @@ namespace pelriLin.Pages.IM
                 foreach (FileInfo info in infoArray)
                 {
                     //比较当前的文件名字和列表中的名字是否相同
-                    if (info.Name == (istrImagePath + ".jpg"))
+                    if (info.Name == (istrImagePath + ".png"))
                     {
                         return true;
                     }
