@@ -513,9 +513,13 @@ namespace pelriLin.Pages.IM
         {
             //右键的删除
             MenuItem item = sender as MenuItem;
-            // Tag is set to the owning chat control when the menu is wired; a null id would throw
-            // on .Value below.
+            // Tag is set to the owning chat control when the menu is wired. A message the server
+            // has not yet confirmed has no id to delete by, so nothing is done for it.
             var Imcahr = item.Tag as IMChatTextControl;
+            if (Imcahr.id == null)
+            {
+                return;
+            }
             new SiteTishi1()
             {
                 ShowMsg = "是否删除所选信息？",
