@@ -214,7 +214,8 @@ namespace pelriLin.Pages.IM
             gundong = 0;
             loc = 0;
 
-            if (SinglelistIMChat.Count == 0)
+            // 无本地记录但有未读（离线）消息时走下面的分支，由它读取服务器的消息
+            if (SinglelistIMChat.Count == 0 && rdlist.unReadNum == 0)
             {
                 userMsg = await tools.CloudPhoneBLL.FindUserMsgById(rdlist.Id, 1);
                 rdlist.unReadNum = 0;
