@@ -142,8 +142,11 @@ namespace pelriLin.Pages.IM
             List<int> arr1 = new List<int>();
             foreach (CheckBox che in listChe)
             {
-                // Every selected message must have an id; id.Value throws on null.
-                arr1.Add((che.Tag as IMChatTextControl).id.Value);
+                // A message the server has not yet confirmed has no id to delete by and is left out.
+                if ((che.Tag as IMChatTextControl).id != null)
+                {
+                    arr1.Add((che.Tag as IMChatTextControl).id.Value);
+                }
             }
             int[] arrIDs = arr1.ToArray();
             var w = new SiteTishi1() { ShowMsg = "是否删除所选信息？", Owner = VWindow.MainWindow };
