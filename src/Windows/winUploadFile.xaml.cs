@@ -881,7 +881,18 @@ namespace pelriLin.Windows
             }
             catch (Exception)
             {
-
+                // 读文件或上传出错：与上传失败时一样移出上传中并标为失败，让等待的文件接着上传
+                WaitUploadList.Remove(ss);
+                Up.Remove(ss);
+                ss.upload_status = "1";
+                ss.analysisStatus = "1000";
+                ss.lbUploadState.Content = "上传失败";
+                ss.flag = 2;
+                TextBlock_MouseLeftButtonUp(null, null);
+                if (Uploa.Count(p => p.DiskName == DiskName) > 0)
+                {
+                    Star();
+                }
             }
             finally
             {
