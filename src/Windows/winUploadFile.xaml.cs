@@ -256,11 +256,11 @@ namespace pelriLin.Windows
                 model.Id = item.id;
                 if (name != null && name.Length > 16)
                 {
-                        name = name.Substring(0, 16) + ".." + name.Substring(name.LastIndexOf("."));                   
+                        name = name.Substring(0, 16) + ".." + System.IO.Path.GetExtension(name);                   
                 }
                 model.lbFileName.Content = name;                
                 model.lbFileSize.Content = item.fileSize;
-                model.imgFilePic.Source = GetImageSource(name.Substring(name.LastIndexOf(".")));
+                model.imgFilePic.Source = GetImageSource(System.IO.Path.GetExtension(name));
                 model.fileStatus = item.fileStatus;
                 model.analysisStatus = item.analysisStatus;
                 model.filePath =item.localPath;
@@ -565,11 +565,11 @@ namespace pelriLin.Windows
                         var name = fileName;
                         if (name != null && name.Length > 10)
                         {
-                            name = name.Substring(0, 10) + ".." + name.Substring(name.LastIndexOf("."));
+                            name = name.Substring(0, 10) + ".." + System.IO.Path.GetExtension(name);
                         }
                         item.lbFileName.Content = name;
 
-                        item.imgFilePic.Source = GetImageSource(fileName.Substring(fileName.LastIndexOf(".")));
+                        item.imgFilePic.Source = GetImageSource(System.IO.Path.GetExtension(fileName));
                         item.lbUploadState.Content = "上传中";
                         item.lbUploadStateClick.MouseLeftButtonDown += StaOrEnd;
                         Uploa.Add(item);
@@ -851,7 +851,7 @@ namespace pelriLin.Windows
                             fileName = ss.filename,
                             fileSpace = ss.totalSize,
                             md5 = ss.md5,
-                            suffix = ss.filename.Substring(ss.filename.LastIndexOf(".")),
+                            suffix = System.IO.Path.GetExtension(ss.filename),
                             localPath = ss.filePath,
                             uploadStatus = 1
                         };
@@ -1062,7 +1062,7 @@ namespace pelriLin.Windows
                     name = name.Substring(0, 10) + "...";
                 }
                 item.lbFileName.Content = name;
-                item.imgFilePic.Source = GetImageSource(FileName.Substring(FileName.LastIndexOf(".")));
+                item.imgFilePic.Source = GetImageSource(System.IO.Path.GetExtension(FileName));
                     item.md5 = Convert.ToBase64String(Encoding.UTF8.GetBytes(FileName));
                 Uploa.Add(item);
                 WaitUploadList.Add(item);
