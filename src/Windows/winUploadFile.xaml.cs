@@ -954,7 +954,10 @@ namespace pelriLin.Windows
                 NewMethod(sender, FileStr, 1);
 
             }
-            ShuangChuanAsync(model);
+            else
+            {
+                ShuangChuanAsync(model);
+            }
         }
 
         /// <summary>
