@@ -502,6 +502,9 @@ namespace pelriLin.Pages.IM
                     // The conversation is unknown. If the IM window is open, the list and chat
                     // panes are switched to their populated layout and a new entry is built. If
                     // the window is closed, only the bubble below is created.
+                    // The entry is local, so a frame that arrives during the await below cannot
+                    // replace it.
+                    IMFriendRecordList lif = null;
                     if (MainWindow.iMWindow != null)
                     {
                         this.bdlist.BorderThickness = new Thickness(0, 0, 1, 0);
@@ -516,7 +519,7 @@ namespace pelriLin.Pages.IM
                         MainWindow.iMWindow.lbsurfaceName.Content = da.surfaceName;
                         // groupId is nullable. .Value throws if the message carries no groupId,
                         // and the whole new-entry step is aborted.
-                        this.lif = new IMFriendRecordList()
+                        lif = new IMFriendRecordList()
                         {
                             Id = da.groupId.Value,
                             Time = GetTime(da.createTime),
@@ -532,17 +535,19 @@ namespace pelriLin.Pages.IM
                         lif.MouseLeave += iMFriendRecordList_MouseLeave;
                         lif.MouseLeftButtonUp += iMFriendList_MouseLeftButtonUp;
                         lif.btndelRecord.MouseLeftButtonUp += btndelRecord_MouseLeftButtonUp;
+                        // The new entry holds the newest message, so it goes at index 0 without
+                        // sorting. It is inserted before the await, so a second frame for the
+                        // same group that arrives during the download finds it.
+                        this.list.Insert(0, lif);
 
                         // This await resumes on the UI thread because it runs inside a WPF handler
-                        // context. The list is still unchanged at this point, so a second frame
-                        // for the same group arriving during the download finds no entry and
-                        // creates another.
+                        // context.
                         lif.ImgSource = await IMImage.GetHeadPhoto(da.headImgUrl);
 
                     }
 
                     // The bubble is built and saved even when the IM window is closed. In that
-                    // case lif is not rebuilt, so no entry is added to the list below.
+                    // case no entry is built, and the list is left as it is.
                     var im = new IMChatTextControl
                     {
                         id = da.id,
@@ -694,17 +699,15 @@ namespace pelriLin.Pages.IM
                     ChatIm.save(im, im.groupId);
 
 
-                    // The new entry goes at index 0 without sorting, because it holds the newest
-                    // message. It was built only when the window is open.
+                    // The new entry was built and inserted only when the window is open.
                     if (MainWindow.iMWindow != null)
                     {
-                        this.list.Insert(0, this.lif);
                         ListFriendList.ItemsSource = null;
                         ListFriendList.ItemsSource = this.list;
-                        // The new conversation is opened at once by simulating a click on the first
+                        // The new conversation is opened at once by simulating a click on its
                         // row. The handler is called with a null event args, so it must not use the
                         // args.
-                        iMFriendList_MouseLeftButtonUp(this.list[0], null);
+                        iMFriendList_MouseLeftButtonUp(lif, null);
                     }
                 }
             }
