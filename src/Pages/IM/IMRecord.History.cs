@@ -402,6 +402,8 @@ namespace pelriLin.Pages.IM
                             ImMesg.filesize = me.fileSize;
                             ImMesg.otvide.Tag = me.fileName + "|" + me.fileUrl;
                             ImMesg.sevide.Tag = me.fileName + "|" + me.fileUrl;
+                            ImMesg.otvide.MouseLeftButtonDown += wendangYulan;
+                            ImMesg.sevide.MouseLeftButtonDown += sewendang;
                             ImMesg.sevidd.Tag = me.fileName + "|" + me.fileUrl; 
                             ImMesg.sevidd.MouseLeftButtonDown += sewendang;
                             //视频
