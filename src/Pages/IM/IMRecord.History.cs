@@ -76,6 +76,8 @@ namespace pelriLin.Pages.IM
                 {
                     ch.seyp.Tag = ch.contentMes + "|" + ch.fileUrl;
                     ch.otyp.Tag = ch.contentMes + "|" + ch.fileUrl;
+                    ch.seyp.MouseLeftButtonDown += wendangYulan;
+                    ch.otyp.MouseLeftButtonDown += sewendang;
                     ch.Duoxuanyp.Click += DuoxuanClick;
                     ch.Saveyp.Tag = ch;
                     ch.zhuanfayp.Tag = ch;
